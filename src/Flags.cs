@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component.
+/// </summary>
+public class Flags : MonoBehaviour {
+
+}

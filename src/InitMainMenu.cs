@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class InitMainMenu : MonoBehaviour
+{
+    public Text gold;
+    public Text bucks;
+
+    public GarageRepair garageRepair;
+
+    public List<GameObject> cars = new List<GameObject>();
+
+    void Awake()
+    {
+        // Runs in Awake, so GameManager.instance must already exist.
+        GameManager.instance.isMainMenu = true;
+        UpdateMoneyUI();
+        for(int i = 0; i < cars.Count; i++)
+        {
+            Debug.Log("cars[i].GetComponent<CarSpecifications>().carName: " + cars[i].GetComponent<CarSpecifications>().carName + " and GameManager.instance.CurrentCar: " + GameManager.instance.CurrentCar);
+            if(cars[i].GetComponent<CarSpecifications>().carName == GameManager.instance.CurrentCar)
+            {
+                cars[i].GetComponent<CarSpecifications>().SetCarSpecifications();
+                cars[i].GetComponent<Rigidbody>().isKinematic = false;
+                cars[i].transform.position = new Vector3(0, 2, 0);
+            }
+            else
+            {
+                cars[i].GetComponent<Rigidbody>().isKinematic = true;
+                // Unselected cars are parked at 500 × (index+1) in height, which is a different
+                // spacing from the one ChangerCarMenu uses.
+                cars[i].transform.position = new Vector3(0, 500 * (i + 1), 0);
+            }
+        }
+    }
+
+    public void UpdateMoneyUI()
+    {
+        gold.text = GameManager.instance.Gold.ToString();
+        bucks.text = GameManager.instance.Bucks.ToString();
+    }
+}

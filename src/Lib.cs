@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+public class Lib
+{
+    public static int GetCurrentUnixTime()
+    {
+        return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+    }
+
+    /// <summary>
+    /// The first number is the count of whole 60s in the input and the second is the remainder,
+    /// each padded to two digits. For example, 125 with ':' gives "02:05".
+    /// </summary>
+    public static string SecondsTimestamp(int seconds, char separator)
+    {
+        int sec = 0;
+        int min = seconds;
+        for (; min >= 60; min -= 60)
+        {
+            sec++;
+        }
+        return (sec < 10 ? "0" : string.Empty) + sec.ToString() + separator + (min < 10 ? "0" : string.Empty) + min.ToString();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Pairs a texture with a numeric VK user id.
+/// </summary>
+public class VKFriedImage {
+    public UnityEngine.Texture2D Img;
+    public long VKUserId;
+}
