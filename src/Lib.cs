@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class Lib
@@ -21,5 +22,24 @@ public class Lib
             sec++;
         }
         return (sec < 10 ? "0" : string.Empty) + sec.ToString() + separator + (min < 10 ? "0" : string.Empty) + min.ToString();
+    }
+
+    /// <summary>
+    /// Reads back the text that Vector3.ToString writes, "(x, y, z)".
+    /// </summary>
+    public static bool getVector3(string text, out Vector3 value)
+    {
+        value = Vector3.zero;
+        string[] parts = text.Trim().TrimStart('(').TrimEnd(')').Split(',');
+        float x, y, z;
+        if (parts.Length != 3
+            || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+            || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+        {
+            return false;
+        }
+        value = new Vector3(x, y, z);
+        return true;
     }
 }

@@ -29,6 +29,9 @@ public class Quest_Player_Data: System.IComparable {
 }
 
 public class Quest_Race_controller : Photon.MonoBehaviour {
+    // The value of state while no race runs.
+    public static class RaceState { public const int none = 0; }
+
 
 	public static Quest_Race_controller instance;
 

@@ -5,6 +5,9 @@ using Photon;
 
 public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 {
+    // The value of state while no race runs.
+    public static class StuntRaceState { public const int none = 0; }
+
     public static Quest_StuntRace_Controller instance;
 
     public int state; // 0 - ожидание ( переодически проверяем кол-во игроков, если игроков в квесте нет, то прокручиваем таймер на минуту и проверяем еще раз, если есть, то переходим дальше ), 1 - все кампо (ты можешь проехать по карте и какое-то время потусить), 2 - в гонках, 3 - конец гонки

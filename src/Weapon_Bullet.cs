@@ -1,7 +1,7 @@
 using UnityEngine;
 using Photon;
 
-public class Weapon_Bullet : MonoBehaviour {
+public class Weapon_Bullet : UnityEngine.MonoBehaviour {
 
     public GameObject explosionPrefab;
     public Transform myParent;

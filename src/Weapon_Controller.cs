@@ -1,7 +1,7 @@
 using UnityEngine;
 using Photon;
 
-public class Weapon_Controller : MonoBehaviour {
+public class Weapon_Controller : UnityEngine.MonoBehaviour {
 
     public GameObject bulletPrefab,bullet;
 

@@ -1,0 +1,256 @@
+// Stand-in for Unity's physics types (Rigidbody, colliders, wheel colliders, joints, Collision,
+// RaycastHit, Physics): data only, no physics simulation. Values are kept; forces change the
+// velocity they would give at once; nothing moves. Collisions and triggers are delivered by the
+// host through SendMessage("OnCollisionEnter", new Collision(...)) and the like.
+using System;
+
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Acceleration = 5,
+        Impulse = 1,
+        VelocityChange = 2
+    }
+
+    public enum RigidbodyInterpolation
+    {
+        None = 0,
+        Interpolate = 1,
+        Extrapolate = 2
+    }
+
+    public enum CollisionDetectionMode
+    {
+        Discrete = 0,
+        Continuous = 1,
+        ContinuousDynamic = 2
+    }
+
+    public class Rigidbody : Component
+    {
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool isKinematic { get; set; }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public Vector3 centerOfMass { get; set; }
+
+        public Vector3 position
+        {
+            get { return transform.position; }
+            set { transform.position = value; }
+        }
+
+        public Vector3 worldCenterOfMass
+        {
+            get { return transform.TransformPoint(centerOfMass); }
+        }
+
+        /// <summary>Changes the velocity by what the force gives over one physics step (or at
+        /// once for Impulse and VelocityChange). A kinematic body ignores forces.</summary>
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic)
+                return;
+            switch (mode)
+            {
+                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
+                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+                case ForceMode.Impulse: velocity += force / mass; break;
+                default: velocity += force; break;
+            }
+        }
+
+        /// <summary>The linear part only: there is no inertia tensor to turn the torque into spin.</summary>
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+        }
+
+        /// <summary>Pushes away from the explosion, fading linearly to nothing at the radius.</summary>
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
+        {
+            Vector3 away = worldCenterOfMass - explosionPosition;
+            float distance = away.magnitude;
+            if (explosionRadius > 0f && distance > explosionRadius)
+                return;
+            float scale = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
+            Vector3 direction = distance > 0f ? away / distance : Vector3.up;
+            AddForce(direction * (explosionForce * scale), ForceMode.Force);
+        }
+
+        public Vector3 GetPointVelocity(Vector3 worldPoint)
+        {
+            return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+    }
+
+    public class BoxCollider : Collider
+    {
+    }
+
+    public class MeshCollider : Collider
+    {
+    }
+
+    public struct WheelHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float force;
+        public Collider collider;
+    }
+
+    public class WheelCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float suspensionDistance { get; set; } = 0.3f;
+        public Vector3 center { get; set; }
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float steerAngle { get; set; }
+        public float rpm { get { return 0f; } }
+        public bool isGrounded { get { return false; } }
+
+        /// <summary>Nothing is under a wheel without a physics scene: false, with an empty hit.</summary>
+        public bool GetGroundHit(out WheelHit hit)
+        {
+            hit = new WheelHit();
+            return false;
+        }
+
+        /// <summary>The pose of a wheel in the air: suspension fully extended, turned by the
+        /// steer angle, not spinning.</summary>
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
+        {
+            pos = transform.TransformPoint(center) - transform.up * suspensionDistance;
+            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+
+    /// <summary>What OnCollisionEnter receives. The constructor is the host's (not Unity's) way
+    /// to deliver a collision with the other collider and the relative velocity.</summary>
+    public class Collision
+    {
+        public Collision(Collider collider, Vector3 relativeVelocity)
+        {
+            this.collider = collider;
+            this.relativeVelocity = relativeVelocity;
+        }
+
+        public Collider collider { get; private set; }
+        public Vector3 relativeVelocity { get; private set; }
+
+        public Rigidbody rigidbody
+        {
+            get { return collider ? collider.GetComponentInParent<Rigidbody>() : null; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return rigidbody ? rigidbody.gameObject : collider ? collider.gameObject : null; }
+        }
+
+        public Transform transform
+        {
+            get { GameObject go = gameObject; return go ? go.transform : null; }
+        }
+    }
+
+    /// <summary>There is no physics scene: every ray finds nothing.</summary>
+    public static class Physics
+    {
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
+    }
+
+    public enum ConfigurableJointMotion
+    {
+        Locked = 0,
+        Limited = 1,
+        Free = 2
+    }
+
+    public enum JointProjectionMode
+    {
+        None = 0,
+        PositionAndRotation = 1
+    }
+
+    public struct JointLimits
+    {
+        public float min { get; set; }
+        public float max { get; set; }
+        public float bounciness { get; set; }
+    }
+
+    public struct JointSpring
+    {
+        public float spring;
+        public float damper;
+        public float targetPosition;
+    }
+
+    /// <summary>Adding a joint adds the Rigidbody it needs, as in Unity. Breaking is the host's
+    /// to deliver (SendMessage("OnJointBreak", force)).</summary>
+    [RequireComponent(typeof(Rigidbody))]
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        public Vector3 anchor { get; set; }
+        public Vector3 axis { get; set; } = Vector3.right;
+        public Vector3 connectedAnchor { get; set; }
+        public bool autoConfigureConnectedAnchor { get; set; } = true;
+        public bool enableCollision { get; set; }
+        public float breakForce { get; set; } = float.PositiveInfinity;
+        public bool enablePreprocessing { get; set; } = true;
+    }
+
+    public class HingeJoint : Joint
+    {
+        public bool useLimits { get; set; }
+        public JointLimits limits { get; set; }
+        public bool useSpring { get; set; }
+        public JointSpring spring { get; set; }
+    }
+
+    public class FixedJoint : Joint
+    {
+    }
+
+    public class ConfigurableJoint : Joint
+    {
+        public ConfigurableJointMotion xMotion { get; set; } = ConfigurableJointMotion.Free;
+        public ConfigurableJointMotion yMotion { get; set; } = ConfigurableJointMotion.Free;
+        public ConfigurableJointMotion zMotion { get; set; } = ConfigurableJointMotion.Free;
+        public JointProjectionMode projectionMode { get; set; }
+        public float projectionDistance { get; set; } = 0.1f;
+    }
+}
