@@ -216,11 +216,25 @@ public class AccountManager : MonoBehaviour
         PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = VC, Amount = value }, setBalance, onError);
     }
 
+    /// <summary>
+    /// Takes gold or money here and on the server (a refusal gives it back); either answer ends
+    /// the garage menu's purchase, as purchaseItem's does.
+    /// </summary>
     public void subVC(int value, string VC)
     {
         changeVC(VC, -value);
-        PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest { VirtualCurrency = VC, Amount = value }, setBalance, error => {
+        PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest { VirtualCurrency = VC, Amount = value }, result => {
+            setBalance(result);
+            if (MenuAvto_UI.instance)
+            {
+                MenuAvto_UI.instance.isBuyProcessEnable(false);
+            }
+        }, error => {
             changeVC(VC, value);
+            if (MenuAvto_UI.instance)
+            {
+                MenuAvto_UI.instance.isBuyProcessEnable(false);
+            }
             onError(error);
         });
     }

@@ -65,10 +65,11 @@ public class AccountManager_UI : MonoBehaviour
     public void loginError2(string err) {
         UI_Controller.instance.openDialog("Message", err);
 
-        // loginAgain does nothing, so the error message stays open.
+        // The message closes itself after two seconds, so the login can be tried again.
         Invoke("loginAgain", 2);
     }
     void loginAgain() {
+        UI_Controller.instance.openDialog("CloseAll");
     }
     public void purchaseOK(string item) {
         UI_Controller.instance.openDialog("Message", FindObjectOfType<Localisation>().GetText("t_purchseComplited"));

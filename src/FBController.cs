@@ -149,6 +149,7 @@ public class FBController : MonoBehaviour {
 			PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
 
 			GetPlayerInfo ();
+			GetFriendsListInGame ();
 
 		} else {
 			Debug.Log("User cancelled login");
@@ -255,8 +256,8 @@ public class FBController : MonoBehaviour {
 
 	void GetFriendsListInGame () {
 
-		string fqlQuery = WWW.EscapeURL("SELECT uid, is_app_user FROM user WHERE uid IN (SELECT uid2 FROM friend WHERE uid1 = me()) AND is_app_user = 1"); 
-		var query = "/fql?q=" + fqlQuery;
+		// Graph API answers "me/friends" with the friends who also use the app (FQL is gone).
+		var query = "/me/friends";
 		
 		FB.API(query, HttpMethod.GET, GetListOfPlayer);
 	
@@ -265,15 +266,15 @@ public class FBController : MonoBehaviour {
 
 	void GetListOfPlayer (IGraphResult a) {
 
-		// Counts entries under "uid" and sends them all for lookup; countFriendFB is set after the
+		// Counts entries under "data" and sends their ids for lookup; countFriendFB is set after the
 		// request is sent.
-		System.Collections.IDictionary result = a.ResultDictionary["uid"] as System.Collections.IDictionary;
+		List<object> result = a.ResultDictionary["data"] as List<object>;
 		List<string> Ids = new List<string>();
 		count = 0;
 		
 		for(int i = 0; i< result.Count; i++){
 			count++;
-			Ids.Add(result[i].ToString());
+			Ids.Add(((Dictionary<string, object>)result[i])["id"].ToString());
 		}
 
 		AddFriend(Ids);

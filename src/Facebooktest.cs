@@ -100,6 +100,7 @@ private void InviteMobileCallback(AppInviteResult r)
             // already holds this Facebook ID.
             var request = new LinkFacebookAccountRequest { AccessToken = accessToken, ForceLink = true };
             PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
+            GetFriendsListInGame();
         }
         else
         {
@@ -126,17 +127,16 @@ private void InviteMobileCallback(AppInviteResult r)
 
     void GetFriendsListInGame()
     {
-        string count = WWW.EscapeURL("SELECT uid, is_app_user FROM user WHERE uid IN (SELECT uid2 FROM friend WHERE uid1 = me()) AND is_app_user = 1");
-
-        string ss = "/fql?q=" + count;
+        // Graph API answers "me/friends" with the friends who also use the app (FQL is gone).
+        string ss = "/me/friends";
         FB.API(ss,
          HttpMethod.GET, GetListOfPlayer);
     }
 
     void GetListOfPlayer(IGraphResult result)
     {
-        // The entries are read by integer keys 0 to Count-1, and a missing "uid" entry throws.
-        var blockedFriends = result.ResultDictionary["uid"] as System.Collections.IDictionary;
+        // A missing "data" entry throws.
+        var blockedFriends = result.ResultDictionary["data"] as List<object>;
         List<string> ids = new List<string>();
         // count is rebuilt from this result, one per id, and the same value is later removed by
         // LogOut.
@@ -145,7 +145,7 @@ private void InviteMobileCallback(AppInviteResult r)
         for (int i = 0; i < blockedFriends.Count; i++)
         {
             count += 1;
-            ids.Add(blockedFriends[i].ToString());
+            ids.Add(((Dictionary<string, object>)blockedFriends[i])["id"].ToString());
         }
 
         FindObjectOfType<PlayFabLoginTestVK>().coutnFriends += count;

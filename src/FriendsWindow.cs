@@ -82,7 +82,7 @@ public class FriendsWindow : MonoBehaviour
 
     void closeDialog()
     {
-        UI_Controller.instance.openDialog("CloaseAll", string.Empty);
+        UI_Controller.instance.openDialog("CloseAll", string.Empty);
     }
 
     public void removeFriend()

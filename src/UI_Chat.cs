@@ -98,6 +98,7 @@ public class UI_Chat : MonoBehaviour
             playersMenu[k].setupPlayerInfo(playersInfo[k]);
 
             string id = playersInfo[k].playfabID;
+            playersMenu[k].GetComponent<Button>().onClick.RemoveAllListeners();
             playersMenu[k].GetComponent<Button>().onClick.AddListener(() => clickInfo(id));
         }
 

@@ -381,7 +381,6 @@ public class UI_Controller : MonoBehaviour
                 for (int i = 0; i < windowsForOpenAfterLoading.Count; i++)
                 {
                     openWindow(windowsForOpenAfterLoading[i]);
-                    windowsForOpenAfterLoading.Remove(windowsForOpenAfterLoading[i]);
                 }
 
 
@@ -651,7 +650,7 @@ public class UI_Controller : MonoBehaviour
         {
             if (windowsPath[i] == windowName)
             {
-                windowsPath.RemoveRange(i, windowsPath.Count - 1 - i);
+                windowsPath.RemoveRange(i, windowsPath.Count - i);
                 break;
             }
         }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +20,33 @@ namespace Game.Tests
             dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
             EngineHost.Reset();
+            ResetStatics(typeof(PlayerData), typeof(LanleRex.DailyRewards));
+        }
+
+        private static readonly Dictionary<FieldInfo, object> s_FirstValues = new Dictionary<FieldInfo, object>();
+
+        /// <summary>The game's static state back to a fresh start, as a new run of the app has it:
+        /// each field gets a copy of the value it had before the first test.</summary>
+        protected static void ResetStatics(params Type[] types)
+        {
+            foreach (Type type in types)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (f.IsLiteral || f.IsInitOnly)
+                        continue;
+                    if (!s_FirstValues.ContainsKey(f))
+                        s_FirstValues[f] = Copy(f.GetValue(null));
+                    f.SetValue(null, Copy(s_FirstValues[f]));
+                }
+        }
+
+        private static object Copy(object value)
+        {
+            if (value is Array)
+                return ((Array)value).Clone();
+            if (value is IList && value.GetType().IsGenericType)
+                return Activator.CreateInstance(value.GetType(), value);
+            return value;
         }
 
         public void Dispose()

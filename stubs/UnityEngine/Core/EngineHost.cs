@@ -37,7 +37,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_Objects.ToList())
+            {
                 go.m_Destroyed = true;
+                foreach (Component c in go.m_Components)
+                    c.m_Destroyed = true;
+            }
             s_Objects.Clear();
             s_PendingDestroy.Clear();
             s_Resources.Clear();

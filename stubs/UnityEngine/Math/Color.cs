@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Color and UnityEngine.Color32: colour values with Unity's
-// constants, arithmetic and conversions.
+// constants, approximate comparison and the Color <-> Color32 conversions.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -50,8 +49,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            NumberFormatInfo nf = CultureInfo.InvariantCulture.NumberFormat;
-            return "RGBA(" + r.ToString("F3", nf) + ", " + g.ToString("F3", nf) + ", " + b.ToString("F3", nf) + ", " + a.ToString("F3", nf) + ")";
+            return "RGBA(" + Mathf.Format(r, 3) + ", " + Mathf.Format(g, 3) + ", " + Mathf.Format(b, 3) + ", " + Mathf.Format(a, 3) + ")";
         }
     }
 

@@ -31,19 +31,12 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 size
-        {
-            get { return extents * 2f; }
-            set { extents = value * 0.5f; }
-        }
-
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
+        public Vector3 size { get { return extents * 2f; } }
 
         public void Encapsulate(Vector3 point)
         {
-            Vector3 lo = min;
-            Vector3 hi = max;
+            Vector3 lo = center - extents;
+            Vector3 hi = center + extents;
             lo = new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z));
             hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
             center = (lo + hi) * 0.5f;
@@ -53,10 +46,10 @@ namespace UnityEngine
 
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03;
-        public float m10, m11, m12, m13;
-        public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        // The top three rows; the bottom row of an affine matrix is always (0, 0, 0, 1).
+        private float m00, m01, m02, m03;
+        private float m10, m11, m12, m13;
+        private float m20, m21, m22, m23;
 
         // Translation * Rotation * Scale: a point is scaled, then rotated, then moved.
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -68,7 +61,6 @@ namespace UnityEngine
             m.m00 = right.x; m.m01 = up.x; m.m02 = fwd.x; m.m03 = pos.x;
             m.m10 = right.y; m.m11 = up.y; m.m12 = fwd.y; m.m13 = pos.y;
             m.m20 = right.z; m.m21 = up.z; m.m22 = fwd.z; m.m23 = pos.z;
-            m.m33 = 1f;
             return m;
         }
 
@@ -83,16 +75,13 @@ namespace UnityEngine
 
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            m_Origin = origin;
-            m_Direction = direction.normalized;
+            this.origin = origin;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
     }
 }

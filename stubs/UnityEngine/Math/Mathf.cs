@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Mathf: float maths helpers with Unity's rules.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -8,6 +9,14 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public static readonly float Epsilon = float.Epsilon;
+
+        // Unity's text of a float: invariant culture, halves rounded away from zero (1.25 -> "1.3"),
+        // and no "-0.0".
+        internal static string Format(float f, int decimals)
+        {
+            double rounded = Math.Round((double)f, decimals, MidpointRounding.AwayFromZero);
+            return (rounded == 0.0 ? 0.0 : rounded).ToString("F" + decimals, CultureInfo.InvariantCulture);
+        }
 
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }

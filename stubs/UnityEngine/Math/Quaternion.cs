@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Quaternion: real rotation maths with Unity's conventions
 // (left-handed, Y up, degrees, Euler rotation applied Z first, then X, then Y).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -22,11 +21,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public Vector3 eulerAngles
-        {
-            get { return ToEuler(this); }
-            set { this = Euler(value); }
-        }
+        public Vector3 eulerAngles { get { return ToEuler(this); } }
 
         private Quaternion normalized
         {
@@ -205,8 +200,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            NumberFormatInfo nf = CultureInfo.InvariantCulture.NumberFormat;
-            return "(" + x.ToString("F1", nf) + ", " + y.ToString("F1", nf) + ", " + z.ToString("F1", nf) + ", " + w.ToString("F1", nf) + ")";
+            return "(" + Mathf.Format(x, 1) + ", " + Mathf.Format(y, 1) + ", " + Mathf.Format(z, 1) + ", " + Mathf.Format(w, 1) + ")";
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Vector2: real vector arithmetic.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -23,8 +22,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            NumberFormatInfo nf = CultureInfo.InvariantCulture.NumberFormat;
-            return "(" + x.ToString("F1", nf) + ", " + y.ToString("F1", nf) + ")";
+            return "(" + Mathf.Format(x, 1) + ", " + Mathf.Format(y, 1) + ")";
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Vector3: real vector arithmetic (left-handed, Y up).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -102,12 +101,9 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
-        public override string ToString() { return ToString("F1"); }
-
-        public string ToString(string format)
+        public override string ToString()
         {
-            NumberFormatInfo nf = CultureInfo.InvariantCulture.NumberFormat;
-            return "(" + x.ToString(format, nf) + ", " + y.ToString(format, nf) + ", " + z.ToString(format, nf) + ")";
+            return "(" + Mathf.Format(x, 1) + ", " + Mathf.Format(y, 1) + ", " + Mathf.Format(z, 1) + ")";
         }
     }
 }
