@@ -58,26 +58,39 @@ public class CarSpecifications : Photon.MonoBehaviour {
     // Properties 
     public float Clearance
     {
-        // Reads from the front-left wheel only; the setter does nothing.
+        // Reads from the front-left wheel; sets the suspension distance of every wheel.
         get
         {
             return rCC_CarControllerV3.FrontLeftWheelCollider.wheelCollider.suspensionDistance;
         }
         set
         {
+            foreach (RCC_WheelCollider m_wheelCollider in rCC_CarControllerV3.allWheelColliders)
+            {
+                if (m_wheelCollider != null)
+                {
+                    m_wheelCollider.wheelCollider.suspensionDistance = value;
+                }
+            }
         }
     }
 
     public Vector3 WheelsSize
     {
-        // Reads the front-left model's scale; the setter does nothing.
+        // Reads the front-left model's scale; scales every wheel model.
         get
         {
             return rCC_CarControllerV3.FrontLeftWheelCollider.wheelModel.localScale;
         }
         set
         {
-         
+            foreach (RCC_WheelCollider m_wheelCollider in rCC_CarControllerV3.allWheelColliders)
+            {
+                if (m_wheelCollider != null)
+                {
+                    m_wheelCollider.wheelModel.localScale = value;
+                }
+            }
         }
     }
 
@@ -102,8 +115,13 @@ public class CarSpecifications : Photon.MonoBehaviour {
         }
     }
 
+    // Красим материалы кузова
     public void SetColor(Color32 color)
     {
+        foreach (Material carColor in carColors)
+        {
+            carColor.color = color;
+        }
     }
 
     // Конвертируем цвет из string в Color32

@@ -17,7 +17,7 @@ public class DisksProductUI : ProductUI
 
     public override void SetProduct()
     {
-        if (ShopManager.instance.GetProduct(nameProduct) == 1)
+        if (ShopManager.instance.GetProduct(nameProduct) == 1 || ShopManager.instance.isDefaultProduct(nameProduct))
         {
             ShopManager.instance.SaveCurrentDiskTire(nameProduct, string.Empty);
             CheckPruduct();

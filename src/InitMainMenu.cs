@@ -28,9 +28,9 @@ public class InitMainMenu : MonoBehaviour
             else
             {
                 cars[i].GetComponent<Rigidbody>().isKinematic = true;
-                // Unselected cars are parked at 500 × (index+1) in height, which is a different
-                // spacing from the one ChangerCarMenu uses.
-                cars[i].transform.position = new Vector3(0, 500 * (i + 1), 0);
+                // Unselected cars are parked at 1000 × (index+1) in height, the spacing ChangerCarMenu
+                // uses, so parked cars never overlap each other.
+                cars[i].transform.position = new Vector3(0, 1000 * (i + 1), 0);
             }
         }
     }

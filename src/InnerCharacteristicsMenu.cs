@@ -67,10 +67,12 @@ public class InnerCharacteristicsMenu : MonoBehaviour
 
     public void Open()
     {
+        gameObject.SetActive(true);
     }
 
     public void Close()
     {
+        gameObject.SetActive(false);
     }
 
     public void SetGryzopodem(string value)

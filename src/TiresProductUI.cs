@@ -16,7 +16,7 @@ public class TiresProductUI : ProductUI
 
     public override void SetProduct()
     {
-        if (ShopManager.instance.GetProduct(nameProduct) == 1)
+        if (ShopManager.instance.GetProduct(nameProduct) == 1 || ShopManager.instance.isDefaultProduct(nameProduct))
         {
             ShopManager.instance.SaveCurrentDiskTire(string.Empty, nameProduct);
             CheckPruduct();
