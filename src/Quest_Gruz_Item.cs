@@ -32,11 +32,27 @@ public class Quest_Gruz_Item : MonoBehaviour {
 		}
 	}
 
+	// Showing a cargo type brings its pieces back and hands them the car's PhotonView once.
 	void OnEnable () {
-		
+		if (photonView == null) {
+			photonView = transform.root.GetComponent<PhotonView> ();
+		}
+		for (int i = 0; i < itemsDynamic.Count; i++) {
+			if (itemsDynamic [i] != null) {
+				itemsDynamic [i].gameObject.SetActive (true);
+				itemsDynamic [i].checkInit (photonView);
+			}
+		}
 	}
 
+	// Puts every piece back at its first recorded place when a cargo job starts.
 	public void reset () {
+		for (int i = 0; i < itemsDynamic.Count; i++) {
+			if (itemsDynamic [i] != null) {
+				itemsDynamic [i].gameObject.SetActive (true);
+				itemsDynamic [i].reset (true);
+			}
+		}
 	}
 
 }

@@ -144,6 +144,7 @@ public class Quest_Gruz_Start : MonoBehaviour {
 	}
 
 	void isCanTriggerTrue () {
+		isCanTrigger = true;
 	}
 
 	public void complete () {

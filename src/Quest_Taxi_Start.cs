@@ -103,6 +103,7 @@ public class Quest_Taxi_Start : MonoBehaviour
 	}
 	private void isCanTriggerTrue()
 	{
+		isCanTrigger = true;
 	}
 
 	private void OnTriggerExit(Collider other) 

@@ -87,8 +87,7 @@ public class UI_Level_Item : MonoBehaviour {
     }
 
     /// <summary>
-    /// Force-exits whichever of the gruz, race or taxi start components the target has. Stunt race
-    /// and hard area have no exit here.
+    /// Force-exits whichever of the start components that click can start the target has.
     /// </summary>
     public void toExit() {
         if (Quest_BG_Controller.instance) {
@@ -101,6 +100,12 @@ public class UI_Level_Item : MonoBehaviour {
             }
             if (mapTarget.GetComponent<Quest_Taxi_Start>()) {
                 mapTarget.GetComponent<Quest_Taxi_Start>().toExitForce(carBG, false);
+            }
+            if (mapTarget.GetComponent<Quest_StuntRace_Start>()) {
+                mapTarget.GetComponent<Quest_StuntRace_Start>().toExitForce(carBG, false);
+            }
+            if (mapTarget.GetComponent<Quest_HardArea_Start>()) {
+                mapTarget.GetComponent<Quest_HardArea_Start>().toExitForce(carBG, false);
             }
         }
     }

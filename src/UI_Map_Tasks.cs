@@ -49,7 +49,7 @@ public class UI_Map_Tasks: MonoBehaviour
 				main_desc.text = main_Quest.desc.text;
 				main_reward.text = SmartLocalization.Localisation.instanceLocalisation.GetText ("t_reward");
 				main_reward_Money.text = main_Quest.questInfo.money.ToString ();
-				main_reward_Exp.text = "+" + main_Quest.questInfo.money.ToString () + " EXP";
+				main_reward_Exp.text = "+" + main_Quest.questInfo.exp.ToString () + " EXP";
 			} else {
 				main_forHide.SetActive (false);
 				main_title.text = SmartLocalization.Localisation.instanceLocalisation.GetText ("т_задачНет");
