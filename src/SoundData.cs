@@ -315,6 +315,7 @@ public class SoundData : MonoBehaviour
             Dictionary<string, string> Data = new Dictionary<string, string>();
             Data["horn_current"] = horn.id;
             AccountManager.instance.updateData(Data);
+            PlayerData.horn_current = horn.id;
         }
 
         if (soundType == SoundType.Phrases)
@@ -337,7 +338,11 @@ public class SoundData : MonoBehaviour
         // Goes back to owned (2), not to unowned (1).
         horn.state = 2;
 
-        if (soundType == SoundType.Phrases) UI_SetupPhrase.instance.deinstallSlot();
+        if (soundType == SoundType.Phrases)
+        {
+            UI_SetupPhrase.instance.isUpd = true;
+            UI_SetupPhrase.instance.deinstallSlot();
+        }
 
         window.updateItems(false);
     }

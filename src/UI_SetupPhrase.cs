@@ -18,7 +18,7 @@ public class UI_SetupPhrase : MonoBehaviour {
     // Use this for initialization
     void Start () {
         instance = this;
-        slotsIds = new string[4];
+        slotsIds = new string[] { string.Empty, string.Empty, string.Empty, string.Empty };
     }
 	
 	// Update is called once per frame
@@ -27,9 +27,8 @@ public class UI_SetupPhrase : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Builds "&gt;id/id/0/id/&lt;" with "0" for empty slots. Empty means string.Empty, so slotsIds
-    /// must hold four non-null strings. The server gets it only when isUpd was set, and the flag is
-    /// cleared after one send.
+    /// Builds "&gt;id/id/0/id/&lt;" with "0" for empty slots (string.Empty). The server gets it only
+    /// when isUpd was set, and the flag is cleared after one send.
     /// </summary>
     public void updateSlots ()
     {

@@ -66,7 +66,7 @@ public class VolumeController : MonoBehaviour
 		#region Music Sound
 		if (audioSource && isMusic) {
 
-			AudioListener.volume = Settings.vol_Sound;
+			audioSource.volume = Settings.vol_Music;
 
 		}
 		#endregion
