@@ -106,11 +106,12 @@ public class DailyQuestController : MonoBehaviour
         Debug.Log("timer_Start: "+ timer_Start.ToLongDateString() + " and " + timer_Start.ToLongTimeString());
         Debug.Log("timer_End: " + timer_End.ToLongDateString() + " and " + timer_End.ToLongTimeString());
         timer = Mathf.RoundToInt(float.Parse(DailyRewards.instance.now.Subtract(timer_Start).TotalSeconds.ToString()));
+        isCanUpdateTimer = true;
+
         if (timer > timeForAdd) {
             resetQuest(true, true);
+            return;
         }
-
-        isCanUpdateTimer = true;
 
         dailyQuests_Curr = new List<DailyQuest>();
         dailyQuests_Curr.Add(dailyQuests_All[int.Parse(str[6])]);
@@ -143,7 +144,7 @@ public class DailyQuestController : MonoBehaviour
     public void modifyDailyQuestFromGame(DailyQuestType t, int count = 1)
     {
         for (int i = 0; i < dailyQuests_Curr.Count; i++) {
-            if(dailyQuests_Curr[i].typeQuest == t) {
+            if(dailyQuests_Curr[i].typeQuest == t && dailyQuests_Curr[i].state == 1) {
                 dailyQuests_Curr[i].count += count;
                 if(dailyQuests_Curr[i].count >= dailyQuests_Curr[i].countMax) {
                     dailyQuests_Curr[i].count = dailyQuests_Curr[i].countMax;

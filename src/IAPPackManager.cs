@@ -51,7 +51,7 @@ public class IAPPackManager : MonoBehaviour {
 	private void SetOffer(){
 		var a = Random.Range (0, 2);
 		if (a == 1) {
-			a=Random.Range (0, 3);
+			a=Random.Range (0, 4);
 			if (a == 1) {
 				if (!IAPManager.instance.controller.products.WithID (IAPManager.ID_STARTPACK).hasReceipt && !daysGone ()) {
 					offerStart.SetActive (true);

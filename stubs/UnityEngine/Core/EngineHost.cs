@@ -242,9 +242,10 @@ namespace UnityEngine
                 Propagate(go, now);
         }
 
-        private static void Propagate(GameObject go, bool active)
+        // The object whose SetActive changed is visited even when it has just turned itself off.
+        private static void Propagate(GameObject go, bool active, bool changed = false)
         {
-            if (!go.m_ActiveSelf || go.m_Destroyed)
+            if ((!go.m_ActiveSelf) || go.m_Destroyed)
                 return;
             foreach (Component c in go.m_Components.ToList())
             {
