@@ -24,6 +24,7 @@ public class Quest_BG_Case : MonoBehaviour {
 
             mesh.enabled = false;
 
+            Quest_BG_Player.instance.completeCase();
             Quest_BG_Controller.instance.completeCaseEvent();
         }
     }

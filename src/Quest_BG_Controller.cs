@@ -635,6 +635,8 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
                 if (i < 3 && players[i].score > 0)
                 {
                     Quest_Panel.instance.setup(idQuest, 2, i + 1);
+                    // The reward that the result panel shows is paid here.
+                    AccountManager.instance.addVC(Quest_Data.instance.getQuest(idQuest).money, "SC");
                 }
                 else
                 {
