@@ -90,6 +90,7 @@ public class DetachablePart : Photon.MonoBehaviour
         carUpgrade = trRoot.GetComponent<CarUpgrade>();
         photonView = trRoot.GetComponent<PhotonView>();
         vd = trRoot.GetComponent<VehicleDamage>();
+        chassis = trRoot.GetComponent<Rigidbody>();
     }
 
     /// <summary>
@@ -111,6 +112,10 @@ public class DetachablePart : Photon.MonoBehaviour
         if (vd == null)
         {
             vd = trRoot.GetComponent<VehicleDamage>();
+        }
+        if (chassis == null)
+        {
+            chassis = trRoot.GetComponent<Rigidbody>();
         }
         if (PhotonNetwork.connected)
         {

@@ -174,7 +174,7 @@ public class FuelController : Photon.MonoBehaviour {
 	[PunRPC]
 	public void FillChargingModuleRPC (float fuelCount) {
 		if (photonView.isMine ) {
-			FPlayerPrefs.GetFloat(GetComponent<CarSpecifications>().carName + "_currentTank", fuelCount);
+			FPlayerPrefs.SetFloat(GetComponent<CarSpecifications>().carName + "_currentTank", currentTank + fuelCount);
 			GetComponent<FuelController>().GetTank();		
 			GetComponent<HelpManager>().needFuel = false;
 			GetComponent<HelpManager>().gasIcon.SetActive(false);

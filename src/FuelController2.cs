@@ -43,15 +43,49 @@ public class FuelController2 : Photon.MonoBehaviour
         
         
     }
+    private Vector3 posPrev;
+    private bool isPosPrev;
+    private float distStat;
+    private float timerStat;
+
     // Update is called once per frame
     void Update()
     {
+        // Only the owner's car spends fuel: its travel since the last frame, in metres, is taken
+        // from the tank per km. Once a second of driving, the time and whole metres go to the
+        // statistics.
+        if (!PhotonNetwork.connected || !photonView || !photonView.isMine || carUpgrade == null || fuelMax <= 0)
+        {
+            return;
+        }
 
+        if (!isPosPrev)
+        {
+            isPosPrev = true;
+            posPrev = transform.position;
+            return;
+        }
+
+        float dist = Vector3.Distance(posPrev, transform.position);
+        posPrev = transform.position;
+        if (dist > 0)
+        {
+            consumFuel(dist / 1000f);
+            distStat += dist;
+            timerStat += Time.deltaTime;
+        }
+
+        if (timerStat >= 1f)
+        {
+            PlayerData.updateStat(Mathf.RoundToInt(timerStat), 0, 0, (int)distStat);
+            timerStat = 0;
+            distStat -= (int)distStat;
+        }
     }
 
     /// <summary>
     /// By default this reloads the saved level; with isAddFuel it fills the tank to fuelMax_ and
-    /// saves that as an int.
+    /// saves that, as a float like every other write of "&lt;carName&gt;_fuel".
     /// </summary>
     public void SetVehicleFuel(bool isAddFuel = false, float fuelMax_ = 100, bool isNeedResetFuel = true)
     {
@@ -64,13 +98,13 @@ public class FuelController2 : Photon.MonoBehaviour
             {
                 // -100000 serves as a "never saved" marker, so a car with no stored entry starts
                 // with a full tank.
-                if (FPlayerPrefs.GetInt(carUpgrade.carName + "_fuel", -100000) == -100000 && isNeedResetFuel)
+                if (FPlayerPrefs.GetFloat(carUpgrade.carName + "_fuel", -100000) == -100000 && isNeedResetFuel)
                 {
                     Debug.Log("fuel write first time");
                     fuelCurr = fuelMax;
                 }
                 else if (isNeedResetFuel) 
-                    fuelCurr = FPlayerPrefs.GetInt(carUpgrade.carName + "_fuel", 0);
+                    fuelCurr = FPlayerPrefs.GetFloat(carUpgrade.carName + "_fuel", 0);
 
                 // Below 5% the RPC goes to all clients, and VehicleNoFuel then acts only on the
                 // client whose PlayFab ID matches. Example: 4 of 100 gives 4%, so it fires.
@@ -82,7 +116,7 @@ public class FuelController2 : Photon.MonoBehaviour
             else
             {
                 Debug.Log("isAddFuel true");
-                FPlayerPrefs.SetInt(carUpgrade.carName + "_fuel", Mathf.RoundToInt(fuelMax));
+                FPlayerPrefs.SetFloat(carUpgrade.carName + "_fuel", fuelMax);
                 fuelCurr = fuelMax;
             }
 

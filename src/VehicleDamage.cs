@@ -111,6 +111,14 @@ public class VehicleDamage : Photon.MonoBehaviour
 					currentHealth = FPlayerPrefs.GetInt(GetComponent<CarUpgrade>().carName + "_currentHealth_",0);
 				}
 
+				// Детали загружают своё сохранённое здоровье и показывают его (целая, повреждена, оторвана).
+				if(isNeedResetHP){
+					foreach (var item in detachableParts){
+						item.SetDetachablePartHealth();
+						item.SetDetachPart();
+					}
+				}
+
 				if (currentHealth * 100 / vehicleHealth < 5) {
 					VehicleDestroyedRPC();
 					if (PhotonNetwork.connected && photonView.isMine) {
