@@ -344,14 +344,14 @@ public class MenuAvto_UI : MonoBehaviour {
 
 	/// <summary>
 	/// Path keeps the category trail. If the category is already in the trail, it is not added
-	/// again and entries after it are removed. RemoveRange takes Count-1-i items, so the last entry
-	/// is kept. For example, with [A,B,C] and B selected, the result is [A,C].
+	/// again and entries after it are removed. For example, with [A,B,C] and B selected, the result
+	/// is [A,B].
 	/// </summary>
 	public void setCategory(string category){
 		bool isAdd = true;
 		for(int i = 0; i < path.Count;i++){
 			if(path[i] == category){
-				path.RemoveRange(i, path.Count-1 - i);
+				path.RemoveRange(i + 1, path.Count-1 - i);
 				isAdd = false;
 				break;
 			}
@@ -605,12 +605,12 @@ public class MenuAvto_UI : MonoBehaviour {
                 }
 
                 if(PlayerData.catalogItems[i].ItemClass == "Sticker"){
-                    // A sticker counts as fitted only when the slot index that matches
-                    // sticker_currID holds that same slot name.
-                    if ((sticker_currID == "Sticker_1" && data.carCharacter[2] == sticker_currID)
-                        || (sticker_currID == "Sticker_2" && data.carCharacter[3] == sticker_currID)
-                        || (sticker_currID == "Sticker_3" && data.carCharacter[4] == sticker_currID)
-                        || (sticker_currID == "Sticker_4" && data.carCharacter[5] == sticker_currID))
+                    // A sticker counts as fitted when the slot index that matches
+                    // sticker_currID holds this item's id, as CarData.setChar stores it.
+                    if ((sticker_currID == "Sticker_1" && data.carCharacter[2] == PlayerData.catalogItems[i].ItemId)
+                        || (sticker_currID == "Sticker_2" && data.carCharacter[3] == PlayerData.catalogItems[i].ItemId)
+                        || (sticker_currID == "Sticker_3" && data.carCharacter[4] == PlayerData.catalogItems[i].ItemId)
+                        || (sticker_currID == "Sticker_4" && data.carCharacter[5] == PlayerData.catalogItems[i].ItemId))
                     {
                         state = 3;
                     }
