@@ -448,7 +448,8 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                     {
                         PhotonNetwork.RaiseEvent(eventCode_setState, 3, false, eventOptions_cache);
                     }
-                    if (gameState == 3)
+                    // The master may get its own state event at once: a game it has just started is not ended in the same tick.
+                    else if (gameState == 3)
                     {
                         endGame();
                     }
@@ -485,7 +486,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
         player.avatar = avatar;
         player.playerTeam_Pos = int.Parse(team_pos);
 
-        if (!players.Contains(player))
+        if (getPlayer(playfabID) == null)
         {
             Debug.LogError("addPlayer " + playfabID + ", " + username + ", " + team_pos);
             players.Add(player);

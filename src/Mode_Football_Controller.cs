@@ -76,14 +76,15 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
                 players.Add(player);
             }
-            setState(Quest_Window.instance.football_state);
-            timer = Quest_Window.instance.football_timer;
-            time = Quest_Window.instance.football_time;
-
+            // The score is taken first, so that the game state shows it.
             if (Quest_Window.instance.football_score.Length > 0)
             {
                 score = Quest_Window.instance.football_score;
             }
+
+            setState(Quest_Window.instance.football_state);
+            timer = Quest_Window.instance.football_timer;
+            time = Quest_Window.instance.football_time;
         }
 
         Quest_Window.instance.resetFootball();
@@ -419,12 +420,13 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     {
                         PhotonNetwork.RaiseEvent(eventCode_setState, 3, false, eventOptions_cache);
                     }
-                    if (gameState == 3 && time < time_max)
+                    // The master may get its own state event at once: a half it has just started is not ended in the same tick.
+                    else if (gameState == 3 && time < time_max)
                     {
                         PhotonNetwork.RaiseEvent(eventCode_endTime, time, false, eventOptions_cache);
                     }
 
-                    if (gameState == 3 && time >= time_max)
+                    else if (gameState == 3 && time >= time_max)
                     {
                         endGame();
                     }
@@ -490,7 +492,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         player.isReady = (gameState == 3) ? false : true;
 
-        if (!players.Contains(player))
+        if (getPlayer(playfabID) == null)
         {
             Debug.LogError("addPlayer " + playfabID+", "+username+", "+team+", "+team_pos);
             players.Add(player);

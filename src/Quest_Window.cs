@@ -364,9 +364,8 @@ public class Quest_Window : MonoBehaviour
         player.avatar = avatar;
         player.playerTeam = teamValue;
         player.playerTeam_Pos = teamPosValue;
-        // Contains on a freshly built object finds a duplicate only if Quest_Player_Data defines
-        // value equality; otherwise the same id can be added twice.
-        if (!football_players.Contains(player)) {
+        // A player already in the list (the same id) is not added again.
+        if (football_getPlayers(playfabID) == null) {
             football_players.Add(player);
         }
         UI_FootBall.instance.updatePlayers(football_players);
@@ -400,7 +399,7 @@ public class Quest_Window : MonoBehaviour
         player.username = username;
         player.avatar = avatar;
         player.playerTeam_Pos = teamPosValue;
-        if (!derbi_players.Contains(player)) {
+        if (!derbi_players.Exists(p => p.playdabID == playfabID)) {
             derbi_players.Add(player);
         }
         UI_Derbi.instance.updatePlayers(derbi_players);
@@ -583,7 +582,7 @@ public class Quest_Window : MonoBehaviour
         Debug.Log("Quest_Window addPlayer: " + playfabID + " OK!");
         Debug.Log("Quest_Window players == null: " + (players == null));
         // Despite the name, true means the id was not found and the player may be added; matching
-        // is by id only, unlike the football and derby lists.
+        // is by id only.
         bool isContains = true;
 
         for (int i = 0; i < players.Count; i++)

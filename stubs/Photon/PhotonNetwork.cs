@@ -3,7 +3,8 @@
 // SendMonoMessage does. A room exists while the player is in it and then for RoomOptions.EmptyRoomTtl
 // (0 by default, as in PUN), so with one player JoinRoom / JoinRandomRoom find a room only if one was
 // created with an EmptyRoomTtl that has not run out; otherwise they fail with their callbacks.
-// In a room (or offline mode) the local player has actor number 1 and is the master client.
+// In a room (or offline mode) the local player has actor number 1 and is the master client, unless the host
+// part sets MasterIsRemote (a player who joins a room whose master is elsewhere).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -30,6 +31,10 @@ public static class PhotonNetwork
     public static PhotonPlayer player { get; private set; }
     /// <summary>The answer of the last FindFriends; null before any.</summary>
     public static List<FriendInfo> Friends { get; internal set; }
+    /// <summary>Host side: the room's master client is another (absent) player, so the local player is not master.</summary>
+    public static bool MasterIsRemote;
+    /// <summary>Host side: the events RaiseEvent sent to other players (code and content), as the server saw them.</summary>
+    public static readonly List<KeyValuePair<byte, object>> EventsToOthers = new List<KeyValuePair<byte, object>>();
 
     private static bool online;
     private static bool everConnected;
@@ -59,6 +64,8 @@ public static class PhotonNetwork
         gameVersion = null;
         player = new PhotonPlayer(true, -1, string.Empty);
         Friends = null;
+        MasterIsRemote = false;
+        EventsToOthers.Clear();
         online = false;
         everConnected = false;
         offline = false;
@@ -73,7 +80,7 @@ public static class PhotonNetwork
     public static bool connectedAndReady { get { return connected; } }
     public static bool insideLobby { get { return lobby; } }
     public static bool inRoom { get { return currentRoom != null; } }
-    public static bool isMasterClient { get { return offline || currentRoom != null; } }
+    public static bool isMasterClient { get { return offline || (currentRoom != null && !MasterIsRemote); } }
     public static Room room { get { return currentRoom; } }
     public static double time { get { return Time.time; } }
 
@@ -563,7 +570,8 @@ public static class PhotonNetwork
     }
 
     /// <summary>Delivers to OnEventCall when the receivers include the local player (All, MasterClient, or
-    /// TargetActors listing its actor number; not Others). Only in a room, for event codes below 200.</summary>
+    /// TargetActors listing its actor number; not Others), and keeps in EventsToOthers what goes to other
+    /// players. Only in a room, for event codes below 200.</summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
         if (currentRoom == null || eventCode >= 200)
@@ -575,7 +583,12 @@ public static class PhotonNetwork
         {
             options = RaiseEventOptions.Default;
         }
-        bool toMe = options.TargetActors != null ? Array.IndexOf(options.TargetActors, player.ID) >= 0 : options.Receivers != ReceiverGroup.Others;
+        bool toMe = options.TargetActors != null ? Array.IndexOf(options.TargetActors, player.ID) >= 0 : options.Receivers != ReceiverGroup.Others && (options.Receivers != ReceiverGroup.MasterClient || !MasterIsRemote);
+        bool toOthers = options.TargetActors != null ? Array.Exists(options.TargetActors, a => a != player.ID) : options.Receivers != ReceiverGroup.MasterClient || MasterIsRemote;
+        if (toOthers)
+        {
+            EventsToOthers.Add(new KeyValuePair<byte, object>(eventCode, eventContent));
+        }
         if (toMe && OnEventCall != null)
         {
             OnEventCall(eventCode, eventContent, player.ID);
