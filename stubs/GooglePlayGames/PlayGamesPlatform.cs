@@ -80,7 +80,6 @@ namespace GooglePlayGames
 
         public string userName { get { return m_DisplayName; } }
         public string id { get { return m_PlayerId; } }
-        public string AvatarURL { get { return m_AvatarUrl; } }
     }
 }
 

@@ -224,24 +224,6 @@ public static class PhotonNetwork
         return true;
     }
 
-    /// <summary>The visible rooms on the server, while in the lobby.</summary>
-    public static RoomInfo[] GetRoomList()
-    {
-        List<RoomInfo> list = new List<RoomInfo>();
-        if (lobby)
-        {
-            PurgeRooms();
-            foreach (Room r in serverRooms.Values)
-            {
-                if (r.IsVisible)
-                {
-                    list.Add(r);
-                }
-            }
-        }
-        return list.ToArray();
-    }
-
     public static bool CreateRoom(string roomName)
     {
         return CreateRoom(roomName, null, null, null);

@@ -63,9 +63,6 @@ public class RaiseEventOptions
     /// <summary>When set, the event goes to these actor numbers and Receivers is ignored.</summary>
     public int[] TargetActors;
     public ReceiverGroup Receivers;
-    public byte SequenceChannel;
-    public bool ForwardToWebhook;
-    public bool Encrypt;
 }
 
 public class TypedLobby
@@ -92,7 +89,6 @@ public class RoomOptions
     public bool IsVisible = true;
     public bool IsOpen = true;
     public byte MaxPlayers;
-    public int PlayerTtl;
     /// <summary>Milliseconds an empty room stays on the server (0: it closes when the last player leaves).</summary>
     public int EmptyRoomTtl;
     public Hashtable CustomRoomProperties;
@@ -195,7 +191,6 @@ public class PhotonPlayer
     private string nickName = string.Empty;
     public Hashtable CustomProperties { get; internal set; }
     public string UserId { get; internal set; }
-    public object TagObject;
 
     public PhotonPlayer(bool isLocal, int actorID, string name)
     {

@@ -93,38 +93,6 @@ public class PhotonStream
     public bool isReading { get { return !write; } }
     public int Count { get { return write ? writeData.Count : readData.Length; } }
 
-    public void SendNext(object obj)
-    {
-        if (!write)
-        {
-            UnityEngine.Debug.LogError("Error: you cannot write/send to this stream as it's readonly.");
-            return;
-        }
-        writeData.Add(obj);
-    }
-
-    public object ReceiveNext()
-    {
-        if (write)
-        {
-            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
-            return null;
-        }
-        object obj = readData[currentItem];
-        currentItem++;
-        return obj;
-    }
-
-    public object PeekNext()
-    {
-        if (write)
-        {
-            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
-            return null;
-        }
-        return readData[currentItem];
-    }
-
     public object[] ToArray()
     {
         return write ? writeData.ToArray() : readData;
@@ -157,7 +125,6 @@ public class PhotonView : Photon.MonoBehaviour
     public int ownerId;
     public byte group;
     public int prefix = -1;
-    public int instantiationId;
     public object[] instantiationData;
     public ViewSynchronization synchronization;
     public OnSerializeTransform onSerializeTransformOption = OnSerializeTransform.PositionAndRotation;
@@ -178,8 +145,6 @@ public class PhotonView : Photon.MonoBehaviour
 
     public bool isSceneView { get { return CreatorActorNr == 0; } }
     public int CreatorActorNr { get { return viewIdField / PhotonNetwork.MAX_VIEW_IDS; } }
-    public int OwnerActorNr { get { return ownerId; } }
-    public bool isOwnerActive { get { return ownerId != 0 && ownerId == PhotonNetwork.player.ID; } }
 
     /// <summary>The local player's own view, or a scene view (owner 0) while the local player is master client.
     /// A view given another owner id stands for a remote player's object and is not mine.</summary>

@@ -44,14 +44,6 @@ namespace PlayFab.ClientModels
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
-    public class LoginWithCustomIDRequest
-    {
-        public string TitleId;
-        public string CustomId;
-        public bool? CreateAccount;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
-    }
-
     public class LoginWithGoogleAccountRequest
     {
         public string TitleId;
@@ -154,16 +146,6 @@ namespace PlayFab.ClientModels
         }
     }
 
-    public class GetUserInventoryRequest
-    {
-    }
-
-    public class GetUserInventoryResult
-    {
-        public List<ItemInstance> Inventory;
-        public Dictionary<string, int> VirtualCurrency;
-    }
-
     public class AddUserVirtualCurrencyRequest
     {
         public string VirtualCurrency;
@@ -190,22 +172,11 @@ namespace PlayFab.ClientModels
         public string VirtualCurrency;
         public int Price;
         public string CatalogVersion;
-        public string StoreId;
     }
 
     public class PurchaseItemResult
     {
         public List<ItemInstance> Items;
-    }
-
-    public class GetCatalogItemsRequest
-    {
-        public string CatalogVersion;
-    }
-
-    public class GetCatalogItemsResult
-    {
-        public List<CatalogItem> Catalog;
     }
 
     public class UpdateUserTitleDisplayNameRequest
@@ -216,37 +187,6 @@ namespace PlayFab.ClientModels
     public class UpdateUserTitleDisplayNameResult
     {
         public string DisplayName;
-    }
-
-    public class StatisticUpdate
-    {
-        public string StatisticName;
-        public int Value;
-    }
-
-    public class UpdatePlayerStatisticsRequest
-    {
-        public List<StatisticUpdate> Statistics;
-    }
-
-    public class UpdatePlayerStatisticsResult
-    {
-    }
-
-    public class StatisticValue
-    {
-        public string StatisticName;
-        public int Value;
-    }
-
-    public class GetPlayerStatisticsRequest
-    {
-        public List<string> StatisticNames;
-    }
-
-    public class GetPlayerStatisticsResult
-    {
-        public List<StatisticValue> Statistics;
     }
 
     public class FriendInfo

@@ -141,12 +141,6 @@ namespace PlayFab
             });
         }
 
-        public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            Call("LoginWithCustomID", resultCallback, errorCallback, customData,
-                () => LogInWithId(request.CustomId, request.CreateAccount, a => a.CustomId, (a, id) => a.CustomId = id, request.InfoRequestParameters));
-        }
-
         /// <summary>The server auth code stands for the Google account.</summary>
         public static void LoginWithGoogleAccount(LoginWithGoogleAccountRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
@@ -333,26 +327,6 @@ namespace PlayFab
             });
         }
 
-        public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            Call("GetUserInventory", resultCallback, errorCallback, customData, () =>
-            {
-                Account a = Me();
-                return new GetUserInventoryResult { Inventory = a.Inventory.ConvertAll(i => i.Clone()), VirtualCurrency = new Dictionary<string, int>(a.Currencies) };
-            });
-        }
-
-        /// <summary>CatalogVersion null lists every registered item.</summary>
-        public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            Call("GetCatalogItems", resultCallback, errorCallback, customData, () =>
-            {
-                Me();
-                List<CatalogItem> items = PlayFabTitle.Catalog.FindAll(c => request.CatalogVersion == null || c.CatalogVersion == request.CatalogVersion);
-                return new GetCatalogItemsResult { Catalog = items.ConvertAll(c => c.Clone()) };
-            });
-        }
-
         /// <summary>An unknown or already redeemed code is refused; a good one grants its items.</summary>
         public static void RedeemCoupon(RedeemCouponRequest request, Action<RedeemCouponResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
@@ -395,38 +369,6 @@ namespace PlayFab
                 CheckDisplayName(request.DisplayName, a);
                 a.DisplayName = request.DisplayName;
                 return new UpdateUserTitleDisplayNameResult { DisplayName = a.DisplayName };
-            });
-        }
-
-        /// <summary>Each update replaces the statistic's value.</summary>
-        public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            Call("UpdatePlayerStatistics", resultCallback, errorCallback, customData, () =>
-            {
-                Account a = Me();
-                Require(request.Statistics != null && request.Statistics.TrueForAll(s => !string.IsNullOrEmpty(s.StatisticName)), "Statistics must be named");
-                foreach (StatisticUpdate s in request.Statistics)
-                {
-                    a.Statistics[s.StatisticName] = s.Value;
-                }
-                return new UpdatePlayerStatisticsResult();
-            });
-        }
-
-        public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            Call("GetPlayerStatistics", resultCallback, errorCallback, customData, () =>
-            {
-                Account a = Me();
-                List<StatisticValue> list = new List<StatisticValue>();
-                foreach (KeyValuePair<string, int> kv in a.Statistics)
-                {
-                    if (request.StatisticNames == null || request.StatisticNames.Contains(kv.Key))
-                    {
-                        list.Add(new StatisticValue { StatisticName = kv.Key, Value = kv.Value });
-                    }
-                }
-                return new GetPlayerStatisticsResult { Statistics = list };
             });
         }
 

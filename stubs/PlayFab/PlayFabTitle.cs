@@ -17,7 +17,6 @@ namespace PlayFab
             public string Password;
             public string Email;
             public string DisplayName;
-            public string CustomId;
             public string GoogleId;
             public string FacebookId;
             public DateTime Created;
@@ -25,7 +24,6 @@ namespace PlayFab
             public readonly Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
             public readonly Dictionary<string, int> Currencies = new Dictionary<string, int> { { "GC", 0 }, { "SC", 0 } };
             public readonly List<ItemInstance> Inventory = new List<ItemInstance>();
-            public readonly Dictionary<string, int> Statistics = new Dictionary<string, int>();
             public readonly List<string> Friends = new List<string>();
             public readonly Dictionary<string, string> GenericIds = new Dictionary<string, string>();
         }

@@ -20,7 +20,7 @@ namespace Game.Tests
             dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
             EngineHost.Reset();
-            ResetStatics(typeof(PlayerData), typeof(LanleRex.DailyRewards));
+            ResetStatics(typeof(PlayerData), typeof(FPlayerPrefs), typeof(LanleRex.DailyRewards));
         }
 
         private static readonly Dictionary<FieldInfo, object> s_FirstValues = new Dictionary<FieldInfo, object>();

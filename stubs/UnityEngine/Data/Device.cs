@@ -100,10 +100,5 @@ namespace UnityEngine
         {
             get { return false; }
         }
-
-        public static string EscapeURL(string s)
-        {
-            return WebUtility.UrlEncode(s);
-        }
     }
 }

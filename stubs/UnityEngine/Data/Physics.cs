@@ -104,14 +104,6 @@ namespace UnityEngine
     {
     }
 
-    public struct WheelHit
-    {
-        public Vector3 point;
-        public Vector3 normal;
-        public float force;
-        public Collider collider;
-    }
-
     public class WheelCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
@@ -120,16 +112,6 @@ namespace UnityEngine
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public float rpm { get { return 0f; } }
-        public bool isGrounded { get { return false; } }
-
-        /// <summary>Nothing is under a wheel without a physics scene: false, with an empty hit.</summary>
-        public bool GetGroundHit(out WheelHit hit)
-        {
-            hit = new WheelHit();
-            return false;
-        }
-
         /// <summary>The pose of a wheel in the air: suspension fully extended, turned by the
         /// steer angle, not spinning.</summary>
         public void GetWorldPose(out Vector3 pos, out Quaternion quat)

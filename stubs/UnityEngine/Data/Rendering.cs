@@ -162,12 +162,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }

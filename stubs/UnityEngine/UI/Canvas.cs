@@ -17,11 +17,6 @@ namespace UnityEngine
         {
             m_Color.a = alpha;
         }
-
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
     }
 
     public sealed class RectTransformUtility
