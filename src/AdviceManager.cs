@@ -13,7 +13,10 @@ public class AdviceManager : MonoBehaviour
         {
             if (i.target.GetComponent<AdviceTarget>() == null)
             {
-                i.target.AddComponent<AdviceTarget>();
+                // The added target gets this hint and its count, which it checks on each enable.
+                AdviceTarget target = i.target.AddComponent<AdviceTarget>();
+                target.needActivate = i.countEnable;
+                target.adv = i.advice;
             }
         }
     }

@@ -239,13 +239,13 @@ namespace UnityEngine
         {
             bool now = go.activeInHierarchy;
             if (now != wasActive)
-                Propagate(go, now);
+                Propagate(go, now, true);
         }
 
         // The object whose SetActive changed is visited even when it has just turned itself off.
         private static void Propagate(GameObject go, bool active, bool changed = false)
         {
-            if ((!go.m_ActiveSelf) || go.m_Destroyed)
+            if ((!changed && !go.m_ActiveSelf) || go.m_Destroyed)
                 return;
             foreach (Component c in go.m_Components.ToList())
             {

@@ -247,7 +247,7 @@ namespace UnityEngine
                 bool engineType = type.Namespace != null && (type.Namespace.StartsWith("UnityEngine") || type.Namespace.StartsWith("TMPro"));
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly)
+                    if (Attribute.IsDefined(f, typeof(NonSerializedAttribute)) || f.IsInitOnly)
                         continue;
                     if (!engineType && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
                         continue;
