@@ -405,6 +405,12 @@ public class AccountManager : MonoBehaviour
         int action = actionAfterConnect;
         actionAfterConnect = 0;
         doAction(action);
+        // Connected with no room to join (after the login or a reconnect): the loading dialog
+        // that the login opened fades out, as it does after a scene load.
+        if (action == 0 && UI_Controller.instance && UI_Controller.instance.loading)
+        {
+            UI_Controller.instance.loading.hide();
+        }
     }
 
     /// <summary>
