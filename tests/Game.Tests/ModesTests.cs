@@ -26,41 +26,6 @@ namespace Game.Tests.Modes
 
         // ---- fixture ----
 
-        static GameObject Child(Transform parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.SetActive(active);
-            if (parent != null)
-                g.transform.SetParent(parent);
-            return g;
-        }
-
-        /// <summary>Gives every empty UnityEngine field its own child, as the scene's inspector would.</summary>
-        static T Fill<T>(T c) where T : Component
-        {
-            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                Type t = f.FieldType;
-                if ((Object)(f.GetValue(c) as Object) != null || t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))
-                    continue;
-                if (t == typeof(GameObject))
-                    f.SetValue(c, Child(c.transform, f.Name));
-                else if (t == typeof(Transform))
-                    f.SetValue(c, Child(c.transform, f.Name).transform);
-                else if (typeof(Component).IsAssignableFrom(t))
-                    f.SetValue(c, Child(c.transform, f.Name).AddComponent(t));
-            }
-            return c;
-        }
-
-        static T Part<T>(Transform parent, string name, bool active = true) where T : Component
-        {
-            GameObject g = Child(parent, name, false);
-            T c = Fill(g.AddComponent<T>());
-            g.SetActive(active);
-            return c;
-        }
-
         static Text[] Texts(Transform parent, int n)
         {
             return Enumerable.Range(0, n).Select(i => Child(parent, "t" + i).AddComponent<Text>()).ToArray();

@@ -27,43 +27,6 @@ namespace Game.Tests.Rooms
 
         // ---- fixture ----
 
-        static GameObject Child(Transform parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.SetActive(active);
-            if (parent != null)
-                g.transform.SetParent(parent);
-            return g;
-        }
-
-        /// <summary>Gives every empty UnityEngine field (GameObject, Text, Image, Button, ...) its own child,
-        /// as the scene's inspector would.</summary>
-        static T Fill<T>(T c) where T : Component
-        {
-            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                Type t = f.FieldType;
-                if ((Object)(f.GetValue(c) as Object) != null || t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))
-                    continue;
-                if (t == typeof(GameObject))
-                    f.SetValue(c, Child(c.transform, f.Name));
-                else if (t == typeof(Transform))
-                    f.SetValue(c, Child(c.transform, f.Name).transform);
-                else if (typeof(Component).IsAssignableFrom(t))
-                    f.SetValue(c, Child(c.transform, f.Name).AddComponent(t));
-            }
-            return c;
-        }
-
-        /// <summary>A component on a new object, filled while the object is inactive.</summary>
-        static T Part<T>(Transform parent, string name, bool active = true) where T : Component
-        {
-            GameObject g = Child(parent, name, false);
-            T c = Fill(g.AddComponent<T>());
-            g.SetActive(active);
-            return c;
-        }
-
         GameObject Window(string name)
         {
             GameObject g = Child(root.transform, name, false);
