@@ -139,6 +139,11 @@ public class AccountManager : MonoBehaviour
     void setInventory(List<ItemInstance> items)
     {
         PlayerData.inventory = new List<CatalogLocal.CatalogLocalItem>();
+        addToInventory(items);
+    }
+
+    static void addToInventory(List<ItemInstance> items)
+    {
         foreach (ItemInstance item in items)
         {
             PlayerData.inventory.Add(PlayerData.getItem(item.ItemId) ?? new CatalogLocal.CatalogLocalItem { ItemId = item.ItemId, ItemClass = item.ItemClass, DisplayName = item.DisplayName });
@@ -225,16 +230,10 @@ public class AccountManager : MonoBehaviour
         changeVC(VC, -value);
         PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest { VirtualCurrency = VC, Amount = value }, result => {
             setBalance(result);
-            if (MenuAvto_UI.instance)
-            {
-                MenuAvto_UI.instance.isBuyProcessEnable(false);
-            }
+            endBuy();
         }, error => {
             changeVC(VC, value);
-            if (MenuAvto_UI.instance)
-            {
-                MenuAvto_UI.instance.isBuyProcessEnable(false);
-            }
+            endBuy();
             onError(error);
         });
     }
@@ -282,11 +281,12 @@ public class AccountManager : MonoBehaviour
     {
         PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest { ItemId = itemID, VirtualCurrency = VC, Price = price }, result => {
             changeVC(VC, -price);
-            setInventory(PlayerData.inventory == null ? result.Items : itemsOf(result.Items));
-            if (MenuAvto_UI.instance)
+            if (PlayerData.inventory == null)
             {
-                MenuAvto_UI.instance.isBuyProcessEnable(false);
+                PlayerData.inventory = new List<CatalogLocal.CatalogLocalItem>();
             }
+            addToInventory(result.Items);
+            endBuy();
             if (SoundData.instance)
             {
                 SoundData.instance.addHornsAndPhrasesFromDB();
@@ -305,23 +305,20 @@ public class AccountManager : MonoBehaviour
                 AccountManager_UI.instance.purchaseOK(itemID);
             }
         }, error => {
-            if (MenuAvto_UI.instance)
-            {
-                MenuAvto_UI.instance.isBuyProcessEnable(false);
-            }
+            endBuy();
             onError(error);
         });
     }
 
-    static List<ItemInstance> itemsOf(List<ItemInstance> bought)
+    /// <summary>
+    /// A purchase has its answer, paid or refused: the garage menu may buy again.
+    /// </summary>
+    static void endBuy()
     {
-        List<ItemInstance> items = new List<ItemInstance>();
-        foreach (CatalogLocal.CatalogLocalItem item in PlayerData.inventory)
+        if (MenuAvto_UI.instance)
         {
-            items.Add(new ItemInstance { ItemId = item.ItemId, ItemClass = item.ItemClass, DisplayName = item.DisplayName });
+            MenuAvto_UI.instance.isBuyProcessEnable(false);
         }
-        items.AddRange(bought);
-        return items;
     }
 
     public void changeUsername(string username)
