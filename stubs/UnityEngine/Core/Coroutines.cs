@@ -42,8 +42,6 @@ namespace UnityEngine
                 return ((Coroutine)m_Wait).m_Done;
             if (m_Wait is AsyncOperation)
                 return ((AsyncOperation)m_Wait).isDone;
-            if (m_Wait is CustomYieldInstruction)
-                return !((CustomYieldInstruction)m_Wait).keepWaiting;
             return true;
         }
 

@@ -85,16 +85,16 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in live)
                 if (Alive(mb))
                     Call(mb, "FixedUpdate");
-            StepCoroutines(live, c => c.m_Wait is WaitForFixedUpdate);
+            StepCoroutines(c => c.m_Wait is WaitForFixedUpdate);
             foreach (MonoBehaviour mb in live)
                 if (Alive(mb))
                     Call(mb, "Update");
             RunInvokes();
-            StepCoroutines(Behaviours(), c => !(c.m_Wait is WaitForFixedUpdate) && !(c.m_Wait is WaitForEndOfFrame));
+            StepCoroutines(c => !(c.m_Wait is WaitForFixedUpdate) && !(c.m_Wait is WaitForEndOfFrame));
             foreach (MonoBehaviour mb in live)
                 if (Alive(mb))
                     Call(mb, "LateUpdate");
-            StepCoroutines(Behaviours(), c => c.m_Wait is WaitForEndOfFrame);
+            StepCoroutines(c => c.m_Wait is WaitForEndOfFrame);
             foreach (KeyValuePair<Object, float> d in s_PendingDestroy.ToList())
                 if (d.Value <= Time.time)
                 {
@@ -141,7 +141,7 @@ namespace UnityEngine
                 }
         }
 
-        private static void StepCoroutines(List<MonoBehaviour> behaviours, Func<Coroutine, bool> phase)
+        private static void StepCoroutines(Func<Coroutine, bool> phase)
         {
             foreach (GameObject go in s_Objects.ToList())
                 foreach (Component c in go.m_Components.ToList())
