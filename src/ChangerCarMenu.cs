@@ -22,11 +22,12 @@ public class ChangerCarMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// On each open, the shown car is set back to the selected one and the buttons are hidden until
-    /// the player moves through the list.
+    /// On each open, the shown car is set back to the selected one (in the garage spot, the others
+    /// parked) and the buttons are hidden until the player moves through the list.
     /// </summary>
     void OnEnable()
     {
+        initMainMenu.PlaceCars();
         GetCurrentCar();
         setCarButton.SetActive(false);
         DisableBuyButton();
@@ -81,11 +82,13 @@ public class ChangerCarMenu : MonoBehaviour
         // Parks the old car at 1000 × (index+1) in height, so parked cars never overlap each
         // other.
         initMainMenu.cars[initMainMenu.cars.IndexOf(currentCar)].transform.position = new Vector3(0, 1000 * (initMainMenu.cars.IndexOf(currentCar) + 1), 0);
+        currentCar.tag = "Untagged";
 
         currentCar = initMainMenu.cars[indexArray];
         currentCar.name = currentCar.GetComponent<CarSpecifications>().carName;
         initMainMenu.cars[indexArray] = currentCar;
         currentCar.transform.position = posInGarage;
+        currentCar.tag = "Player";
         currentCar.GetComponent<Rigidbody>().isKinematic = false;
         SetCarPrice();
         Camera.main.GetComponent<GarageCamera>().target = currentCar.transform;
@@ -99,6 +102,7 @@ public class ChangerCarMenu : MonoBehaviour
             if(car.GetComponent<CarSpecifications>().carName == GameManager.instance.CurrentCar)
             {
                 currentCar = car;
+                Camera.main.GetComponent<GarageCamera>().target = car.transform;
             }
         }
     }

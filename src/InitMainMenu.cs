@@ -16,11 +16,23 @@ public class InitMainMenu : MonoBehaviour
         // Runs in Awake, so GameManager.instance must already exist.
         GameManager.instance.isMainMenu = true;
         UpdateMoneyUI();
+        PlaceCars();
+    }
+
+    /// <summary>
+    /// The selected car stands in the garage spot and alone carries the tag "Player", by which
+    /// GameManager finds the car the menus act on; the others are parked. Also run on each open of
+    /// the car list.
+    /// </summary>
+    public void PlaceCars()
+    {
         for(int i = 0; i < cars.Count; i++)
         {
             Debug.Log("cars[i].GetComponent<CarSpecifications>().carName: " + cars[i].GetComponent<CarSpecifications>().carName + " and GameManager.instance.CurrentCar: " + GameManager.instance.CurrentCar);
             if(cars[i].GetComponent<CarSpecifications>().carName == GameManager.instance.CurrentCar)
             {
+                cars.ForEach(car => car.tag = "Untagged");
+                cars[i].tag = "Player";
                 cars[i].GetComponent<CarSpecifications>().SetCarSpecifications();
                 cars[i].GetComponent<Rigidbody>().isKinematic = false;
                 cars[i].transform.position = new Vector3(0, 2, 0);
