@@ -166,30 +166,37 @@ namespace Game.Tests.MainMenu
             return wheel.wheelModel.Find(variant).gameObject.activeSelf;
         }
 
-        // Job 1: the money labels, the selected car dressed from its saves and put in the garage,
-        // the other cars parked apart above the map.
+        // Job 1: the money labels, the saved second car dressed from its saves (both flags read
+        // through the "Player" tag) and put in the garage, the other cars parked apart above the map.
         [Fact]
         public void StartUpShowsTheMoneyDressesTheSelectedCarAndParksTheOthers()
         {
             FPlayerPrefs.SetInt("Gold", 1500);
-            FPlayerPrefs.SetString("UAZ_Hunter_CurrentDisk", "disk_2");
-            FPlayerPrefs.SetString("UAZ_Hunter_CurentRightFlag", "RightFlag_kz");
-            FPlayerPrefs.SetFloat("UAZ_Hunter_wheelSize_", 1.1f);
+            FPlayerPrefs.SetString("CurrentCar", "Niva");
+            FPlayerPrefs.SetString("Niva_CurrentCarColor", "255 0 0 255");
+            FPlayerPrefs.SetString("Niva_CurrentDisk", "disk_2");
+            FPlayerPrefs.SetString("Niva_CurentTire", "koleso_2");
+            FPlayerPrefs.SetFloat("Niva_Clearance", 0.5f);
+            FPlayerPrefs.SetString("Niva_CurentRightFlag", "RightFlag_kz");
+            FPlayerPrefs.SetString("Niva_CurentLeftFlag", "LeftFlag_ru");
+            FPlayerPrefs.SetFloat("Niva_wheelSize_", 1.1f);
             Car hunter = MakeCar("UAZ_Hunter"), niva = MakeCar("Niva"), gazel = MakeCar("Gazel");
 
             InitMainMenu init = Menu(hunter, niva, gazel);
 
             Assert.Equal("1500", init.gold.text);
             Assert.Equal("9000", init.bucks.text);
-            Assert.Equal(new Vector3(0, 2, 0), hunter.go.transform.position);
-            Assert.False(hunter.go.GetComponent<Rigidbody>().isKinematic);
-            Assert.All(hunter.wheels, w => Assert.True(Shows(w, "disk_2") && !Shows(w, "disk_1") && Shows(w, "koleso_1")));
-            Assert.All(hunter.wheels, w => Assert.Equal(new Vector3(1.1f, 1.1f, 1.1f), w.wheelModel.localScale));
-            Assert.True(hunter.spec.rightFlag.activeSelf);
-            Assert.Same(hunter.spec.flagsMaterial[1], hunter.spec.rightFlag.GetComponent<Renderer>().sharedMaterial);
-            Assert.False(hunter.spec.leftFlag.activeSelf);
-            Assert.True(niva.go.GetComponent<Rigidbody>().isKinematic && gazel.go.GetComponent<Rigidbody>().isKinematic);
-            Assert.Equal(new Vector3(0, 2000, 0), niva.go.transform.position);
+            Assert.Equal(new Vector3(0, 2, 0), niva.go.transform.position);
+            Assert.False(niva.go.GetComponent<Rigidbody>().isKinematic);
+            Assert.Equal(Color.red, niva.spec.carColors[0].color);
+            Assert.All(niva.wheels, w => Assert.True(Shows(w, "disk_2") && !Shows(w, "disk_1") && Shows(w, "koleso_2")));
+            Assert.All(niva.wheels, w => Assert.Equal(new Vector3(1.1f, 1.1f, 1.1f), w.wheelModel.localScale));
+            Assert.All(niva.wheels, w => Assert.Equal(0.5f, w.wheelCollider.suspensionDistance));
+            Assert.True(niva.spec.rightFlag.activeSelf && niva.spec.leftFlag.activeSelf);
+            Assert.Same(niva.spec.flagsMaterial[1], niva.spec.rightFlag.GetComponent<Renderer>().sharedMaterial);
+            Assert.Same(niva.spec.flagsMaterial[0], niva.spec.leftFlag.GetComponent<Renderer>().sharedMaterial);
+            Assert.True(hunter.go.GetComponent<Rigidbody>().isKinematic && gazel.go.GetComponent<Rigidbody>().isKinematic);
+            Assert.Equal(new Vector3(0, 1000, 0), hunter.go.transform.position);
             Assert.Equal(new Vector3(0, 3000, 0), gazel.go.transform.position);
         }
 
@@ -280,6 +287,22 @@ namespace Game.Tests.MainMenu
             Assert.Equal(0, FPlayerPrefs.GetInt("BuyCar_Niva", 0));
             Assert.Equal("UAZ_Hunter", GameManager.instance.CurrentCar);
             Assert.True(k.changer.buyCarForBucksButton.gameObject.activeSelf);
+        }
+
+        // Job 2, reopening: the list left on an unbought car opens on the selected car in the garage
+        // spot; stepping on, one car at a time stands there.
+        [Fact]
+        public void ReopenedCarListShowsTheSelectedCarAndStepsOneCarAtATime()
+        {
+            Carousel k = MakeCarousel("UAZ_Hunter", "Niva", "Kamaz_6520");
+            k.changer.ChangeCar(-1);
+            k.changer.gameObject.SetActive(false);
+            k.changer.gameObject.SetActive(true);
+            Assert.Equal(new Vector3(0, 2, 0), k.cars[0].go.transform.position);
+            Assert.Same(k.cars[0].go.transform, k.camera.target);
+
+            k.changer.ChangeCar(1);
+            Assert.Equal(new[] { "Niva" }, k.cars.Where(c => c.go.transform.position == new Vector3(0, 2, 0)).Select(c => c.spec.carName));
         }
 
         /// <summary>A shop tile as the scene holds it; its Awake runs when it is activated.</summary>
@@ -377,6 +400,43 @@ namespace Game.Tests.MainMenu
             Assert.Equal("disk_2", FPlayerPrefs.GetString("UAZ_Hunter_CurrentDisk", ""));
             Assert.All(car.wheels, w => Assert.True(Shows(w, "koleso_2") && Shows(w, "disk_2") && !Shows(w, "koleso_1")));
             Assert.All(new ProductUI[] { red, tire, flag, wheel }, t => Assert.False(t.buyButton.activeSelf || t.setButton.activeSelf));
+        }
+
+        // Job 3 on a second car: bought and selected in the car list, it is the car the tiles dress
+        // and save for; the first car keeps its parts.
+        [Fact]
+        public void TilesTuneTheSecondCarBoughtInTheCarList()
+        {
+            Carousel k = MakeCarousel("UAZ_Hunter", "Niva");
+            Car hunter = k.cars[0], niva = k.cars[1];
+            k.changer.ChangeCar(1);
+            Press(k.changer.buyCarForGoldButton);
+            ColorProductUI red = Tile<ColorProductUI>("", 100, true, t =>
+            {
+                t.colorImg = Obj("img", t.gameObject).AddComponent<Image>();
+                t.colorImg.color = Color.red;
+            });
+            DisksProductUI disk = Tile<DisksProductUI>("disk_2", 300, false);
+            TiresProductUI tire = Tile<TiresProductUI>("koleso_2", 200, false);
+            FlagsProductUI flag = Tile<FlagsProductUI>("kz", 300, false, t => t.isRightFlag = true);
+            EngineHost.RunFrames(1);
+
+            Press(red);
+            Click(red.buyButton);
+            Click(disk.buyButton);
+            Click(tire.buyButton);
+            Click(flag.buyButton);
+
+            Assert.Equal("255 0 0 255", FPlayerPrefs.GetString("Niva_CurrentCarColor", ""));
+            Assert.Equal("disk_2", FPlayerPrefs.GetString("Niva_CurrentDisk", ""));
+            Assert.Equal("koleso_2", FPlayerPrefs.GetString("Niva_CurentTire", ""));
+            Assert.Equal("RightFlag_kz", FPlayerPrefs.GetString("Niva_CurentRightFlag", ""));
+            Assert.Equal(Color.red, niva.spec.carColors[0].color);
+            Assert.All(niva.wheels, w => Assert.True(Shows(w, "disk_2") && Shows(w, "koleso_2")));
+            Assert.True(niva.spec.rightFlag.activeSelf);
+            Assert.Equal(Color.white, hunter.spec.carColors[0].color);
+            Assert.All(hunter.wheels, w => Assert.True(Shows(w, "disk_1") && Shows(w, "koleso_1") && !Shows(w, "disk_2")));
+            Assert.False(hunter.spec.rightFlag.activeSelf);
         }
 
         private static CharacteristicsMenuParameter Row(string name, GameObject parent)
@@ -587,12 +647,14 @@ namespace Game.Tests.MainMenu
             return node;
         }
 
-        // Job 8: the root node names the car and shows only the menus of its type; a menu opens its
-        // node and Back returns; Back on the root goes to the car list; the city tile loads the city.
+        // Job 8: the root node names the selected car (a truck, not the first car) and shows only the
+        // menus of its type; a menu opens its node and Back returns; Back on the root goes to the car
+        // list; the city tile loads the city.
         [Fact]
         public void MenusOpenByCarTypeGoBackAndTheCityTileLoadsTheCity()
         {
-            Car car = MakeCar("UAZ_Hunter", CarSpecifications.TypeCar.Truck);
+            FPlayerPrefs.SetString("CurrentCar", "Kamaz_6520");
+            Menu(MakeCar("UAZ_Hunter"), MakeCar("Kamaz_6520", CarSpecifications.TypeCar.Truck));
             Label("Title").gameObject.tag = "TitleMenu";
             GameObject backGo = Obj("Back");
             backGo.tag = "BackButton";
@@ -609,7 +671,7 @@ namespace Game.Tests.MainMenu
 
             main.gameObject.SetActive(true);
             EngineHost.RunFrames(1);
-            Assert.Equal("UAZ_Hunter", mainNode.nameCar.text);
+            Assert.Equal("Kamaz_6520", mainNode.nameCar.text);
             Assert.Equal("Гараж", GameObject.FindGameObjectWithTag("TitleMenu").GetComponent<Text>().text);
             Assert.True(trailer.gameObject.activeSelf && toTuning.gameObject.activeSelf);
             Assert.False(comfort.gameObject.activeSelf);
