@@ -162,9 +162,9 @@ public class HelpMenu : MonoBehaviour {
 
     public void TowingHelp()
     {
-        // Hooks our car to the other player, identified by the PlayFab ID set in toPlayerPlayfabID
-        // before this is called.
-        GameObject.FindGameObjectWithTag("Player").GetComponent<Towing>().towToPlayer(PlayerData.PlayFabId, toPlayerPlayfabID);
+        // Tows the other player, identified by the PlayFab ID set in toPlayerPlayfabID before this
+        // is called, behind our car.
+        GameObject.FindGameObjectWithTag("Player").GetComponent<Towing>().towToPlayer(toPlayerPlayfabID, PlayerData.PlayFabId);
         towButtonHelp.SetActive(false);
         unhookButton.SetActive(true);
 

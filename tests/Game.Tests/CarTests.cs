@@ -318,7 +318,7 @@ namespace Game.Tests.Car
             Assert.Equal(500, PlayerData.money);
         }
 
-        // Job 5: a player asks for a tow; the helper hooks up: the rope links join the cars,
+        // Job 5: a player asks for a tow; the helper hooks the asker's car behind its own,
         // both are capped at 20; unhooking restores speeds and the towed car's brakes.
         [Fact]
         public void TowingJoinsTheCarsAndUnhookRestoresThem()
@@ -326,6 +326,7 @@ namespace Game.Tests.Car
             Car me = MakeCar("me", true);
             Car other = MakeCar("other", false);
             other.go.transform.position = new Vector3(0, 0, 6);
+            other.go.GetComponent<PhotonView>().ownerId = 2;
             me.help.helpMenu = menu;
             EngineHost.RunFrames(1);
             other.go.GetComponent<PhotonView>().RPC("NeedTowHelpRPC", PhotonTargets.AllBuffered);
@@ -333,8 +334,9 @@ namespace Game.Tests.Car
             Assert.Equal(1, menu.helpToPlayerType);
             menu.clickHelpToPlayer();
 
-            Towing hooked = me.towing.isHook ? me.towing : other.towing;
+            Towing hooked = me.towing;
             Assert.True(hooked.isHook);
+            Assert.Same(other.go, hooked.towDetector.GetComponent<TowDetector>().connectedBody);
             Assert.NotEmpty(hooked.towLinks);
             Assert.Equal(20f, me.rcc.maxspeed);
             Assert.Equal(20f, other.rcc.maxspeed);
