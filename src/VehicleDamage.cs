@@ -89,6 +89,14 @@ public class VehicleDamage : Photon.MonoBehaviour
 		GetComponent<Rigidbody>().AddExplosionForce(force * hitForceK, hitPos, 10f);
 	}
 
+	// Unity hands a crash to the car's rigidbody; the part whose collider was hit judges the damage.
+	void OnCollisionEnter(Collision col) {
+		DetachablePart part = col.contacts[0].thisCollider.GetComponent<DetachablePart>();
+		if (part) {
+			part.TakeDamage(col);
+		}
+	}
+
 	public void TakeDamageRemote(string playerID, int Damage_){
 		if(name == playerID){
 			VehicleDamaged(Damage_);

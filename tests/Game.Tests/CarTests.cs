@@ -82,6 +82,7 @@ namespace Game.Tests.Car
             HelpMenu.instance = null;
             Quest_BG_Controller.instance = null;
             Quest_Player.instance = null;
+            Quest_BG_Player.instance = null;
             AdsManager.instance = null;
             UI_SOS_Check.instance = null;
             SmartLocalization.Localisation.instanceLocalisation = null;
@@ -265,6 +266,26 @@ namespace Game.Tests.Car
             Assert.True(door.glass.rend.enabled);
             Assert.True(me.damage.kuzovNormal.activeSelf);
             Assert.Equal(120f, me.rcc.maxspeed);
+        }
+
+        // Job 2: a crash at 15 m/s on the door damages it and the car and scores for the shared
+        // "Damage" quest; a bump at 10 m/s does nothing.
+        [Fact]
+        public void ACrashDamagesThePartHitAndTheCar()
+        {
+            Car me = MakeCar("me", true);
+            Quest_BG_Player bg = me.go.AddComponent<Quest_BG_Player>();
+            DetachablePart door = me.damage.detachableParts[0];
+            Collider wall = Obj("wall").AddComponent<BoxCollider>();
+            ContactPoint hit = new ContactPoint(door.gameObject.AddComponent<BoxCollider>());
+            EngineHost.RunFrames(1);
+            me.go.SendMessage("OnCollisionEnter", new Collision(wall, new Vector3(10, 0, 0), hit));
+            Assert.Equal(100, door.currentHealth);
+            me.go.SendMessage("OnCollisionEnter", new Collision(wall, new Vector3(0, 0, 15), hit));
+            Assert.Equal(78, door.currentHealth);
+            Assert.Equal("Damaged", door.condition);
+            Assert.Equal(978, me.damage.currentHealth);
+            Assert.Equal(22, bg.stat_Damage);
         }
 
         // Job 3: another player asks for fuel; driving up to them offers help; helping fills their

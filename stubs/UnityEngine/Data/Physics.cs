@@ -128,18 +128,33 @@ namespace UnityEngine
         public Collider collider { get; set; }
     }
 
+    /// <summary>A point where two colliders touch; thisCollider is the collider of the object the
+    /// message went to (a child collider of its rigidbody, say).</summary>
+    public struct ContactPoint
+    {
+        public ContactPoint(Collider thisCollider)
+        {
+            this.thisCollider = thisCollider;
+        }
+
+        public Collider thisCollider { get; private set; }
+    }
+
     /// <summary>What OnCollisionEnter receives. The constructor is the host's (not Unity's) way
-    /// to deliver a collision with the other collider and the relative velocity.</summary>
+    /// to deliver a collision with the other collider, the relative velocity and the contacts.
+    /// As in Unity, the host sends it to the rigidbody's GameObject, not to a child collider's.</summary>
     public class Collision
     {
-        public Collision(Collider collider, Vector3 relativeVelocity)
+        public Collision(Collider collider, Vector3 relativeVelocity, params ContactPoint[] contacts)
         {
             this.collider = collider;
             this.relativeVelocity = relativeVelocity;
+            this.contacts = contacts;
         }
 
         public Collider collider { get; private set; }
         public Vector3 relativeVelocity { get; private set; }
+        public ContactPoint[] contacts { get; private set; }
 
         public Rigidbody rigidbody
         {
