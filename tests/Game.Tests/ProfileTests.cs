@@ -337,11 +337,11 @@ namespace Game.Tests.Profile
             Assert.Equal("p1", car.clip.name);
             Assert.Equal(new[] { 2f, 50f }, new[] { car.minDistance, car.maxDistance });
 
-            HornsAndPhrases_UI.instance.sync("playHorn", PlayerData.horn_current);
+            g.hornButton.OnPointerDown(null);
             Assert.True(car.isPlaying && car.loop);
             Assert.Equal("h1", car.clip.name);
             Assert.Equal(new[] { 10f, 500f }, new[] { car.minDistance, car.maxDistance });
-            HornsAndPhrases_UI.instance.sync("stopHorn", "h1");
+            g.hornButton.OnPointerUp(null);
             EngineHost.RunFrames(25);
             Assert.True(car.isPlaying);
             Assert.InRange(car.volume, 0.4f, 0.6f);
