@@ -82,6 +82,7 @@ namespace Game.Tests.Car
             HelpMenu.instance = null;
             Quest_BG_Controller.instance = null;
             Quest_Player.instance = null;
+            Quest_BG_Player.instance = null;
             AdsManager.instance = null;
             UI_SOS_Check.instance = null;
             SmartLocalization.Localisation.instanceLocalisation = null;
@@ -267,6 +268,26 @@ namespace Game.Tests.Car
             Assert.Equal(120f, me.rcc.maxspeed);
         }
 
+        // Job 2: a crash at 15 m/s on the door damages it and the car and scores for the shared
+        // "Damage" quest; a bump at 10 m/s does nothing.
+        [Fact]
+        public void ACrashDamagesThePartHitAndTheCar()
+        {
+            Car me = MakeCar("me", true);
+            Quest_BG_Player bg = me.go.AddComponent<Quest_BG_Player>();
+            DetachablePart door = me.damage.detachableParts[0];
+            Collider wall = Obj("wall").AddComponent<BoxCollider>();
+            ContactPoint hit = new ContactPoint(door.gameObject.AddComponent<BoxCollider>());
+            EngineHost.RunFrames(1);
+            me.go.SendMessage("OnCollisionEnter", new Collision(wall, new Vector3(10, 0, 0), hit));
+            Assert.Equal(100, door.currentHealth);
+            me.go.SendMessage("OnCollisionEnter", new Collision(wall, new Vector3(0, 0, 15), hit));
+            Assert.Equal(78, door.currentHealth);
+            Assert.Equal("Damaged", door.condition);
+            Assert.Equal(978, me.damage.currentHealth);
+            Assert.Equal(22, bg.stat_Damage);
+        }
+
         // Job 3: another player asks for fuel; driving up to them offers help; helping fills their
         // tank and counts the daily quest; cancelling clears the request.
         [Fact]
@@ -318,7 +339,7 @@ namespace Game.Tests.Car
             Assert.Equal(500, PlayerData.money);
         }
 
-        // Job 5: a player asks for a tow; the helper hooks up: the rope links join the cars,
+        // Job 5: a player asks for a tow; the helper hooks the asker's car behind its own,
         // both are capped at 20; unhooking restores speeds and the towed car's brakes.
         [Fact]
         public void TowingJoinsTheCarsAndUnhookRestoresThem()
@@ -326,6 +347,7 @@ namespace Game.Tests.Car
             Car me = MakeCar("me", true);
             Car other = MakeCar("other", false);
             other.go.transform.position = new Vector3(0, 0, 6);
+            other.go.GetComponent<PhotonView>().ownerId = 2;
             me.help.helpMenu = menu;
             EngineHost.RunFrames(1);
             other.go.GetComponent<PhotonView>().RPC("NeedTowHelpRPC", PhotonTargets.AllBuffered);
@@ -333,8 +355,9 @@ namespace Game.Tests.Car
             Assert.Equal(1, menu.helpToPlayerType);
             menu.clickHelpToPlayer();
 
-            Towing hooked = me.towing.isHook ? me.towing : other.towing;
+            Towing hooked = me.towing;
             Assert.True(hooked.isHook);
+            Assert.Same(other.go, hooked.towDetector.GetComponent<TowDetector>().connectedBody);
             Assert.NotEmpty(hooked.towLinks);
             Assert.Equal(20f, me.rcc.maxspeed);
             Assert.Equal(20f, other.rcc.maxspeed);
