@@ -337,6 +337,7 @@ public class SoundData : MonoBehaviour
         Horn horn = getSound(idSound, soundType);
         // Goes back to owned (2), not to unowned (1).
         horn.state = 2;
+        if (soundType == SoundType.Horns) AccountManager.instance.updateData(new Dictionary<string, string> { { "horn_current", PlayerData.horn_current = "0" } });
 
         if (soundType == SoundType.Phrases)
         {

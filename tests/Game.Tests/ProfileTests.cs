@@ -267,7 +267,9 @@ namespace Game.Tests.Profile
             Assert.Equal("h1", g.audio.clip.name);
 
             Ui.Click(g.horns, "h2");
+            EngineHost.RunFrames(1);
             Assert.Equal(new[] { 2, 2 }, SoundData.instance.horns.Select(h => h.state));
+            Assert.Equal(new[] { "0", "0" }, new[] { g.Saved("horn_current"), PlayerData.horn_current });
             NoExceptions();
         }
 
