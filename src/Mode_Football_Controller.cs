@@ -76,15 +76,15 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
                 players.Add(player);
             }
-            // The score is taken first, so that the game state shows it.
+            // The score and the half are taken first, so that the game state shows them.
             if (Quest_Window.instance.football_score.Length > 0)
             {
                 score = Quest_Window.instance.football_score;
             }
 
-            setState(Quest_Window.instance.football_state);
             timer = Quest_Window.instance.football_timer;
             time = Quest_Window.instance.football_time;
+            setState(Quest_Window.instance.football_state);
         }
 
         Quest_Window.instance.resetFootball();

@@ -440,7 +440,7 @@ namespace Game.Tests.Modes
         // ---- 4. joining late ----
 
         [Fact]
-        public void AFootballPlayerJoiningAMatchInPlayGetsItsRosterScoreAndPlaceFromTheBuffer()
+        public void AFootballPlayerJoiningAMatchInPlayGetsItsRosterScoreHalfAndPlaceFromTheBuffer()
         {
             Stage();
             FootballField();
@@ -457,6 +457,7 @@ namespace Game.Tests.Modes
             FromRival(71, rival);
             FromRival(73, 3);
             FromRival(74, "rival");
+            FromRival(75, 1);
             Assert.Equal(2, Quest_Window.instance.football_players.Count);
             EngineHost.RunFrames(160);
 
@@ -466,6 +467,7 @@ namespace Game.Tests.Modes
             Assert.Equal(3, match.gameState);
             Assert.Equal(new[] { 1, 0 }, match.score);
             Assert.Equal("1", UI_FootBall_Stat.instance.score_blue.text);
+            Assert.Equal("2/2", UI_FootBall_Stat.instance.time.text);
             Assert.Empty(Quest_Window.instance.football_players);
             Assert.Equal(new Vector3(15, 0, 0), myCar.transform.position);
             Assert.False(myCar.GetComponent<Rigidbody>().isKinematic);
