@@ -66,8 +66,6 @@ public class FuelController : Photon.MonoBehaviour {
 	
 	void Update () {
 
-		currentTank = maxTank;
-		
 		if (!PhotonNetwork.connected || (PhotonNetwork.connected && !photonView.isMine || (!photonView && PhotonNetwork.connected && !photonView.isMine || !carCharacteristicsUI))) {
 			return;
 		}

@@ -199,24 +199,34 @@ namespace Game.Tests.Car
             Assert.Equal(120f, me.rcc.maxspeed);
         }
 
-        // Job 1, the older controller: the charging module's fuel received is stored in the tank.
+        // Job 3, the charging module: 28 l from the helper's module go to a car that asked for
+        // fuel (14 of 60 l); the module is emptied and the request is cleared.
         [Fact]
-        public void ChargingModuleFuelIsStoredInTheReceivingTank()
+        public void TheChargingModuleFillsTheTankOfACarThatAskedForFuel()
         {
             Car me = MakeCar("me", true);
-            me.go.AddComponent<CarSpecifications>().carName = "UAZ_me";
-            FuelController old = me.go.AddComponent<FuelController>();
-            me.go.GetComponent<CarInnerCharacteristics>().baseTank = 40;
-            FPlayerPrefs.SetFloat("UAZ_me_currentTank", 10);
-            typeof(FuelController).GetField("carCharacteristicsUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(old, Object.FindObjectOfType<CarCharacteristicsUI>());
-            old.currentTank = 10;
-            me.help.needFuel = true;
+            Car other = MakeCar("other", false);
+            foreach (Car c in new[] { me, other })
+                c.go.AddComponent<CarSpecifications>().carName = c.upgrade.carName;
+            me.inner.baseTank = 60;
+            me.inner.chargingModuleLevels = new[] { 40f };
+            FPlayerPrefs.SetInt("UAZ_me_ChargingModule", 1);
+            FPlayerPrefs.SetFloat("UAZ_me_CurrentChargingModule_", 28);
+            FPlayerPrefs.SetFloat("UAZ_other_currentTank", 14);
+            (Object.FindObjectOfType<CarCharacteristicsUI>().сhargingModuleIndicator = Obj("module")).AddComponent<RectTransform>();
+            FuelController charger = me.go.AddComponent<FuelController>(), tank = other.go.AddComponent<FuelController>();
+            me.help.helpMenu = menu;
+            EngineHost.RunFrames(2);
+            other.go.GetComponent<PhotonView>().RPC("NeedGasHelpRPC", PhotonTargets.AllBuffered);
+            me.detector.SendMessage("OnTriggerStay", other.go.GetComponent<Collider>());
 
-            old.FillChargingModuleRPC(25);
+            charger.ChargingOtherCar();
 
-            Assert.Equal(35f, FPlayerPrefs.GetFloat("UAZ_me_currentTank"));
-            Assert.False(me.help.needFuel);
+            Assert.Equal(42f, tank.currentTank);
+            Assert.Equal(42f, FPlayerPrefs.GetFloat("UAZ_other_currentTank"));
+            Assert.Equal(168f, GameObject.Find("fuel").GetComponent<RectTransform>().sizeDelta.x, 1);
+            Assert.Equal(0f, me.inner.CurrentChargingModule);
+            Assert.False(other.help.needFuel || other.help.gasIcon.activeSelf);
         }
 
         // Job 2: a part's saved damage loads with the car; hits damage the parts and the car
