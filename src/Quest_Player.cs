@@ -181,10 +181,10 @@ public class Quest_Player : Photon.MonoBehaviour
             Quest_Window.instance.setup(quest_main.id, "toReward", place);
 
             Debug.Log("начисляем себе награду");
-            // A reward of 0 means the quest's own money value is paid.
+            // A reward of 0 (races) pays what the window shows for the place.
             if (reward == 0)
             {
-                AccountManager.instance.addVC(quest_main.money, "SC");
+                AccountManager.instance.addVC(Quest_Window.instance.reward_curr, "SC");
             }
             else
             {

@@ -792,9 +792,9 @@ public class Quest_Window : MonoBehaviour
 
                         title.text = "" + place + " " + Localisation.instanceLocalisation.GetText("т_занялиМесто");                        
 
-                        // Starting from m means first place and places past 6 keep the ad
-                        // multiplier, while places 2 to 6 drop it.
-                        float moneytemp = m;
+                        // The place's share of the quest's money is what complete pays
+                        // (reward_curr); after the ad the share shows doubled, as exp does.
+                        float moneytemp = quest.money;
                         if (place == 2)
                         {
                             moneytemp = (float.Parse(quest.money.ToString()) * 0.7f);
@@ -816,8 +816,10 @@ public class Quest_Window : MonoBehaviour
                             moneytemp = (float.Parse(quest.money.ToString()) * 0.2f);
                         }
                         int money_ = Mathf.RoundToInt(moneytemp);
+                        reward_curr = money_;
+                        if (isAfterAD) money_ *= 2;
                         //
-                        float exptemp = e;
+                        float exptemp = quest.exp;
                         if (place == 2)
                         {
                             exptemp = (float.Parse(quest.exp.ToString()) * 0.7f);
@@ -839,6 +841,7 @@ public class Quest_Window : MonoBehaviour
                             exptemp = (float.Parse(quest.exp.ToString()) * 0.2f);
                         }
                         int exp_ = Mathf.RoundToInt(exptemp);
+                        if (isAfterAD) exp_ *= 2;
                         //
                         money.text = "+" + money_;
                         exp.text = "+" + exp_ + " EXP";

@@ -494,9 +494,15 @@ namespace Game.Tests.Quests
             w.Enter(track.waypoints[1]);
             Assert.True(track.waypoints[2].gameObject.activeSelf);
             EngineHost.RunFrames(1);
-            w.Enter(track.waypoints[2]);
-            Assert.Equal(500, w.Money);
-            Assert.StartsWith("1 ", w.win.title.text);
+            PhotonNetwork.RaiseEvent(10, new[] { "other", "1", "5" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(1);
+            w.Enter(track.waypoints[2]); // second: paid the place's share, 0.7 of 500, and the ad doubles it
+            Assert.Equal(350, w.Money);
+            Assert.StartsWith("2 ", w.win.title.text);
+            Assert.Equal("+350", w.win.money.text);
+            w.win.viewAD();
+            Assert.Equal(525, w.Money);
+            Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
             w.NoErrors();
         }
