@@ -178,12 +178,13 @@ public class Quest_Player : Photon.MonoBehaviour
         if (isMain)
         {
             UI_Controller.instance.openWindow("Quest_Main");
-            Quest_Window.instance.setup(quest_main.id, "toReward", place);
 
             Debug.Log("начисляем себе награду");
-            // A reward of 0 (races) pays what the window shows for the place.
+            // A reward of 0 (races) pays what the window shows for the place; taxi, cargo and the
+            // hard area have drawn their window, with its title, before paying their reward.
             if (reward == 0)
             {
+                Quest_Window.instance.setup(quest_main.id, "toReward", place);
                 AccountManager.instance.addVC(Quest_Window.instance.reward_curr, "SC");
             }
             else

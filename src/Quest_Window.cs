@@ -692,6 +692,10 @@ public class Quest_Window : MonoBehaviour
         {
             m = Quest_Gruz_Controller.instance.reward;
         }
+        if (id_curr.Substring(0, 4) == "Taxi" && toState == "toReward" && !isFail)
+        {
+            m = Quest_Taxi_Controller.instance.local_Reward; //оплачен проезд, а не полная цена
+        }
         if (id_curr.Substring(0, 4) == "Gruz" && toState == "toSubscribe")
         {
             m = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда

@@ -349,6 +349,10 @@ namespace Game.Tests.Quests
             Assert.Null(Quest_Player.instance.quest_main);
             Assert.False(Quest_Taxi_Controller.instance.localGO_Man.activeSelf);
             Assert.True(w.win.btn_Continue.activeSelf);
+            Assert.EndsWith(" - ПАССАЖИР ДОСТАВЛЕН!", w.win.title.text);
+            Assert.Equal("+270", w.win.money.text);
+            w.win.viewAD();
+            Assert.Equal(405, w.Money);
             w.NoErrors();
         }
 
