@@ -38,10 +38,15 @@ public class Quest_HardArea_Start : MonoBehaviour
 
         if (isPlayerInTrigger)
         {
-            // The button check runs once per entry, because the flag is cleared here.
+            // The button check runs once per entry, because the flag is cleared here. Each entry
+            // also hands this course to the controller, so an area passed through or abandoned
+            // before does not keep it.
             if (isPlayerInTrigger_Btn)
             {
                 isPlayerInTrigger_Btn = false;
+                Quest_HardArea_Controller.instance.endPoint = endPoint;
+                Quest_HardArea_Controller.instance.startPoint = startPoint;
+                Quest_HardArea_Controller.instance.hardArea = this;
                 if (UI_Controller.instance.btnQuest.activeSelf == false && Quest_Player.instance.quest_main == null)
                 {
                     UI_Controller.instance.viewbtnQuest(true, idQuest);
@@ -50,21 +55,6 @@ public class Quest_HardArea_Start : MonoBehaviour
                 {
                     UI_Controller.instance.viewbtnQuest(false, idQuest);
                 }
-            }
-
-            // Only empty slots are filled, so the first course entered keeps its references until
-            // endQuest clears them.
-            if (Quest_HardArea_Controller.instance.endPoint == null)
-            {
-                Quest_HardArea_Controller.instance.endPoint = endPoint;
-            }
-            if (Quest_HardArea_Controller.instance.startPoint == null)
-            {
-                Quest_HardArea_Controller.instance.startPoint = startPoint;
-            }
-            if (Quest_HardArea_Controller.instance.hardArea == null)
-            {
-                Quest_HardArea_Controller.instance.hardArea = this;
             }
 
             // While the player stands in the zone the track is shown even before the task starts.

@@ -474,6 +474,29 @@ namespace Game.Tests.Quests
         }
 
         [Fact]
+        public void EachHardAreaRunsOnItsOwnCourseAfterAnotherWasPassedThroughOrAbandoned()
+        {
+            World w = new World();
+            Quest_HardArea_Start other = Object.Instantiate(w.hardStart.gameObject).GetComponent<Quest_HardArea_Start>();
+            other.idQuest = "HardArea_5";
+            other.startPoint.transform.position = new Vector3(60, 0, 60);
+            w.Enter(w.hardStart); // driven through, not taken
+            EngineHost.RunFrames(1);
+            w.hardStart.SendMessage("OnTriggerExit", w.carCol);
+            foreach (Quest_HardArea_Start area in new[] { other, w.hardStart })
+            {
+                w.Enter(area);
+                EngineHost.RunFrames(1);
+                w.ui.clickBtnOpenWindow();
+                w.win.subscribe();
+                Assert.Equal(area.startPoint.transform.position, w.car.transform.position);
+                Assert.Same(area.endPoint, w.win.arrowCar.GetComponent<ArrowCar>().target);
+                w.win.unscribe();
+            }
+            w.NoErrors();
+        }
+
+        [Fact]
         public void ARaceWaitsGetsReadyStartsAndPaysTheWinnerAtTheFinish()
         {
             World w = new World();
