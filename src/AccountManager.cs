@@ -150,6 +150,32 @@ public class AccountManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Gives, once for each coupon item that a redemption granted, what its entry in Cupons holds:
+    /// money and gold, cars added as a bought car is, and items into the inventory.
+    /// </summary>
+    public void addCoupon(List<ItemInstance> granted)
+    {
+        foreach (ItemInstance item in granted)
+        {
+            Cupons.Cupon cupon = PlayerData.getCupon(item.ItemId);
+            if (cupon == null)
+            {
+                continue;
+            }
+            if (cupon.money > 0)
+            {
+                addVC(cupon.money, "SC");
+            }
+            if (cupon.gold > 0)
+            {
+                addVC(cupon.gold, "GC");
+            }
+            cupon.cars.ForEach(IAPManager.BuyCar);
+            addToInventory(cupon.items.ConvertAll(id => new ItemInstance { ItemId = id }));
+        }
+    }
+
     void setUserData(Dictionary<string, UserDataRecord> data)
     {
         PlayerData.carData = new List<CarData>();

@@ -424,7 +424,7 @@ public class IAPManager : MonoBehaviour, IStoreListener {
 		BuyCar("WAGON");
 
 	}
-	void BuyCar(string carName){
+	public static void BuyCar(string carName){
 		CarData car=new CarData();
 		car.carCharacter=PlayerData.getCarDefaultSettings(carName);
 		car.initInside();

@@ -46,9 +46,9 @@ public class UI_Coupon : MonoBehaviour
     {
         UI_Controller.instance.openDialog("CloseAll");
 
+        // Gives what the coupon's entry in Cupons holds for the coupon item granted.
+        AccountManager.instance.addCoupon(res.GrantedItems);
         AccountManager_UI.instance.viewAlert(FindObjectOfType<Localisation>().GetText("т_использовалиКупон"));
-        // Reloads user data so that items granted by the coupon show up.
-        AccountManager.instance.getUserData();
     }
 
     void onError(PlayFabError error)

@@ -354,8 +354,9 @@ namespace Game.Tests.Shop
         public void ACouponCodeIsRedeemedOnTheServerOrRefused(string code, string alert, bool good)
         {
             Garage();
-            PlayFabTitle.AddCoupon("WELCOME", "Avatar_7");
-            Account().Data["cases"] = new UserDataRecord { Value = "4" };
+            PlayFabTitle.AddCoupon("WELCOME", "Bonus_1");
+            Make<Cupons>().cupons.Add(new Cupons.Cupon { ItemId = "Bonus_1", money = 5000, gold = 50, car_1 = "BUGGY", car_2 = "0", car_3 = "", car_4 = "",
+                item_1 = "Avatar_7", item_2 = "", item_3 = "", item_4 = "" });
             UI_Coupon coupon = Make<UI_Coupon>();
             coupon.couponText = Label("Code");
             coupon.couponText.text = code;
@@ -366,9 +367,14 @@ namespace Game.Tests.Shop
             Assert.Equal(alert, message.text);
             Assert.True(ui.dialogs[0].activeSelf);
             Assert.Equal(good, PlayFabTitle.IsCouponUsed("WELCOME"));
-            Assert.Equal(good, Account().Inventory.Any(i => i.ItemId == "Avatar_7"));
-            // The player's data is read again after a redeemed coupon only.
-            Assert.Equal(good ? 4 : 0, PlayerData.cases);
+            coupon.applyCoupon(); // used already: refused, nothing more is given
+            EngineHost.RunFrames(2);
+            Assert.Equal("Купон недействителен", message.text);
+            Assert.Equal(good ? 5000 : 0, Balance("SC"));
+            Assert.Equal(good ? 50 : 0, Balance("GC"));
+            Assert.Equal(good ? new[] { "BUGGY" } : new string[0], PlayerData.carData.Select(c => c.carCharacter[0]));
+            Assert.Equal(good, Account().Data.ContainsKey("car_1"));
+            Assert.Equal(good ? new[] { "Avatar_7" } : new string[0], PlayerData.inventory.Select(i => i.ItemId));
         }
 
         [Fact]
