@@ -178,13 +178,14 @@ public class Quest_Player : Photon.MonoBehaviour
         if (isMain)
         {
             UI_Controller.instance.openWindow("Quest_Main");
-            Quest_Window.instance.setup(quest_main.id, "toReward", place);
 
             Debug.Log("начисляем себе награду");
-            // A reward of 0 means the quest's own money value is paid.
+            // A reward of 0 (races) pays what the window shows for the place; taxi, cargo and the
+            // hard area have drawn their window, with its title, before paying their reward.
             if (reward == 0)
             {
-                AccountManager.instance.addVC(quest_main.money, "SC");
+                Quest_Window.instance.setup(quest_main.id, "toReward", place);
+                AccountManager.instance.addVC(Quest_Window.instance.reward_curr, "SC");
             }
             else
             {

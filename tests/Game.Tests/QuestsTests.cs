@@ -349,6 +349,10 @@ namespace Game.Tests.Quests
             Assert.Null(Quest_Player.instance.quest_main);
             Assert.False(Quest_Taxi_Controller.instance.localGO_Man.activeSelf);
             Assert.True(w.win.btn_Continue.activeSelf);
+            Assert.EndsWith(" - ПАССАЖИР ДОСТАВЛЕН!", w.win.title.text);
+            Assert.Equal("+270", w.win.money.text);
+            w.win.viewAD();
+            Assert.Equal(405, w.Money);
             w.NoErrors();
         }
 
@@ -470,6 +474,29 @@ namespace Game.Tests.Quests
         }
 
         [Fact]
+        public void EachHardAreaRunsOnItsOwnCourseAfterAnotherWasPassedThroughOrAbandoned()
+        {
+            World w = new World();
+            Quest_HardArea_Start other = Object.Instantiate(w.hardStart.gameObject).GetComponent<Quest_HardArea_Start>();
+            other.idQuest = "HardArea_5";
+            other.startPoint.transform.position = new Vector3(60, 0, 60);
+            w.Enter(w.hardStart); // driven through, not taken
+            EngineHost.RunFrames(1);
+            w.hardStart.SendMessage("OnTriggerExit", w.carCol);
+            foreach (Quest_HardArea_Start area in new[] { other, w.hardStart })
+            {
+                w.Enter(area);
+                EngineHost.RunFrames(1);
+                w.ui.clickBtnOpenWindow();
+                w.win.subscribe();
+                Assert.Equal(area.startPoint.transform.position, w.car.transform.position);
+                Assert.Same(area.endPoint, w.win.arrowCar.GetComponent<ArrowCar>().target);
+                w.win.unscribe();
+            }
+            w.NoErrors();
+        }
+
+        [Fact]
         public void ARaceWaitsGetsReadyStartsAndPaysTheWinnerAtTheFinish()
         {
             World w = new World();
@@ -494,9 +521,15 @@ namespace Game.Tests.Quests
             w.Enter(track.waypoints[1]);
             Assert.True(track.waypoints[2].gameObject.activeSelf);
             EngineHost.RunFrames(1);
-            w.Enter(track.waypoints[2]);
-            Assert.Equal(500, w.Money);
-            Assert.StartsWith("1 ", w.win.title.text);
+            PhotonNetwork.RaiseEvent(10, new[] { "other", "1", "5" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(1);
+            w.Enter(track.waypoints[2]); // second: paid the place's share, 0.7 of 500, and the ad doubles it
+            Assert.Equal(350, w.Money);
+            Assert.StartsWith("2 ", w.win.title.text);
+            Assert.Equal("+350", w.win.money.text);
+            w.win.viewAD();
+            Assert.Equal(525, w.Money);
+            Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
             w.NoErrors();
         }
