@@ -322,6 +322,23 @@ namespace Game.Tests.Rooms
         }
 
         [Fact]
+        public void TheBackKeyInTheWorldLeavesTheRoomButOnlyClosesAnOpenFriendsWindow()
+        {
+            Stage();
+            OpenWorld();
+            ui.openWindow("Friends");
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunFrames(1);
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.False(win["Friends"].activeSelf);
+
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunFrames(1);
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.Equal("Garage", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void WindowsAskedForWhileTheGarageLoadsAllOpenAfterIt()
         {
             Stage();

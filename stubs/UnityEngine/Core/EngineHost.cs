@@ -1,7 +1,8 @@
 // Not part of Unity: the host side of the engine stand-in, for the start and the tests only.
 // It keeps every GameObject, runs the frame loop (Start, FixedUpdate, Update, Invoke, coroutines,
-// LateUpdate, end of frame, deferred Destroy, scene loads) with a given delta time, registers assets
-// for Resources.Load, holds the per-scene hooks that play the part of scene files, and resets all state.
+// LateUpdate, end of frame, deferred Destroy, scene loads) with a given delta time, gives the frames
+// their input (keys, pointer, touches), registers assets for Resources.Load, holds the per-scene
+// hooks that play the part of scene files, and resets all state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,8 @@ namespace UnityEngine
             SceneHooks.Clear();
             BuildScenes.Clear();
             Time.ResetClock();
+            Input.EndFrame();
+            Input.s_Mouse = Vector3.zero;
             PlayerPrefs.Unload();
             SceneManagement.SceneManager.ResetScenes();
             if (Resetting != null)
@@ -64,6 +67,24 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             SceneManagement.SceneManager.Load(name);
+        }
+
+        /// <summary>A key or mouse button pressed in the next frame run, as a player presses it.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.s_Down.Add(key);
+        }
+
+        /// <summary>The mouse pointer's screen position, kept until moved again.</summary>
+        public static void SetPointer(Vector3 position)
+        {
+            Input.s_Mouse = position;
+        }
+
+        /// <summary>The fingers on the screen in the next frame run.</summary>
+        public static void SetTouches(params Touch[] touches)
+        {
+            Input.s_Touches = touches;
         }
 
         public static void RunFrames(int count, float deltaTime = 0.02f)
@@ -102,6 +123,7 @@ namespace UnityEngine
                     DestroyNow(d.Key);
                 }
             SceneManagement.SceneManager.FinishPendingLoad();
+            Input.EndFrame();
         }
 
         private static bool Alive(MonoBehaviour mb)

@@ -1,7 +1,9 @@
 // Stand-in for Unity's device types (Input, KeyCode, Touch, TouchPhase, Screen, Ping, WWW): no
-// devices and no network. Nothing is pressed or touched; the screen has a size that SetResolution
-// changes; a WWW request finishes at once with an error, as with no connection.
+// devices and no network. Input answers what the host gives (EngineHost.PressKey, SetPointer,
+// SetTouches); the screen has a size that SetResolution changes; a WWW request finishes at once
+// with a blank placeholder picture, as missing art is.
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace UnityEngine
@@ -33,26 +35,39 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
     }
 
+    /// <summary>Keys and touches last one frame (the next one run); the pointer stays where the host put it.</summary>
     public static class Input
     {
+        internal static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+        internal static Touch[] s_Touches = new Touch[0];
+        internal static Vector3 s_Mouse;
+
+        internal static void EndFrame()
+        {
+            s_Down.Clear();
+            s_Touches = new Touch[0];
+        }
+
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return s_Mouse; }
         }
 
         public static int touchCount
         {
-            get { return 0; }
+            get { return s_Touches.Length; }
         }
 
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= s_Touches.Length)
+                throw new ArgumentException("Index out of bounds.");
+            return s_Touches[index];
         }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return s_Down.Contains(key);
         }
     }
 
@@ -85,16 +100,16 @@ namespace UnityEngine
         public string ip { get; private set; }
     }
 
-    /// <summary>No network: the request is done at once, with an error and no texture.</summary>
+    /// <summary>No network: the request is done at once, with no error and a blank placeholder picture.</summary>
     public class WWW : CustomYieldInstruction
     {
         public WWW(string url)
         {
-            error = "Cannot connect to destination host (no network in this build): " + url;
+            texture = new Texture2D { name = url };
         }
 
         public string error { get; private set; }
-        public Texture2D texture { get { return null; } }
+        public Texture2D texture { get; private set; }
 
         public override bool keepWaiting
         {

@@ -1,7 +1,8 @@
 // Stand-in for Unity's physics types (Rigidbody, colliders, wheel colliders, joints, Collision,
 // RaycastHit, Physics): data only, no physics simulation. Values are kept; forces change the
 // velocity they would give at once; nothing moves. Collisions and triggers are delivered by the
-// host through SendMessage("OnCollisionEnter", new Collision(...)) and the like.
+// host through SendMessage("OnCollisionEnter", new Collision(...)) and the like. Rays are tested
+// against the scene's active box colliders.
 using System;
 
 namespace UnityEngine
@@ -98,6 +99,32 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        /// <summary>Where along the ray (in its units) it enters the box placed by the transform;
+        /// false when it misses or starts inside, as Unity's rays do not hit such a collider.</summary>
+        internal bool Enter(Ray ray, out float distance)
+        {
+            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
+            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float half = Math.Abs(size[i]) / 2f;
+                if (d[i] == 0f)
+                {
+                    if (Math.Abs(o[i]) > half)
+                        near = float.PositiveInfinity;
+                    continue;
+                }
+                float t1 = (-half - o[i]) / d[i], t2 = (half - o[i]) / d[i];
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            distance = near;
+            return near >= 0f && near <= far;
+        }
     }
 
     public class MeshCollider : Collider
@@ -157,19 +184,27 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>There is no physics scene: every ray finds nothing.</summary>
+    /// <summary>A ray hits the nearest enabled box collider on an active object (triggers too, as
+    /// Unity's queriesHitTriggers is on by default) within the distance; other colliders are not hit.</summary>
     public static class Physics
     {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            return false;
+            bool found = false;
+            float distance;
+            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+                if (box.enabled && box.Enter(ray, out distance) && distance <= maxDistance && (!found || distance < hitInfo.distance))
+                {
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, distance = distance, collider = box };
+                    found = true;
+                }
+            return found;
         }
     }
 
