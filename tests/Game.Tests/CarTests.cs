@@ -411,15 +411,10 @@ namespace Game.Tests.Car
         public void WinchPullsTowardTheTargetHoldsAndReleases()
         {
             Car me = MakeCar("me", true);
-            Winch winch = me.go.AddComponent<Winch>();
-            Transform hook = Obj("hook", me.go).transform;
-            Set(winch, "_hook", hook);
-            Set(winch, "_torquePoint", Obj("torquePoint", me.go).transform);
-            winch.winchPoint = me.towing.towPoints[0].GetComponent<TowPoint>();
-            WinchUI ui = Make<WinchUI>();
-            GameObject buttons = Obj("controls", ui.gameObject, false), start = Obj("winchButton", ui.gameObject);
-            Set(ui, "_controllButtons", buttons);
-            Set(ui, "_winchButton", start);
+            Transform hook;
+            WinchUI ui = MakeWinch(me, out hook);
+            Winch winch = me.go.GetComponent<Winch>();
+            GameObject buttons = Get(ui, "_controllButtons"), start = Get(ui, "_winchButton");
             EngineHost.RunFrames(1);
 
             ui.OnTargetSelect(new Vector3(0, 0, 20));
@@ -436,6 +431,55 @@ namespace Game.Tests.Car
             Assert.Null(me.go.GetComponent<ConfigurableJoint>());
             Assert.False(winch.winchPoint.ropeGo.activeSelf || buttons.activeSelf);
             Assert.True(start.activeSelf);
+        }
+
+        /// <summary>The car's winch and the HUD's winch buttons and error labels.</summary>
+        private static WinchUI MakeWinch(Car me, out Transform hook)
+        {
+            Winch winch = me.go.AddComponent<Winch>();
+            hook = Obj("hook", me.go).transform;
+            Set(winch, "_hook", hook);
+            Set(winch, "_torquePoint", Obj("torquePoint", me.go).transform);
+            winch.winchPoint = me.towing.towPoints[0].GetComponent<TowPoint>();
+            WinchUI ui = Make<WinchUI>();
+            foreach (string f in new[] { "_controllButtons", "m_DistanceErrorUI", "m_CarErrorUI" })
+                Set(ui, f, Obj(f, ui.gameObject, false));
+            Set(ui, "_winchButton", Obj("winchButton", ui.gameObject));
+            return ui;
+        }
+
+        private static GameObject Get(WinchUI ui, string field)
+        {
+            return (GameObject)typeof(WinchUI).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ui);
+        }
+
+        // Job 6: the winch button, then a right click: a rock beyond the rope's reach shows the
+        // distance error; within reach the hook goes to the point clicked on the rock.
+        [Fact]
+        public void TheWinchButtonThenARightClickHooksThePointUnderThePointer()
+        {
+            Car me = MakeCar("me", true);
+            Transform hook;
+            WinchUI ui = MakeWinch(me, out hook);
+            Camera cam = Make<Camera>("camera");
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 1, 0);
+            GameObject rock = Obj("rock");
+            rock.AddComponent<BoxCollider>().size = new Vector3(4, 4, 2);
+            rock.transform.position = new Vector3(0, 1, 80);
+            EngineHost.SetPointer(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+            EngineHost.RunFrames(1);
+
+            ui.ShowTargetsUI();
+            EngineHost.RunFrames(30);
+            EngineHost.PressKey(KeyCode.Mouse1);
+            EngineHost.RunFrames(1);
+            Assert.True(Get(ui, "m_DistanceErrorUI").activeSelf);
+            rock.transform.position = new Vector3(0, 1, 20);
+            EngineHost.PressKey(KeyCode.Mouse1);
+            EngineHost.RunFrames(1);
+            Assert.False(Get(ui, "m_DistanceErrorUI").activeSelf);
+            Assert.Equal(new Vector3(0, 1, 19), hook.position);
         }
 
         // Job 7: far cars stop rendering and simulating, near ones come back; the plate shows the
