@@ -220,6 +220,27 @@ namespace Game.Tests.BgQuests
         }
 
         [Fact]
+        public void TheJumpIsMeasuredOverTheGroundAndTheLongestJumperWins()
+        {
+            World w = new World();
+            GameObject ground = new GameObject("Ground");
+            ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
+            ground.transform.position = new Vector3(0, -1, 0);
+            World.Raise(20, "Jump_1");
+            World.Sec(1.1f);
+            w.car.transform.position = new Vector3(0, 10, 0);
+            World.Sec(1.1f);
+            w.car.transform.position = new Vector3(0, 0, 20);
+            World.Sec(2.1f);
+            Assert.Equal(22.361f, w.me.stat_Jump, 3);
+            w.TheirStat(jump: 10);
+            World.Sec(1.1f);
+            World.Raise(21, "Jump_1");
+            Assert.Equal("1", w.panel.place.text);
+            w.NoErrors();
+        }
+
+        [Fact]
         public void CollectingEveryCheckpointFinishesTheQuestWithTheCollectorFirst()
         {
             World w = new World();

@@ -565,6 +565,23 @@ namespace Game.Tests.Quests
         }
 
         [Fact]
+        public void TheMapsWaypointTakesTheGroundsHeightUnderTheClickAndKeeps1500OffIt()
+        {
+            World w = new World();
+            EngineHost.RunFrames(2);
+            GameObject ground = World.Go("Ground");
+            ground.AddComponent<BoxCollider>().size = new Vector3(100, 2, 100);
+            ground.transform.position = new Vector3(300, 7, 400);
+            MapController mc = World.Go("MapClick").AddComponent<MapController>();
+            mc.gameObject.AddComponent<RectTransform>();
+            w.map.setUserWaypoint();
+            mc.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(300, 400) });
+            Assert.Equal(new Vector3(300, 8, 400), w.map.userWaypoint_target.transform.position);
+            mc.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(600, 400) });
+            Assert.Equal(new Vector3(600, 1500, 400), w.map.userWaypoint_target.transform.position);
+        }
+
+        [Fact]
         public void TheMapShowsTargetsWaypointZoomFiltersHelpAndOpensARaceFromItsIcon()
         {
             World w = new World();
