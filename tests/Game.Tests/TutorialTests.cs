@@ -287,8 +287,7 @@ namespace Game.Tests.Tutorial
 
         // Job 3: the garage camera settles behind the chosen car's point at that car's distance and
         // height, looking at it.
-        [Fact]
-        public void TheGarageCameraFollowsTheChosenCar()
+        private static camMainMenu MenuCamera()
         {
             Obj("EventSystem").AddComponent<EventSystem>();
             GameObject camGo = Obj("Main Camera");
@@ -297,6 +296,14 @@ namespace Game.Tests.Tutorial
             camMainMenu cam = camGo.AddComponent<camMainMenu>();
             cam.point1 = Obj("point1");
             cam.point2 = Obj("point2");
+            return cam;
+        }
+
+        [Fact]
+        public void TheGarageCameraFollowsTheChosenCar()
+        {
+            camMainMenu cam = MenuCamera();
+            GameObject camGo = cam.gameObject;
             cam.point2.transform.position = new Vector3(10, 1, 0);
             cam.point2.transform.rotation = Quaternion.Euler(0, 90, 0);
             EngineHost.RunFrames(1);
@@ -310,6 +317,23 @@ namespace Game.Tests.Tutorial
             cam.ChoseCar(1);
             EngineHost.RunFrames(400);
             Assert.True(Vector3.Distance(new Vector3(0, 1.11f, -5), camGo.transform.position) < 0.01f);
+        }
+
+        // Job 3: on car 2 a one-finger swipe turns the car's pivot and lowers the camera; a
+        // two-finger pinch zooms in.
+        [Fact]
+        public void ASwipeTurnsTheCarAndMovesTheCameraAndAPinchZooms()
+        {
+            camMainMenu cam = MenuCamera();
+            EngineHost.RunFrames(1);
+            cam.ChoseCar(2);
+            EngineHost.SetTouches(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(10, -20) });
+            EngineHost.RunFrames(1);
+            Assert.Equal(5f, cam.point2.transform.eulerAngles.y, 3);
+            Assert.Equal(1.85f, cam.height, 3);
+            EngineHost.SetTouches(new Touch { position = new Vector2(100, 0), deltaPosition = new Vector2(-10, 0) }, new Touch { position = new Vector2(200, 0), deltaPosition = new Vector2(10, 0) });
+            EngineHost.RunFrames(1);
+            Assert.Equal(5.68f, cam.distance, 3);
         }
 
         // Job 4: Benchmark03 spawns its yellow "@" labels.
