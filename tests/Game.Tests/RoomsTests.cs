@@ -496,6 +496,7 @@ namespace Game.Tests.Rooms
             Assert.False(social.rewarderFB.activeSelf);
             Assert.Equal(FB.LocalUser.Id, me.FacebookId);
             Assert.Equal("Local Player", fb.myName.text);
+            Assert.NotNull(fb.myPhoto.sprite);
             Assert.Equal(new[] { pal.PlayFabId }, me.Friends);
             Assert.Equal(2, fb.countFriendFB);
             Assert.True(fb.isLogged);
@@ -538,7 +539,9 @@ namespace Game.Tests.Rooms
             Assert.Equal(new[] { pal.PlayFabId }, me.Friends);
             Assert.Equal("1/3", counter.txcoutn.text);
             Assert.Equal(1, vk.scrollAdapter.conternt.childCount);
-            Assert.Equal("Lev", vk.scrollAdapter.conternt.GetChild(0).GetComponent<itemScroll>().friend.first_name);
+            itemScroll row = vk.scrollAdapter.conternt.GetChild(0).GetComponent<itemScroll>();
+            Assert.Equal("Lev", row.friend.first_name);
+            Assert.NotNull(row.image.texture);
             Assert.True(vk.btn_LogOut.activeSelf);
             Assert.True(vk.panel_playerVK.activeSelf);
 
