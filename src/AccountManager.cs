@@ -155,10 +155,13 @@ public class AccountManager : MonoBehaviour
         PlayerData.carData = new List<CarData>();
         for (int i = 1; data.ContainsKey("car_" + i); i++)
         {
-            CarData car = new CarData();
-            car.carCharacter = rasparseStrFromDB(data["car_" + i].Value, PlayerData.getCarDefaultSettings(string.Empty).Length);
-            car.initInside();
-            PlayerData.carData.Add(car);
+            addCar(rasparseStrFromDB(data["car_" + i].Value, PlayerData.getCarDefaultSettings(string.Empty).Length));
+        }
+        // A new account owns the UAZ, the car the garage and the world fall back to.
+        if (PlayerData.carData.Count == 0)
+        {
+            addCar(PlayerData.getCarDefaultSettings("UAZ"));
+            updateData(new Dictionary<string, string> { { "car_1", parseStrToBD(PlayerData.carData[0].carCharacter) }, { "car_current", "UAZ" } });
         }
         PlayerData.car_current = textOf(data, "car_current", PlayerData.carData.Count > 0 ? PlayerData.carData[0].carCharacter[0] : null);
         PlayerData.avatar = textOf(data, "avatar", "0");
@@ -178,6 +181,14 @@ public class AccountManager : MonoBehaviour
                 SocialController.instance.rewarderFB.SetActive(SocialController.instance.fbFTLogin);
             }
         }
+    }
+
+    static void addCar(string[] carCharacter)
+    {
+        CarData car = new CarData();
+        car.carCharacter = carCharacter;
+        car.initInside();
+        PlayerData.carData.Add(car);
     }
 
     static string textOf(Dictionary<string, UserDataRecord> data, string key, string defaultValue)

@@ -190,6 +190,29 @@ namespace Game.Tests.Login
             Assert.False(ui.dialogs[2].activeSelf);
         }
 
+        [Fact]
+        public void ANewPlayerAfterTheTutorialGetsTheUazAndConnects()
+        {
+            PlayerData.isTutorialPrev = true;
+            Garage();
+            accountUI.text_log_Login.text = "ol";
+            accountUI.text_log_Pass.text = "secret";
+            accountUI.login();
+            EngineHost.RunFrames(2);
+            Assert.Empty(PlayFabTitle.Accounts);
+            accountUI.text_log_Login.text = "olga";
+            accountUI.login();
+            EngineHost.RunFrames(3);
+
+            PlayFabTitle.Account account = PlayFabTitle.FindByUsername("olga");
+            AssertLoggedIn(account);
+            Assert.Equal(UazSet, account.Data["car_1"].Value);
+            Assert.Equal("UAZ", account.Data["car_current"].Value);
+            Assert.True(PhotonNetwork.connected);
+            EngineHost.RunFrames(110);
+            Assert.False(ui.dialogs[2].activeSelf);
+        }
+
         // ---------- job 3: LoginPlayFabGPSCustom ----------
 
         [Fact]

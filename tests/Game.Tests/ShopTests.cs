@@ -401,8 +401,8 @@ namespace Game.Tests.Shop
             EngineHost.RunFrames(1);
             Assert.Contains(EngineHost.Log, l => l.Contains("purchase of BUGGY not paid"));
             Assert.Equal(0, Balance("GC"));
-            Assert.Empty(PlayerData.carData);
-            Assert.False(Account().Data.ContainsKey("car_1"));
+            Assert.Single(PlayerData.carData);
+            Assert.False(Account().Data.ContainsKey("car_2"));
         }
 
         [Theory]
@@ -428,7 +428,8 @@ namespace Game.Tests.Shop
             EngineHost.RunFrames(1);
             Assert.Equal(gold, Balance("GC"));
             Assert.Equal(money, Balance("SC"));
-            string[] names = cars.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            // The new account's own UAZ comes first.
+            string[] names = ("UAZ " + cars).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(names, PlayerData.carData.Select(c => c.carCharacter[0]));
             for (int i = 0; i < names.Length; i++)
                 Assert.Equal(AccountManager.parseStrToBD(PlayerData.getCarDefaultSettings(names[i])), Saved("car_" + (i + 1)));
