@@ -143,6 +143,9 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 		UI_Controller.instance.closeAllWindows();
 		UI_Controller.instance.openMenu(false);
 
+		// The session ends before the reload, so the next login connects anew.
+		PlayerData.isLogin = false;
+		PhotonNetwork.Disconnect();
 		Start();
 		SceneManager.LoadScene(0);
 	}

@@ -378,9 +378,11 @@ public class UI_Controller : MonoBehaviour
             {
                 isWaitForLoadScene = false;
 
-                for (int i = 0; i < windowsForOpenAfterLoading.Count; i++)
+                // What was queued before the replay: before login, openWindow queues each again.
+                string[] queued = windowsForOpenAfterLoading.ToArray();
+                for (int i = 0; i < queued.Length; i++)
                 {
-                    openWindow(windowsForOpenAfterLoading[i]);
+                    openWindow(queued[i]);
                 }
 
 

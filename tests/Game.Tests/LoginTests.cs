@@ -22,6 +22,7 @@ namespace Game.Tests.Login
         private CarUpgrade uaz;
         private Rigidbody uazBody;
         private AccountManager_UI accountUI;
+        private bool rewardOnOffer = true;
 
         public LoginTests()
         {
@@ -55,33 +56,16 @@ namespace Game.Tests.Login
         }
 
         /// <summary>The "Garage" scene as the login finds it: UI_Controller with its dialogs
-        /// (Loading at 2), the menu camera, MenuAvto_UI with one car, AccountManager and its UI.</summary>
+        /// (Loading at 2), the menu camera, MenuAvto_UI with one car, AccountManager and its UI.
+        /// What the game keeps across loads is made on the first load only.</summary>
         private void Garage()
         {
             EngineHost.SceneHooks["Garage"] = () =>
             {
-                CatalogLocal catalog = new GameObject("CatalogLocal").AddComponent<CatalogLocal>();
-                catalog.items = new List<CatalogLocal.CatalogLocalItem> { new CatalogLocal.CatalogLocalItem { ItemId = "Color_red", ItemClass = "Color", color = Color.red } };
-                ui = Part<UI_Controller>("UI_Controller");
-                ui.windows = new List<GameObject> { new GameObject("MainMenu") };
-                ui.BG_Texture.AddComponent<Image>();
-                foreach (string hud in new[] { "Quest_HUD_BG", "Quest_HUD" })
-                    new GameObject(hud).transform.SetParent(ui.transform);
-                foreach (string name in new[] { "Message", "Connect" })
-                {
-                    GameObject dialog = new GameObject(name);
-                    new GameObject("Text").AddComponent<Text>().transform.SetParent(dialog.transform);
-                    dialog.SetActive(false);
-                    ui.dialogs.Add(dialog);
-                }
-                ui.loading = Part<AdviceOfLoading>("Loading", false);
-                ui.loading.cars = new Sprite[2];
-                ui.dialogs.Add(ui.loading.gameObject);
-                foreach (GameObject dialog in ui.dialogs)
-                    dialog.transform.SetParent(ui.transform);
-                ui.bg = ui.gameObject.AddComponent<CanvasRenderer>();
-                // The daily reward is on offer: a loaded scene leaves the windows as they are.
-                Part<NiobiumStudios.DailyRewardsInterface>("DailyRewards");
+                if (ui == null)
+                    Kept();
+                // With the daily reward on offer, a loaded scene leaves the windows as they are.
+                Part<NiobiumStudios.DailyRewardsInterface>("DailyRewards").buttonClaimGo.SetActive(rewardOnOffer);
                 GameObject camera = new GameObject("MainCamera") { tag = "MainCamera" };
                 camera.AddComponent<Camera>();
                 camMainMenu cam = camera.AddComponent<camMainMenu>();
@@ -108,21 +92,46 @@ namespace Game.Tests.Login
                 car.AddComponent<SetCarInGarage>();
                 car.AddComponent<VehicleDamage>().enabled = false;
                 car.SetActive(true);
-                menu = Part<MenuAvto_UI>("MenuAvto_UI");
-
-                new GameObject("AccountManager").AddComponent<AccountManager>();
                 accountUI = Part<AccountManager_UI>("AccountManager_UI");
             };
             EngineHost.LoadScene("Garage");
             EngineHost.RunFrames(1);
         }
 
+        private void Kept()
+        {
+            CatalogLocal catalog = new GameObject("CatalogLocal").AddComponent<CatalogLocal>();
+            catalog.items = new List<CatalogLocal.CatalogLocalItem> { new CatalogLocal.CatalogLocalItem { ItemId = "Color_red", ItemClass = "Color", color = Color.red } };
+            ui = Part<UI_Controller>("UI_Controller");
+            ui.windows = new List<GameObject> { new GameObject("MainMenu") };
+            ui.windows[0].transform.SetParent(ui.transform);
+            ui.BG_Texture.AddComponent<Image>();
+            foreach (string hud in new[] { "Quest_HUD_BG", "Quest_HUD" })
+                new GameObject(hud).transform.SetParent(ui.transform);
+            foreach (string name in new[] { "Message", "Connect" })
+            {
+                GameObject dialog = new GameObject(name);
+                new GameObject("Text").AddComponent<Text>().transform.SetParent(dialog.transform);
+                dialog.SetActive(false);
+                ui.dialogs.Add(dialog);
+            }
+            ui.loading = Part<AdviceOfLoading>("Loading", false);
+            ui.loading.cars = new Sprite[2];
+            ui.dialogs.Add(ui.loading.gameObject);
+            foreach (GameObject dialog in ui.dialogs)
+                dialog.transform.SetParent(ui.transform);
+            ui.bg = ui.gameObject.AddComponent<CanvasRenderer>();
+            menu = Part<MenuAvto_UI>("MenuAvto_UI");
+            new GameObject("AccountManager").AddComponent<AccountManager>();
+        }
+
         /// <summary>What openMenu needs beside UI_Controller: the header, the HUD markers, the
         /// avatar icon, the daily-quest parts.</summary>
         private void MainMenu()
         {
-            Part<UI_Header>("Header");
-            new GameObject("Hud").AddComponent<bl_HudManager>();
+            // The header and the HUD markers are kept with the canvas.
+            Part<UI_Header>("Header").transform.SetParent(ui.transform);
+            new GameObject("Hud").AddComponent<bl_HudManager>().transform.SetParent(ui.transform);
             new GameObject("SoundData").AddComponent<SoundData>();
             ui.avatar = Part<UI_AvatarIcon>("Avatar");
             ui.avatar.icon = ui.avatar.gameObject.AddComponent<Image>();
@@ -299,6 +308,41 @@ namespace Game.Tests.Login
             Assert.False(VkApi.VkApiInstance.IsUserLoggedIn);
             Assert.False(Social.localUser.authenticated);
             Assert.Equal("emptyScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void PlayersLogOutAndInAgainInTurn()
+        {
+            // No daily reward on offer: each loaded garage opens the main menu, which waits for the login.
+            rewardOnOffer = false;
+            Garage();
+            Make<SocialController>().transform.SetParent(ui.transform);
+            LoginPlayFabGPSCustom screen = LoginScreen(true);
+            screen.transform.SetParent(ui.transform);
+            foreach (string nick in new[] { "ivan", "olga", "lev" })
+            {
+                PlayFabTitle.Account account = Account(nick, "secret");
+                if (PlayerData.isLogin)
+                {
+                    if (nick == "olga")
+                        MainMenu(); // after the first login, kept with the canvas
+                    screen.LogOut();
+                    Assert.False(PlayerData.isLogin || PhotonNetwork.connected);
+                    EngineHost.RunFrames(1);
+                    // The loading chain brings the garage back with the login form.
+                    EngineHost.LoadScene("Garage");
+                    EngineHost.RunFrames(110);
+                    Assert.True(screen.LoginPC.activeSelf);
+                }
+                screen.nickname.text = nick;
+                screen.password.text = "secret";
+                screen.LoginPlayfabPC();
+                EngineHost.RunFrames(2);
+                AssertLoggedIn(account);
+                Assert.True(PhotonNetwork.connected);
+                EngineHost.RunFrames(110);
+                Assert.False(ui.dialogs[2].activeSelf);
+            }
         }
 
         // ---------- job 3: the test account screen ----------
