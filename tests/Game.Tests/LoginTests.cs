@@ -325,7 +325,7 @@ namespace Game.Tests.Login
                 if (PlayerData.isLogin)
                 {
                     if (nick == "olga")
-                        MainMenu(); // after the first login, kept with the canvas
+                        MainMenu(); // made once, after the first login
                     screen.LogOut();
                     Assert.False(PlayerData.isLogin || PhotonNetwork.connected);
                     EngineHost.RunFrames(1);
