@@ -372,8 +372,8 @@ namespace Game.Tests.Shop
             Assert.Equal("Купон недействителен", message.text);
             Assert.Equal(good ? 5000 : 0, Balance("SC"));
             Assert.Equal(good ? 50 : 0, Balance("GC"));
-            Assert.Equal(good ? new[] { "BUGGY" } : new string[0], PlayerData.carData.Select(c => c.carCharacter[0]));
-            Assert.Equal(good, Account().Data.ContainsKey("car_1"));
+            Assert.Equal(good ? new[] { "UAZ", "BUGGY" } : new[] { "UAZ" }, PlayerData.carData.Select(c => c.carCharacter[0]));
+            Assert.Equal(good, Account().Data.ContainsKey("car_2"));
             Assert.Equal(good ? new[] { "Avatar_7" } : new string[0], PlayerData.inventory.Select(i => i.ItemId));
         }
 
