@@ -448,8 +448,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                     {
                         PhotonNetwork.RaiseEvent(eventCode_setState, 3, false, eventOptions_cache);
                     }
-                    // The master may get its own state event at once: a game it has just started is not ended in the same tick.
-                    else if (gameState == 3)
+                    if (gameState == 3)
                     {
                         endGame();
                     }

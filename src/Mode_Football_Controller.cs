@@ -420,13 +420,12 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     {
                         PhotonNetwork.RaiseEvent(eventCode_setState, 3, false, eventOptions_cache);
                     }
-                    // The master may get its own state event at once: a half it has just started is not ended in the same tick.
-                    else if (gameState == 3 && time < time_max)
+                    if (gameState == 3 && time < time_max)
                     {
                         PhotonNetwork.RaiseEvent(eventCode_endTime, time, false, eventOptions_cache);
                     }
 
-                    else if (gameState == 3 && time >= time_max)
+                    if (gameState == 3 && time >= time_max)
                     {
                         endGame();
                     }

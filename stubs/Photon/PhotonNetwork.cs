@@ -1,10 +1,11 @@
-// Stand-in for Photon PUN classic's PhotonNetwork: an in-memory server with one local player, no network.
-// Calls answer at once; callbacks (OnJoinedRoom, ...) go by name to every active MonoBehaviour, as PUN's
+// Stand-in for Photon PUN classic's PhotonNetwork: an in-memory server with one local player, no network;
+// the host part may put other players into rooms (AddPlayer). Calls answer at once, except the local
+// player's own RaiseEvent copy, which comes back on the next frame (PhotonHandler); callbacks (OnJoinedRoom, ...) go by name to every active MonoBehaviour, as PUN's
 // SendMonoMessage does. A room exists while the player is in it and then for RoomOptions.EmptyRoomTtl
-// (0 by default, as in PUN), so with one player JoinRoom / JoinRandomRoom find a room only if one was
-// created with an EmptyRoomTtl that has not run out; otherwise they fail with their callbacks.
-// In a room (or offline mode) the local player has actor number 1 and is the master client, unless the host
-// part sets MasterIsRemote (a player who joins a room whose master is elsewhere).
+// (0 by default, as in PUN) or while other players are in it; JoinRoom / JoinRandomRoom fail with their
+// callbacks when no such room is there. In a room (or offline mode) the local player has actor number 1 and
+// is the master client, unless the host part sets MasterIsRemote (a player who joins a room whose master is
+// elsewhere); the players the host puts in a room get 2, 3, ...
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -86,11 +87,19 @@ public static class PhotonNetwork
 
     public static PhotonPlayer[] playerList
     {
-        get { return currentRoom != null ? new PhotonPlayer[] { player } : new PhotonPlayer[0]; }
+        get
+        {
+            List<PhotonPlayer> all = new List<PhotonPlayer>(otherPlayers);
+            if (currentRoom != null)
+            {
+                all.Insert(0, player);
+            }
+            return all.ToArray();
+        }
     }
 
-    /// <summary>Always empty: there are no remote players.</summary>
-    public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
+    /// <summary>The players the host part put in the current room.</summary>
+    public static PhotonPlayer[] otherPlayers { get { return currentRoom != null ? currentRoom.others.ToArray() : new PhotonPlayer[0]; } }
 
     public static string playerName
     {
@@ -376,7 +385,7 @@ public static class PhotonNetwork
     {
         lobby = false;
         currentRoom = r;
-        r.PlayerCount = 1;
+        r.PlayerCount = r.others.Count + 1;
         r.closesAt = float.MaxValue;
         player.ID = 1;
         if (created)
@@ -430,12 +439,14 @@ public static class PhotonNetwork
         Room left = currentRoom;
         currentRoom = null;
         player.ID = -1;
-        left.PlayerCount = 0;
-        if (left.emptyRoomTtl > 0)
+        PhotonHandler.Clear();
+        left.PlayerCount = left.others.Count;
+        // Players who stay keep the room open.
+        if (left.PlayerCount == 0 && left.emptyRoomTtl > 0)
         {
             left.closesAt = Time.time + left.emptyRoomTtl / 1000f;
         }
-        else if (serverRooms.ContainsKey(left.Name) && serverRooms[left.Name] == left)
+        else if (left.PlayerCount == 0 && serverRooms.ContainsKey(left.Name) && serverRooms[left.Name] == left)
         {
             serverRooms.Remove(left.Name);
         }
@@ -462,18 +473,53 @@ public static class PhotonNetwork
         player.SetCustomProperties(customProperties);
     }
 
-    /// <summary>Answers at once: the local player's own id is online (in its room, if any); every other id is offline.</summary>
+    /// <summary>Host side: another player enters the room of that name (made open and visible when the server has
+    /// none); in the local player's room OnPhotonPlayerConnected is sent.</summary>
+    public static PhotonPlayer AddPlayer(string roomName, string nickName, string userId, Hashtable customProperties)
+    {
+        PurgeRooms();
+        Room r = currentRoom;
+        if (r == null || r.Name != roomName)
+        {
+            if (!serverRooms.TryGetValue(roomName, out r))
+            {
+                r = serverRooms[roomName] = new Room(roomName, null);
+            }
+        }
+        PhotonPlayer other = new PhotonPlayer(false, r.others.Count + 2, nickName);
+        other.UserId = userId;
+        PhotonPlayer.Merge(other.CustomProperties, customProperties);
+        r.others.Add(other);
+        r.PlayerCount++;
+        if (r == currentRoom)
+        {
+            SendMonoMessage("OnPhotonPlayerConnected", other);
+        }
+        return other;
+    }
+
+    /// <summary>Answers at once: the local player's id and the ids of players in rooms are online, in their room.</summary>
     public static bool FindFriends(string[] friendsToFind)
     {
         if (!online || friendsToFind == null)
         {
             return false;
         }
+        PurgeRooms();
         List<FriendInfo> found = new List<FriendInfo>();
         foreach (string id in friendsToFind)
         {
             bool me = id == player.UserId;
-            found.Add(new FriendInfo { UserId = id, IsOnline = me, Room = me && currentRoom != null ? currentRoom.Name : string.Empty });
+            FriendInfo info = new FriendInfo { UserId = id, IsOnline = me, Room = me && currentRoom != null ? currentRoom.Name : string.Empty };
+            foreach (Room r in serverRooms.Values)
+            {
+                if (r.others.Exists(p => p.UserId == id))
+                {
+                    info.IsOnline = true;
+                    info.Room = r.Name;
+                }
+            }
+            found.Add(info);
         }
         Friends = found;
         SendMonoMessage("OnUpdatedFriendList");
@@ -551,8 +597,8 @@ public static class PhotonNetwork
         view.instantiationData = data;
     }
 
-    /// <summary>Delivers to OnEventCall when the receivers include the local player (All, MasterClient, or
-    /// TargetActors listing its actor number; not Others), and keeps in EventsToOthers what goes to other
+    /// <summary>Delivers to OnEventCall on the next frame when the receivers include the local player (All,
+    /// MasterClient, or TargetActors listing its actor number; not Others), and keeps in EventsToOthers what goes to other
     /// players. Only in a room, for event codes below 200.</summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
@@ -571,9 +617,16 @@ public static class PhotonNetwork
         {
             EventsToOthers.Add(new KeyValuePair<byte, object>(eventCode, eventContent));
         }
-        if (toMe && OnEventCall != null)
+        if (toMe)
         {
-            OnEventCall(eventCode, eventContent, player.ID);
+            int sender = player.ID;
+            PhotonHandler.Post(() =>
+            {
+                if (OnEventCall != null)
+                {
+                    OnEventCall(eventCode, eventContent, sender);
+                }
+            });
         }
         return true;
     }

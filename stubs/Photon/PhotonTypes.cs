@@ -135,6 +135,9 @@ public class RoomInfo
 
 public class Room : RoomInfo
 {
+    /// <summary>The players other than the local one, put here by the host part.</summary>
+    internal readonly List<PhotonPlayer> others = new List<PhotonPlayer>();
+
     internal Room(string name, RoomOptions options) : base(name, options)
     {
     }
@@ -246,11 +249,11 @@ public class PhotonPlayer
         }
     }
 
-    /// <summary>The player with that actor number: only the local player exists, while it has one (in a room or offline).</summary>
+    /// <summary>The player in the room with that actor number (the local player also offline).</summary>
     public static PhotonPlayer Find(int ID)
     {
         PhotonPlayer local = PhotonNetwork.player;
-        return ID > 0 && local.ID == ID ? local : null;
+        return ID > 0 && local.ID == ID ? local : Array.Find(PhotonNetwork.otherPlayers, p => p.ID == ID);
     }
 
     internal static void Merge(Hashtable target, Hashtable changes)

@@ -146,13 +146,15 @@ namespace Game.Tests.BgQuests
 
         public static void Sec(float s) { EngineHost.RunFrames(Mathf.RoundToInt(s / 0.1f), 0.1f); }
 
-        /// <summary>An event of the room, as the master client sends it to everybody.</summary>
+        /// <summary>An event of the room, as the master client sends it to everybody; it is back the next frame.</summary>
         public static void Raise(byte code, object content)
         {
             PhotonNetwork.RaiseEvent(code, content, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(1);
         }
 
-        public void Enter(Component trigger) { trigger.gameObject.SendMessage("OnTriggerEnter", carCol); }
+        /// <summary>The car enters the trigger; its event and the master's answer come back in two frames.</summary>
+        public void Enter(Component trigger) { trigger.gameObject.SendMessage("OnTriggerEnter", carCol); EngineHost.RunFrames(2); }
 
         /// <summary>The other player's scores, as its setStat RPC brings them.</summary>
         public void TheirStat(float jump = 0, float distance = 0, int damage = 0)

@@ -93,6 +93,13 @@ namespace Game.Tests
             return c;
         }
 
+        /// <summary>Another player enters the Photon room, with the game's player properties.</summary>
+        public static PhotonPlayer PutPlayer(string room, string playfabID, string name)
+        {
+            ExitGames.Client.Photon.Hashtable p = new ExitGames.Client.Photon.Hashtable { { "PlayfabID", playfabID }, { "DisplayName", name }, { "Avatar", "0" } };
+            return PhotonNetwork.AddPlayer(room, playfabID, playfabID, p);
+        }
+
         /// <summary>A new object with the component added, as a scene would hold it.</summary>
         protected static T Make<T>(string name = null) where T : Component
         {

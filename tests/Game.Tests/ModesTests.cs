@@ -192,14 +192,11 @@ namespace Game.Tests.Modes
             return car;
         }
 
-        /// <summary>PUN tells the master that a rival joined the room.</summary>
-        void RivalJoins()
+        /// <summary>A rival joins the room; the master adds it and starts the countdown (its events are back in two frames).</summary>
+        static void RivalJoins()
         {
-            PhotonPlayer rival = new PhotonPlayer(false, 2, "rival");
-            rival.CustomProperties["PlayfabID"] = "rival";
-            rival.CustomProperties["DisplayName"] = "Rival";
-            rival.CustomProperties["Avatar"] = "0";
-            myCar.SendMessage("OnPhotonPlayerConnected", rival);
+            PutPlayer(PhotonNetwork.room.Name, "rival", "Rival");
+            EngineHost.RunFrames(2);
         }
 
         /// <summary>An event from the rival's client (actor 2).</summary>
@@ -269,6 +266,7 @@ namespace Game.Tests.Modes
             Assert.Equal(750, damage.currentHealth);
             Assert.Equal(0.75f, stat.health.localScale.x);
             FromRival(85, new[] { "rival", me.PlayFabId, "rival", "80" });
+            EngineHost.RunFrames(1);
             Assert.True(damage.bangEffect.activeSelf);
             Assert.False(myCar.GetComponent<RCC_CarControllerV3>().canControl);
             Assert.Equal(1, derby.getPlayer("rival").score);
@@ -400,9 +398,11 @@ namespace Game.Tests.Modes
             Assert.Equal("rival", ball.GetComponent<Mode_Football_Ball>().playerID);
             Assert.NotEqual(Vector3.zero, ball.GetComponent<Rigidbody>().velocity);
             ball.SendMessage("OnTriggerEnter", goals[1]);
+            EngineHost.RunFrames(1);
             Assert.Equal("1", stat.score_red.text);
             Assert.True(lobby.panelGoal.activeSelf && lobby.panelGoal_red.activeSelf);
             ball.SendMessage("OnTriggerEnter", goals[1]);
+            EngineHost.RunFrames(1);
             Assert.Equal("1", stat.score_red.text);
             myCar.transform.position = new Vector3(40, 0, 40);
             EngineHost.RunFrames(3, Sec);
@@ -413,10 +413,12 @@ namespace Game.Tests.Modes
             // I touch the ball and put it in my own goal, then in the rival's.
             ball.SendMessage("OnCollisionEnter", new Collision(myCar.GetComponent<BoxCollider>(), Vector3.zero));
             ball.SendMessage("OnTriggerEnter", goals[1]);
+            EngineHost.RunFrames(1);
             Assert.True(lobby.panelAutoGoal.activeSelf);
             Assert.Equal("2", stat.score_red.text);
             EngineHost.RunFrames(3, Sec);
             ball.SendMessage("OnTriggerEnter", goals[2]);
+            EngineHost.RunFrames(1);
             Assert.Equal("1", stat.score_blue.text);
             EngineHost.RunFrames(3, Sec);
 

@@ -369,6 +369,7 @@ namespace Game.Tests.Rooms
 
             chat.labelForSend.text = "Поехали";
             chat.sendMsg();
+            EngineHost.RunFrames(1);
 
             Assert.Equal(1, chat.msgPrefabParent.childCount);
             Assert.Equal("Поехали", chat.msgPrefabParent.GetChild(0).GetComponent<UI_Chat_Msg>().text_msg.text);
@@ -377,10 +378,13 @@ namespace Game.Tests.Rooms
             Assert.Equal(string.Empty, chat.labelForSend.GetComponent<InputField>().text);
             Assert.False(chat.noLabel.activeSelf);
 
-            EngineHost.Log.Clear();
             chat.playersMenu[0].GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_получаемСтатистику"), ui.dialogs[0].GetComponentInChildren<Text>().text);
+            EngineHost.RunFrames(1);
+            Assert.True(ui.dialogs[0].activeSelf);
+            EngineHost.RunFrames(1);
 
-            Assert.Single(EngineHost.Log, l => l.Contains("openDialog dialogName: Message"));
+            Assert.False(ui.dialogs[0].activeSelf);
             Assert.True(chat.infoWindow.gameObject.activeSelf);
             Assert.Equal("Rider", chat.infoWindow.text_name.text);
             Assert.EndsWith(" 4", chat.infoWindow.text_wins.text);
