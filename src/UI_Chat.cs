@@ -176,6 +176,7 @@ public class UI_Chat : MonoBehaviour
         }
 
         timerlickInfo = 15f;
+        isTimerClickInfo = true;
         isClickOnPlayer = true;
         clickOnPlayerID = playfabID;
         getPlayerInfo(clickOnPlayerID);

@@ -414,6 +414,24 @@ namespace Game.Tests.Rooms
             Assert.True(chat.infoWindow.friendLabel.activeSelf);
         }
 
+        [Fact]
+        public void AskingAPlayerWhoNeverAnswersAlertsAfterFifteenSecondsThatHeLeft()
+        {
+            Stage();
+            OpenWorld();
+            GameObject pal = new GameObject("Pal");
+            pal.tag = "PlayerAvatar";
+            pal.AddComponent<CarInnerCharacteristics>().playfabID = "pal";
+            ui.openWindow("Chat");
+
+            UI_Chat.instance.playersMenu[1].GetComponent<Button>().onClick.Invoke();
+            EngineHost.RunFrames(14, 1f);
+            Text message = ui.dialogs[0].GetComponentInChildren<Text>();
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_получаемСтатистику"), message.text);
+            EngineHost.RunFrames(2, 1f);
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_этотИгрокВышел"), message.text);
+        }
+
         // ---- 6. friends ----
 
         [Fact]
