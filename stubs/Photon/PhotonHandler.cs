@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN classic's PhotonHandler: the "PhotonMono" object whose Update dispatches what
-// came from the server. Here that is the local player's own RaiseEvent copies, which the server echoes:
-// an event raised in a frame reaches OnEventCall in the next one.
+// came from the server. Here that is the local player's own RaiseEvent copies, which the server echoes, and
+// the FindFriends answer: what is sent in a frame comes back in the next one.
 using System.Collections.Generic;
 using UnityEngine;
 

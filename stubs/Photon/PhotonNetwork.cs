@@ -1,9 +1,10 @@
 // Stand-in for Photon PUN classic's PhotonNetwork: an in-memory server with one local player, no network;
 // the host part may put other players into rooms (AddPlayer). Calls answer at once, except the local
-// player's own RaiseEvent copy, which comes back on the next frame (PhotonHandler); callbacks (OnJoinedRoom, ...) go by name to every active MonoBehaviour, as PUN's
-// SendMonoMessage does. A room exists while the player is in it and then for RoomOptions.EmptyRoomTtl
-// (0 by default, as in PUN) or while other players are in it; JoinRoom / JoinRandomRoom fail with their
-// callbacks when no such room is there. In a room (or offline mode) the local player has actor number 1 and
+// player's own RaiseEvent copy and the FindFriends answer, which come on the next frame (PhotonHandler);
+// callbacks (OnJoinedRoom, ...) go by name to every active MonoBehaviour, as PUN's SendMonoMessage does.
+// A room exists while the player is in it and then for RoomOptions.EmptyRoomTtl (0 by default, as in PUN)
+// or while other players are in it; JoinRoom / JoinRandomRoom fail with their callbacks when no such room
+// is there. In a room (or offline mode) the local player has actor number 1 and
 // is the master client, unless the host part sets MasterIsRemote (a player who joins a room whose master is
 // elsewhere); the players the host puts in a room get 2, 3, ...
 using System;
@@ -498,7 +499,8 @@ public static class PhotonNetwork
         return other;
     }
 
-    /// <summary>Answers at once: the local player's id and the ids of players in rooms are online, in their room.</summary>
+    /// <summary>Answers on the next frame, as the server does: the local player's id and the ids of players in rooms
+    /// are online, in their room.</summary>
     public static bool FindFriends(string[] friendsToFind)
     {
         if (!online || friendsToFind == null)
@@ -521,8 +523,11 @@ public static class PhotonNetwork
             }
             found.Add(info);
         }
-        Friends = found;
-        SendMonoMessage("OnUpdatedFriendList");
+        PhotonHandler.Post(() =>
+        {
+            Friends = found;
+            SendMonoMessage("OnUpdatedFriendList");
+        });
         return true;
     }
 

@@ -435,34 +435,36 @@ namespace Game.Tests.Rooms
         // ---- 6. friends ----
 
         [Fact]
-        public void FriendsListShowsAnOfflineFriendAndConnectingJoinsTheFriendsRoom()
+        public void FriendsListShowsWhoIsOnlineConnectsToTheFriendsRoomAndAddsAStrangerMetThere()
         {
             Stage();
-            PlayFabTitle.Account pal = PlayFabTitle.CreateAccount("pal", "pw");
+            PlayFabTitle.Account pal = PlayFabTitle.CreateAccount("pal", "pw"), mia = PlayFabTitle.CreateAccount("mia", "pw"), lev = PlayFabTitle.CreateAccount("lev", "pw");
             pal.DisplayName = "Pal";
-            me.Friends.Add(pal.PlayFabId);
+            mia.DisplayName = "Mia";
+            me.Friends.AddRange(new[] { pal.PlayFabId, mia.PlayFabId });
             Connect();
-            account.gameObject.SetActive(false);
-            PhotonNetwork.CreateRoom("pals", new RoomOptions { EmptyRoomTtl = 60000, MaxPlayers = 20 }, null);
-            PhotonNetwork.LeaveRoom();
-            account.gameObject.SetActive(true);
-
+            PutPlayer("pals", pal.PlayFabId, "Pal");
+            PutPlayer("pals", lev.PlayFabId, "Lev");
             ui.openWindow("Friends");
-            account.getFriends();
-            EngineHost.RunFrames(1);
+            EngineHost.RunFrames(23, 1f);
 
             FriendsWindow friends = FriendsWindow.instance;
-            FriendsItem row = friends.friendListGO.Single().GetComponent<FriendsItem>();
-            Assert.Equal("Pal", row.friendName.text);
-            Assert.Equal(1, row.state);
-            Assert.True(row.state_Offline.activeSelf);
+            Func<string, FriendsItem> row = n => friends.friendListGO.Select(g => g.GetComponent<FriendsItem>()).Single(r => r.friendName.text == n);
+            Assert.Equal(2, friends.friendListGO.Count);
+            Assert.True(row("Mia").state_Offline.activeSelf);
+            Assert.True(row("Pal").state_ForConnect.activeSelf);
             Assert.False(friends.noPlayers.activeSelf);
-
-            friends.connectToFriend("pals");
-
+            row("Pal").btnConnect.onClick.Invoke();
             Assert.Equal("pals", PhotonNetwork.room.Name);
             EngineHost.RunFrames(1);
             Assert.Equal("scene_1", SceneManager.GetActiveScene().name);
+
+            ui.openWindow("Friends");
+            EngineHost.RunFrames(23, 1f);
+            Assert.Equal(3, friends.friendListGO.Count);
+            row("Lev").btnAdd.onClick.Invoke();
+            EngineHost.RunFrames(1);
+            Assert.Contains(lev.PlayFabId, me.Friends);
         }
 
         [Fact]
