@@ -45,6 +45,7 @@ namespace Game.Tests.BgQuests
             PlayerData.isTutorial = false;
             PhotonNetwork.ConnectUsingSettings("1");
             PhotonNetwork.CreateRoom("room");
+            EngineTest.PutPlayer("room", "other", "Other");
             Go("Localisation").AddComponent<SmartLocalization.Localisation>();
             Go("AccountManager").AddComponent<AccountManager>().login("bg", "secret");
             EngineHost.RunFrames(2);
@@ -190,6 +191,17 @@ namespace Game.Tests.BgQuests
             Assert.True(w.panel.gameObject.activeSelf);
             Assert.True(w.panel.type_3.activeSelf);
             Assert.Equal("ЗАВЕРШЕНО", w.panel.endText.text);
+            w.NoErrors();
+        }
+
+        [Fact]
+        public void WithAnotherPlayerInTheRoomTheMasterStartsTheHunt()
+        {
+            World w = new World();
+            Random.InitState(6); // the draw that picks the hunt
+            World.Sec(112);
+            Assert.Equal("Hunt_1", w.bg.currentQuest.id);
+            Assert.Equal(w.bg.currentQuest.title, w.panel.title.text);
             w.NoErrors();
         }
 
