@@ -45,6 +45,7 @@ namespace Game.Tests.BgQuests
             PlayerData.isTutorial = false;
             PhotonNetwork.ConnectUsingSettings("1");
             PhotonNetwork.CreateRoom("room");
+            EngineTest.PutPlayer("room", "other", "Other");
             Go("Localisation").AddComponent<SmartLocalization.Localisation>();
             Go("AccountManager").AddComponent<AccountManager>().login("bg", "secret");
             EngineHost.RunFrames(2);
@@ -146,13 +147,15 @@ namespace Game.Tests.BgQuests
 
         public static void Sec(float s) { EngineHost.RunFrames(Mathf.RoundToInt(s / 0.1f), 0.1f); }
 
-        /// <summary>An event of the room, as the master client sends it to everybody.</summary>
+        /// <summary>An event of the room, as the master client sends it to everybody; it is back the next frame.</summary>
         public static void Raise(byte code, object content)
         {
             PhotonNetwork.RaiseEvent(code, content, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(1);
         }
 
-        public void Enter(Component trigger) { trigger.gameObject.SendMessage("OnTriggerEnter", carCol); }
+        /// <summary>The car enters the trigger; its event and the master's answer come back in two frames.</summary>
+        public void Enter(Component trigger) { trigger.gameObject.SendMessage("OnTriggerEnter", carCol); EngineHost.RunFrames(2); }
 
         /// <summary>The other player's scores, as its setStat RPC brings them.</summary>
         public void TheirStat(float jump = 0, float distance = 0, int damage = 0)
@@ -188,6 +191,17 @@ namespace Game.Tests.BgQuests
             Assert.True(w.panel.gameObject.activeSelf);
             Assert.True(w.panel.type_3.activeSelf);
             Assert.Equal("ЗАВЕРШЕНО", w.panel.endText.text);
+            w.NoErrors();
+        }
+
+        [Fact]
+        public void WithAnotherPlayerInTheRoomTheMasterStartsTheHunt()
+        {
+            World w = new World();
+            Random.InitState(6); // the draw that picks the hunt
+            World.Sec(112);
+            Assert.Equal("Hunt_1", w.bg.currentQuest.id);
+            Assert.Equal(w.bg.currentQuest.title, w.panel.title.text);
             w.NoErrors();
         }
 

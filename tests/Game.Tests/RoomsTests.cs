@@ -386,6 +386,7 @@ namespace Game.Tests.Rooms
 
             chat.labelForSend.text = "Поехали";
             chat.sendMsg();
+            EngineHost.RunFrames(1);
 
             Assert.Equal(1, chat.msgPrefabParent.childCount);
             Assert.Equal("Поехали", chat.msgPrefabParent.GetChild(0).GetComponent<UI_Chat_Msg>().text_msg.text);
@@ -394,10 +395,13 @@ namespace Game.Tests.Rooms
             Assert.Equal(string.Empty, chat.labelForSend.GetComponent<InputField>().text);
             Assert.False(chat.noLabel.activeSelf);
 
-            EngineHost.Log.Clear();
             chat.playersMenu[0].GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_получаемСтатистику"), ui.dialogs[0].GetComponentInChildren<Text>().text);
+            EngineHost.RunFrames(1);
+            Assert.True(ui.dialogs[0].activeSelf);
+            EngineHost.RunFrames(1);
 
-            Assert.Single(EngineHost.Log, l => l.Contains("openDialog dialogName: Message"));
+            Assert.False(ui.dialogs[0].activeSelf);
             Assert.True(chat.infoWindow.gameObject.activeSelf);
             Assert.Equal("Rider", chat.infoWindow.text_name.text);
             Assert.EndsWith(" 4", chat.infoWindow.text_wins.text);
@@ -427,37 +431,57 @@ namespace Game.Tests.Rooms
             Assert.True(chat.infoWindow.friendLabel.activeSelf);
         }
 
+        [Fact]
+        public void AskingAPlayerWhoNeverAnswersAlertsAfterFifteenSecondsThatHeLeft()
+        {
+            Stage();
+            OpenWorld();
+            GameObject pal = new GameObject("Pal");
+            pal.tag = "PlayerAvatar";
+            pal.AddComponent<CarInnerCharacteristics>().playfabID = "pal";
+            ui.openWindow("Chat");
+
+            UI_Chat.instance.playersMenu[1].GetComponent<Button>().onClick.Invoke();
+            EngineHost.RunFrames(14, 1f);
+            Text message = ui.dialogs[0].GetComponentInChildren<Text>();
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_получаемСтатистику"), message.text);
+            EngineHost.RunFrames(2, 1f);
+            Assert.Equal(Localisation.instanceLocalisation.GetText("т_этотИгрокВышел"), message.text);
+        }
+
         // ---- 6. friends ----
 
         [Fact]
-        public void FriendsListShowsAnOfflineFriendAndConnectingJoinsTheFriendsRoom()
+        public void FriendsListShowsWhoIsOnlineConnectsToTheFriendsRoomAndAddsAStrangerMetThere()
         {
             Stage();
-            PlayFabTitle.Account pal = PlayFabTitle.CreateAccount("pal", "pw");
+            PlayFabTitle.Account pal = PlayFabTitle.CreateAccount("pal", "pw"), mia = PlayFabTitle.CreateAccount("mia", "pw"), lev = PlayFabTitle.CreateAccount("lev", "pw");
             pal.DisplayName = "Pal";
-            me.Friends.Add(pal.PlayFabId);
+            mia.DisplayName = "Mia";
+            me.Friends.AddRange(new[] { pal.PlayFabId, mia.PlayFabId });
             Connect();
-            account.gameObject.SetActive(false);
-            PhotonNetwork.CreateRoom("pals", new RoomOptions { EmptyRoomTtl = 60000, MaxPlayers = 20 }, null);
-            PhotonNetwork.LeaveRoom();
-            account.gameObject.SetActive(true);
-
+            PutPlayer("pals", pal.PlayFabId, "Pal");
+            PutPlayer("pals", lev.PlayFabId, "Lev");
             ui.openWindow("Friends");
-            account.getFriends();
-            EngineHost.RunFrames(1);
+            EngineHost.RunFrames(23, 1f);
 
             FriendsWindow friends = FriendsWindow.instance;
-            FriendsItem row = friends.friendListGO.Single().GetComponent<FriendsItem>();
-            Assert.Equal("Pal", row.friendName.text);
-            Assert.Equal(1, row.state);
-            Assert.True(row.state_Offline.activeSelf);
+            Func<string, FriendsItem> row = n => friends.friendListGO.Select(g => g.GetComponent<FriendsItem>()).Single(r => r.friendName.text == n);
+            Assert.Equal(2, friends.friendListGO.Count);
+            Assert.True(row("Mia").state_Offline.activeSelf);
+            Assert.True(row("Pal").state_ForConnect.activeSelf);
             Assert.False(friends.noPlayers.activeSelf);
-
-            friends.connectToFriend("pals");
-
+            row("Pal").btnConnect.onClick.Invoke();
             Assert.Equal("pals", PhotonNetwork.room.Name);
             EngineHost.RunFrames(1);
             Assert.Equal("scene_1", SceneManager.GetActiveScene().name);
+
+            ui.openWindow("Friends");
+            EngineHost.RunFrames(23, 1f);
+            Assert.Equal(3, friends.friendListGO.Count);
+            row("Lev").btnAdd.onClick.Invoke();
+            EngineHost.RunFrames(1);
+            Assert.Contains(lev.PlayFabId, me.Friends);
         }
 
         [Fact]
