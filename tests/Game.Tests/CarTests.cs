@@ -438,34 +438,6 @@ namespace Game.Tests.Car
             Assert.Contains(EngineHost.Log, l => l.Contains("typeMessage: 8"));
         }
 
-        // Job 6: the winch picks a point, reels the car toward it, holds it on stop, lets go on
-        // cancel.
-        [Fact]
-        public void WinchPullsTowardTheTargetHoldsAndReleases()
-        {
-            Car me = MakeCar("me", true);
-            Transform hook;
-            WinchUI ui = MakeWinch(me, out hook);
-            Winch winch = me.go.GetComponent<Winch>();
-            GameObject buttons = Get(ui, "_controllButtons"), start = Get(ui, "_winchButton");
-            EngineHost.RunFrames(1);
-
-            ui.OnTargetSelect(new Vector3(0, 0, 20));
-            EngineHost.RunFrames(10);
-            Assert.Equal(new Vector3(0, 0, 20), hook.position);
-            Assert.True(winch.winchPoint.ropeGo.activeSelf && buttons.activeSelf);
-            Assert.True(me.go.GetComponent<Rigidbody>().velocity.z > 0);
-
-            ui.OnReelStop();
-            Assert.NotNull(me.go.GetComponent<ConfigurableJoint>());
-            ui.OnCancel();
-            EngineHost.RunFrames(1);
-            Assert.Null(winch.Target);
-            Assert.Null(me.go.GetComponent<ConfigurableJoint>());
-            Assert.False(winch.winchPoint.ropeGo.activeSelf || buttons.activeSelf);
-            Assert.True(start.activeSelf);
-        }
-
         /// <summary>The car's winch and the HUD's winch buttons and error labels.</summary>
         private static WinchUI MakeWinch(Car me, out Transform hook)
         {
@@ -487,13 +459,16 @@ namespace Game.Tests.Car
         }
 
         // Job 6: the winch button, then a right click: a rock beyond the rope's reach shows the
-        // distance error; within reach the hook goes to the point clicked on the rock.
+        // distance error, a car the car error; within reach the hook goes to the point clicked on the rock and reels the
+        // car toward it, holds it on stop, lets go on cancel.
         [Fact]
-        public void TheWinchButtonThenARightClickHooksThePointUnderThePointer()
+        public void TheWinchButtonThenARightClickHooksThePointReelsHoldsAndReleases()
         {
             Car me = MakeCar("me", true);
             Transform hook;
             WinchUI ui = MakeWinch(me, out hook);
+            Winch winch = me.go.GetComponent<Winch>();
+            GameObject buttons = Get(ui, "_controllButtons"), start = Get(ui, "_winchButton");
             Camera cam = Make<Camera>("camera");
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 1, 0);
@@ -508,11 +483,29 @@ namespace Game.Tests.Car
             EngineHost.PressKey(KeyCode.Mouse1);
             EngineHost.RunFrames(1);
             Assert.True(Get(ui, "m_DistanceErrorUI").activeSelf);
-            rock.transform.position = new Vector3(0, 1, 20);
+            GameObject other = MakeCar("other", false).go;
+            other.transform.position = new Vector3(0, 1, 10);
             EngineHost.PressKey(KeyCode.Mouse1);
             EngineHost.RunFrames(1);
-            Assert.False(Get(ui, "m_DistanceErrorUI").activeSelf);
+            Assert.True(Get(ui, "m_CarErrorUI").activeSelf && !Get(ui, "m_DistanceErrorUI").activeSelf);
+            Assert.False(winch.winchPoint.ropeGo.activeSelf);
+            other.transform.position = new Vector3(0, 1, 300);
+            rock.transform.position = new Vector3(0, 1, 20);
+            EngineHost.PressKey(KeyCode.Mouse1);
+            EngineHost.RunFrames(10);
+            Assert.False(Get(ui, "m_DistanceErrorUI").activeSelf || Get(ui, "m_CarErrorUI").activeSelf);
             Assert.Equal(new Vector3(0, 1, 19), hook.position);
+            Assert.True(winch.winchPoint.ropeGo.activeSelf && buttons.activeSelf);
+            Assert.True(me.go.GetComponent<Rigidbody>().velocity.z > 0);
+
+            ui.OnReelStop();
+            Assert.NotNull(me.go.GetComponent<ConfigurableJoint>());
+            ui.OnCancel();
+            EngineHost.RunFrames(1);
+            Assert.Null(winch.Target);
+            Assert.Null(me.go.GetComponent<ConfigurableJoint>());
+            Assert.False(winch.winchPoint.ropeGo.activeSelf || buttons.activeSelf);
+            Assert.True(start.activeSelf);
         }
 
         // Job 7: far cars stop rendering and simulating, near ones come back; the plate shows the

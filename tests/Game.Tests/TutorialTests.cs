@@ -89,6 +89,8 @@ namespace Game.Tests.Tutorial
             s.winch = Obj("WinchUI").AddComponent<WinchUI>();
             Set(s.winch, "_controllButtons", Obj("winchControls", s.winch.gameObject, false));
             Set(s.winch, "_winchButton", Obj("winchButton", s.winch.gameObject));
+            Set(s.winch, "m_DistanceErrorUI", Obj("distanceError", s.winch.gameObject, false));
+            Set(s.winch, "m_CarErrorUI", Obj("carError", s.winch.gameObject, false));
 
             GameObject canvas = Obj("TutorialCanvas");
             UI_Tutorial ui = s.ui = canvas.AddComponent<UI_Tutorial>();
@@ -193,9 +195,15 @@ namespace Game.Tests.Tutorial
             Assert.Equal(19, ui.step);
             Assert.Equal(ui.spawnPoint_Winch.position, s.car.transform.position);
             ui.nextStep();
-            s.winch.OnTargetSelect(new Vector3(50, 0, 80));
-            Assert.Equal(21, ui.step);
-            s.winch.OnTargetSelect(new Vector3(50, 0, 80));
+            Camera cam = Obj("camera").AddComponent<Camera>();
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(50, 1, 50);
+            Obj("rock").AddComponent<BoxCollider>().transform.position = new Vector3(50, 1, 80);
+            EngineHost.SetPointer(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+            s.winch.ShowTargetsUI(); // the winch button, then a right click on the rock
+            EngineHost.RunFrames(30);
+            EngineHost.PressKey(KeyCode.Mouse1);
+            EngineHost.RunFrames(1);
             Assert.Equal(21, ui.step);
             EngineHost.RunFrames(240);
             Assert.Equal(21, ui.step);
