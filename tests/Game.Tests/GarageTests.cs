@@ -399,6 +399,14 @@ namespace Game.Tests.Garage
             colours[1].btnPreview.onClick.Invoke();
             Assert.Equal(Color.blue, Paint("UAZ").GetColor("_BaseColor"));
             Assert.Equal("Color_red", PlayerData.getCurrentCar().carCharacter[1]);
+            EngineHost.PressKey(KeyCode.Escape); // the phone's Back key: the car as saved, the start menu
+            EngineHost.RunFrames(1);
+            Assert.Equal(Color.red, Paint("UAZ").GetColor("_BaseColor"));
+            Assert.Empty(menu.path);
+            menu.setCategory("Main");
+            menu.setCategory("Outside");
+            menu.setCategory("Color");
+            colours = ListItems();
 
             colours[1].btnBuy.onClick.Invoke();
             EngineHost.RunFrames(1);
