@@ -520,7 +520,7 @@ namespace Game.Tests.Rooms
             Assert.False(social.rewarderFB.activeSelf);
             Assert.Equal(FB.LocalUser.Id, me.FacebookId);
             Assert.Equal("Local Player", fb.myName.text);
-            Assert.NotNull(fb.myPhoto.sprite);
+            Assert.Equal(FB.LocalUser.PictureUrl, fb.myPhoto.sprite.texture.name);
             Assert.Equal(new[] { pal.PlayFabId }, me.Friends);
             Assert.Equal(2, fb.countFriendFB);
             Assert.True(fb.isLogged);
@@ -565,7 +565,7 @@ namespace Game.Tests.Rooms
             Assert.Equal(1, vk.scrollAdapter.conternt.childCount);
             itemScroll row = vk.scrollAdapter.conternt.GetChild(0).GetComponent<itemScroll>();
             Assert.Equal("Lev", row.friend.first_name);
-            Assert.NotNull(row.image.texture);
+            Assert.Equal("https://vk.com/12.jpg", row.image.texture.name);
             Assert.True(vk.btn_LogOut.activeSelf);
             Assert.True(vk.panel_playerVK.activeSelf);
 
