@@ -342,6 +342,8 @@ namespace Game.Tests.Login
                 Assert.True(PhotonNetwork.connected);
                 EngineHost.RunFrames(110);
                 Assert.False(ui.dialogs[2].activeSelf);
+                Assert.Equal(new[] { "MainMenu" }, ui.windowsPath); // what waited for the login is open
+                Assert.Empty(ui.windowsForOpenAfterLoading);
             }
         }
 
