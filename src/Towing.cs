@@ -84,6 +84,8 @@ public class Towing : Photon.MonoBehaviour
                              if (PlayerData.PlayFabId == fromPlayer)  // отключение системы поиска
                 {
                     HelpMenu.instance.helpRequire.SetActive(false);
+                    // The towed player's unhook names the helper, so both cars are released.
+                    HelpMenu.instance.toPlayerPlayfabID = toPlayer;
                 }
             }
 

@@ -373,7 +373,6 @@ namespace Game.Tests.Car
             Assert.Equal(20f, other.rcc.maxspeed);
             Assert.True(menu.unhookButton.activeSelf);
 
-            menu.toPlayerPlayfabID = "other";
             menu.Unhook();
             EngineHost.RunFrames(1);
             Assert.False(hooked.isHook);
@@ -383,6 +382,27 @@ namespace Game.Tests.Car
             Assert.Equal(2000f, me.rcc.brakeTorque);
             Assert.Equal(2000f, other.rcc.brakeTorque);
         }
+        // Job 5, the towed player's side: our unhook button, once the helper has hooked our car,
+        // releases both cars.
+        [Fact]
+        public void TheTowedPlayersUnhookReleasesBothCars()
+        {
+            Car me = MakeCar("me", true);
+            Car other = MakeCar("other", false);
+            other.go.transform.position = new Vector3(0, 0, 6);
+            me.help.helpMenu = menu;
+            EngineHost.RunFrames(1);
+            other.towing.towToPlayer("me", "other"); // HelpMenu.TowingHelp on the helper's client
+            Assert.NotEmpty(other.towing.towLinks);
+            Assert.Equal(20f, me.rcc.maxspeed);
+
+            menu.Unhook();
+            EngineHost.RunFrames(1);
+            Assert.Empty(other.towing.towLinks);
+            Assert.Equal(220f, me.rcc.maxspeed);
+            Assert.Equal(220f, other.rcc.maxspeed);
+        }
+
         private static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
