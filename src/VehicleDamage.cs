@@ -89,10 +89,11 @@ public class VehicleDamage : Photon.MonoBehaviour
 		GetComponent<Rigidbody>().AddExplosionForce(force * hitForceK, hitPos, 10f);
 	}
 
-	// Unity hands a crash to the car's rigidbody; the part whose collider was hit judges the damage.
+	// Unity hands a crash to the car's rigidbody; the part whose collider was hit judges the damage
+	// (none in football, as hitPlayer).
 	void OnCollisionEnter(Collision col) {
 		DetachablePart part = col.contacts[0].thisCollider.GetComponent<DetachablePart>();
-		if (part) {
+		if (part && SceneManager.GetActiveScene().name != "football") {
 			part.TakeDamage(col);
 		}
 	}

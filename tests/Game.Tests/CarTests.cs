@@ -298,6 +298,19 @@ namespace Game.Tests.Car
             Assert.Equal(22, bg.stat_Damage);
         }
 
+        // Football only pushes cars (hitPlayer): a crash there damages neither the part nor the car.
+        [Fact]
+        public void ACrashInFootballDamagesNothing()
+        {
+            EngineHost.LoadScene("football");
+            Car me = MakeCar("me", true);
+            DetachablePart door = me.damage.detachableParts[0];
+            EngineHost.RunFrames(1);
+            me.go.SendMessage("OnCollisionEnter", new Collision(Obj("wall").AddComponent<BoxCollider>(), new Vector3(0, 0, 15), new ContactPoint(door.gameObject.AddComponent<BoxCollider>())));
+            Assert.Equal(100, door.currentHealth);
+            Assert.Equal(1000, me.damage.currentHealth);
+        }
+
         // Job 3: another player asks for fuel; driving up to them offers help; helping fills their
         // tank and counts the daily quest; cancelling clears the request.
         [Fact]
