@@ -127,10 +127,7 @@ public class AccountManager : MonoBehaviour
         // The windows asked for while logged out (UI_Controller.openWindow queues them) open now.
         if (UI_Controller.instance && UI_Controller.instance.isWaitForLoadScene)
         {
-            UI_Controller.instance.isWaitForLoadScene = false;
-            List<string> queued = UI_Controller.instance.windowsForOpenAfterLoading;
-            UI_Controller.instance.windowsForOpenAfterLoading = new List<string>();
-            queued.ForEach(UI_Controller.instance.openWindow);
+            UI_Controller.instance.openQueuedWindows();
         }
         if (AccountManager_UI.instance)
         {

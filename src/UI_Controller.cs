@@ -376,19 +376,7 @@ public class UI_Controller : MonoBehaviour
             }
             else
             {
-                isWaitForLoadScene = false;
-
-                // What was queued before the replay: before login, openWindow queues each again.
-                string[] queued = windowsForOpenAfterLoading.ToArray();
-                for (int i = 0; i < queued.Length; i++)
-                {
-                    openWindow(queued[i]);
-                }
-
-
-                // Cleared afterwards so that names queued during this load are not opened again
-                // after the next one.
-                windowsForOpenAfterLoading = new List<string>();
+                openQueuedWindows();
 
                 // While the daily reward claim button is showing, the main menu is not forced
                 // open, so the reward window stays in front.
@@ -594,6 +582,26 @@ public class UI_Controller : MonoBehaviour
             PhotonNetwork.JoinRandomRoom();
         }
 
+    }
+
+    /// <summary>
+    /// Opens, once each, the windows queued while a scene loaded or before login.
+    /// </summary>
+    public void openQueuedWindows()
+    {
+        isWaitForLoadScene = false;
+
+        // What was queued before the replay: before login, openWindow queues each again.
+        string[] queued = windowsForOpenAfterLoading.ToArray();
+        for (int i = 0; i < queued.Length; i++)
+        {
+            openWindow(queued[i]);
+        }
+
+
+        // Cleared afterwards so that names queued during this load are not opened again
+        // after the next one.
+        windowsForOpenAfterLoading = new List<string>();
     }
 
     public void openWindow(string windowName)
