@@ -391,6 +391,7 @@ public class UI_Controller : MonoBehaviour
                 transform.FindChild("Quest_HUD").gameObject.SetActive(false);
 
                 isSpawn = false;
+                CancelInvoke("spawn");
 
                 if (PlayerData.isTutorialPrev)
                 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using com.calroRix.VkUnityPlugin;
 using Facebook.Unity;
@@ -345,6 +346,66 @@ namespace Game.Tests.Login
                 Assert.Equal(new[] { "MainMenu" }, ui.windowsPath); // what waited for the login is open
                 Assert.Empty(ui.windowsForOpenAfterLoading);
             }
+        }
+
+        [Fact]
+        public void AfterLogOutAndANewLoginTheWorldSpawnsTheCurrentCar()
+        {
+            rewardOnOffer = false;
+            PlayerPrefs.SetString("isTutorial", "false");
+            EngineHost.BuildScenes.Insert(2, "scene_1");
+            EngineHost.SceneHooks["emptyScene"] = () => new GameObject("emptyScene").AddComponent<emptyScene>();
+            EngineHost.SceneHooks["LoadGame"] = () =>
+            {
+                AdviceOfLoading advice = Part<AdviceOfLoading>("AdviceOfLoading", false);
+                advice.cars = new Sprite[2];
+                advice.gameObject.SetActive(true);
+                new GameObject("LoadGarage").AddComponent<LoadGarage>();
+            };
+            EngineHost.SceneHooks["scene_1"] = () =>
+            {
+                RCC_PhotonDemo demo = Part<RCC_PhotonDemo>("PhotonDemo", false);
+                demo.spawnPoint = new GameObject("SpawnPoint").transform;
+                new GameObject("point0").transform.SetParent(demo.spawnPoint);
+                demo.spawnPoint.GetChild(0).position = new Vector3(10, 0, 5);
+                demo.gameObject.SetActive(true);
+            };
+            GameObject prefab = new GameObject("UAZ_Hunter");
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<RCC_CarControllerV3>();
+            Object.DontDestroyOnLoad(prefab);
+            EngineHost.RegisterResource("PhotonVehicles/UAZ_Hunter", prefab);
+            Garage();
+            Make<SocialController>().transform.SetParent(ui.transform);
+            Part<UI_SelectMode>("SelectMode").transform.SetParent(ui.transform);
+            UI_Connect.instance = Part<UI_Connect>("Connect", false); // the closed lobby window
+            UI_Connect.instance.transform.SetParent(ui.transform);
+            LoginPlayFabGPSCustom screen = LoginScreen(true);
+            screen.transform.SetParent(ui.transform);
+            PlayFabTitle.Account account = Account("ivan", "secret");
+            for (int login = 0; login < 2; login++)
+            {
+                if (login == 1)
+                {
+                    MainMenu();
+                    screen.LogOut();
+                    EngineHost.RunFrames(110);
+                    Assert.Equal("Garage", SceneManager.GetActiveScene().name);
+                }
+                screen.nickname.text = "ivan";
+                screen.password.text = "secret";
+                screen.LoginPlayfabPC();
+                EngineHost.RunFrames(2);
+            }
+            AssertLoggedIn(account);
+
+            Object.FindObjectOfType<UI_SelectMode>().click("OpenWorld");
+            EngineHost.RunFrames(60);
+
+            Assert.Equal("scene_1", SceneManager.GetActiveScene().name);
+            RCC_CarControllerV3 car = Object.FindObjectsOfType<RCC_CarControllerV3>().Single(c => c.name.StartsWith("UAZ_Hunter("));
+            Assert.Equal(new Vector3(10, 0, 5), car.transform.position);
+            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception"));
         }
 
         // ---------- job 3: the test account screen ----------
