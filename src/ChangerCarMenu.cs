@@ -162,8 +162,17 @@ public class ChangerCarMenu : MonoBehaviour
         buyCarForBucksButton.bucksPrice.text = currentCar.GetComponent<CarSpecifications>().priceForBucks.ToString();
     }
 
+    /// <summary>
+    /// On leaving the list, the selected car goes back to the garage spot with the tag and the
+    /// camera, whatever car was shown. While the scene is torn down, the menu, a car or the camera
+    /// may already be gone, and nothing is moved.
+    /// </summary>
     void OnDisable()
     {
-
+        if (initMainMenu && initMainMenu.cars.TrueForAll(car => car) && Camera.main)
+        {
+            initMainMenu.PlaceCars();
+            GetCurrentCar();
+        }
     }
 }

@@ -52,7 +52,8 @@ public class NodeNavigationMenu : MonoBehaviour {
 
     public void GoToOtherMenu()
     {
-        otherMenu.SetActive(true);
+        // This node closes first, so the other node's OnEnable sees what closing it set up.
         gameObject.SetActive(false);
+        otherMenu.SetActive(true);
     }
 }

@@ -305,6 +305,56 @@ namespace Game.Tests.MainMenu
             Assert.Equal(new[] { "Niva" }, k.cars.Where(c => c.go.transform.position == new Vector3(0, 2, 0)).Select(c => c.spec.carName));
         }
 
+        // Job 2, leaving: Back on a truck the player does not own puts the selected car back in the
+        // spot, and the main node and the tiles work on it; a car selected in the list stays.
+        [Fact]
+        public void LeavingTheCarListOnAnUnboughtCarKeepsTheSelectedOne()
+        {
+            Label("Title").gameObject.tag = "TitleMenu";
+            GameObject backGo = Obj("Back");
+            backGo.tag = "BackButton";
+            BackButton back = backGo.AddComponent<BackButton>();
+            Carousel k = MakeCarousel("UAZ_Hunter", "Niva", "Kamaz_6520");
+            k.cars[2].spec.typeCar = CarSpecifications.TypeCar.Truck;
+            NodeNavigationMenu main = NodeMenu("Гараж", k.changer.gameObject, true);
+            MainNode mainNode = main.gameObject.AddComponent<MainNode>();
+            mainNode.nameCar = Label("carName", main.gameObject);
+            NavigationMenu trailer = Item("Прицеп", main.gameObject, Obj("TrailerMenu", null, false), NavigationMenu.TypeCar.Truck);
+            k.changer.gameObject.SetActive(false);
+            NodeNavigationMenu list = k.changer.gameObject.AddComponent<NodeNavigationMenu>();
+            list.otherMenu = main.gameObject;
+            list.isRootNode = true;
+            list.allChildrenNavigationMenu = new List<NavigationMenu>();
+            k.changer.gameObject.SetActive(true);
+            DisksProductUI disk = Tile<DisksProductUI>("disk_2", 300, false);
+            EngineHost.RunFrames(1);
+
+            k.changer.ChangeCar(-1);
+            Press(back);
+
+            Assert.False(k.changer.gameObject.activeSelf);
+            Assert.Equal(new Vector3(0, 2, 0), k.cars[0].go.transform.position);
+            Assert.Same(k.cars[0].go.transform, k.camera.target);
+            Assert.Equal("UAZ_Hunter", mainNode.nameCar.text);
+            Assert.False(trailer.gameObject.activeSelf);
+            Click(disk.buyButton);
+            Assert.Equal(8700, GameManager.instance.Bucks);
+            Assert.Equal("disk_2", FPlayerPrefs.GetString("UAZ_Hunter_CurrentDisk", ""));
+            Assert.Equal(0, FPlayerPrefs.GetInt("Kamaz_6520_disk_2", 0));
+
+            Press(back);
+            k.changer.ChangeCar(1);
+            Press(k.changer.buyCarForGoldButton);
+            Press(back);
+            Assert.Equal(new Vector3(0, 2, 0), k.cars[1].go.transform.position);
+            Assert.Equal("Niva", mainNode.nameCar.text);
+
+            // Leaving the garage scene with the list open tears it down after the cars.
+            Press(back);
+            EngineHost.LoadScene("City");
+            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception"));
+        }
+
         /// <summary>A shop tile as the scene holds it; its Awake runs when it is activated.</summary>
         private static T Tile<T>(string nameProduct, int price, bool forGold, Action<T> inspector = null) where T : ProductUI
         {
