@@ -365,9 +365,8 @@ namespace Game.Tests.Login
             EngineHost.SceneHooks["scene_1"] = () =>
             {
                 RCC_PhotonDemo demo = Part<RCC_PhotonDemo>("PhotonDemo", false);
-                demo.spawnPoint = new GameObject("SpawnPoint").transform;
-                new GameObject("point0").transform.SetParent(demo.spawnPoint);
-                demo.spawnPoint.GetChild(0).position = new Vector3(10, 0, 5);
+                demo.spawnPoint = Child(null, "SpawnPoint").transform;
+                Child(demo.spawnPoint, "point0").transform.position = new Vector3(10, 0, 5);
                 demo.gameObject.SetActive(true);
             };
             GameObject prefab = new GameObject("UAZ_Hunter");
