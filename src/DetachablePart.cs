@@ -357,10 +357,13 @@ public class DetachablePart : Photon.MonoBehaviour
 
     /// <summary>
     /// Swaps the base model for the damaged one and shows the hinged duplicate in place of this
-    /// object. Passing true leaves the duplicate hidden.
+    /// object. Passing true leaves the duplicate hidden. A part with no damaged model keeps its
+    /// base model, as TakeDamage leaves it.
     /// </summary>
     public void detachablePartDamaged(bool destroyDuplicateGO = false)
     {
+        if (!destroyedGameObject)
+            return;
         baseGameObject.SetActive(false);
         destroyedGameObject.SetActive(true);
         if (!destroyDuplicateGO && duplicateGO)
@@ -507,7 +510,9 @@ public class DetachablePart : Photon.MonoBehaviour
             }
             detachablePartDamaged();
         }
-        else if (_currentHealth <= 0)
+        // The owner's TakeDamage and destroy routine both send a loss, so a part already lost is
+        // left as it is.
+        else if (_currentHealth <= 0 && condition != "Destroyed")
         {
             if (isStartGame)
             {                

@@ -39,13 +39,17 @@ public class Kuzov : MonoBehaviour {
     {
         if (meshRenderer)
         {
-            for(int i = 0; i < meshRenderer.materials.Length; i++)
+            // materials hands out a copy of the array, of instances named "kuzov (Instance)"; the
+            // copy is assigned back.
+            Material[] materials = meshRenderer.materials;
+            for(int i = 0; i < materials.Length; i++)
             {
-                if(meshRenderer.materials[i].name == "kuzov")
+                if(materials[i].name.Replace(" (Instance)", "") == "kuzov")
                 {
-                    meshRenderer.materials[i] = mat_;
+                    materials[i] = mat_;
                 }
             }
+            meshRenderer.materials = materials;
         }
     }
 }

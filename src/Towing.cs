@@ -184,14 +184,15 @@ public class Towing : Photon.MonoBehaviour
 
             // Link 0 is tied to this car and every other link to the one before it. The link at
             // index (int)dist.magnitude, which is the last one, also gets a joint on the towed car
-            // that is anchored at that car's chosen tow point.
-            if (i == 0)
+            // that is anchored at that car's chosen tow point; a single link (under one unit) is
+            // both.
+            if (i == 0 && i != (int)dist.magnitude)
                 joint.connectedBody = GetComponent<Rigidbody>();
             else if (i > 0 && i != (int)dist.magnitude)
                 joint.connectedBody = towLinks[i - 1].GetComponent<Rigidbody>();
             else
             {
-                joint.connectedBody = towLinks[i - 1].GetComponent<Rigidbody>();
+                joint.connectedBody = i == 0 ? GetComponent<Rigidbody>() : towLinks[i - 1].GetComponent<Rigidbody>();
                 var jointSlave = towDetector.GetComponent<TowDetector>()
                     .connectedBody.AddComponent<ConfigurableJoint>();
                 jointSlave.xMotion = ConfigurableJointMotion.Locked;

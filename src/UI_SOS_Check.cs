@@ -92,11 +92,11 @@ public class UI_SOS_Check : MonoBehaviour {
     {
         Debug.LogError("check()");
         dist = Vector3.Distance (pos_prev, player.position);
-        // Pedal use while staying within dist_min counts as stuck. Message 7 announces it and
+        // Pedal use while staying within dist_min counts as stuck. Message 7 announces it once and
         // message 8 withdraws it.
         if (dist <= dist_min) {
 
-            viewSos ();
+            if (!isCheckHide) viewSos ();
         }
         else
         {

@@ -454,9 +454,11 @@ public class VehicleDamage : Photon.MonoBehaviour
 	[PunRPC]
 	public void SynchronizeVehicleDamageRPC(int _currentHealth) {
 		
-		foreach (var item in detachableParts) {
-			photonView.RPC("SynchronizeDetachablePartRPC",PhotonTargets.All,item.name,item.currentHealth,true);
-		}
+		// Only the owner holds the parts' true health; the others' copies are stale.
+		if (photonView.isMine)
+			foreach (var item in detachableParts) {
+				photonView.RPC("SynchronizeDetachablePartRPC",PhotonTargets.All,item.name,item.currentHealth,true);
+			}
 		
 		if (!GetComponent<PhotonView>().isMine) {
 			currentHealth = _currentHealth;

@@ -311,6 +311,46 @@ namespace Game.Tests.Car
             Assert.Equal(1000, me.damage.currentHealth);
         }
 
+        // Job 2 on another player's client: the owner's part RPCs show a hit on a part with a
+        // damaged model, leave one without it whole, drop one loose copy of a lost part (the owner
+        // sends the loss twice); the owner's health answer keeps them, as this client sends none.
+        [Fact]
+        public void AnotherPlayersPartsFollowTheOwnersRpcs()
+        {
+            Car other = MakeCar("other", false);
+            PhotonView view = other.go.GetComponent<PhotonView>();
+            view.ownerId = 2;
+            DetachablePart door = other.damage.detachableParts[0], hood = Part(other.go, "hood");
+            hood.destroyedGameObject = null;
+            other.damage.detachableParts.Add(hood);
+            EngineHost.RunFrames(1);
+            view.RPC("SynchronizeDetachablePartRPC", PhotonTargets.All, "door", 60, false);
+            view.RPC("SynchronizeDetachablePartRPC", PhotonTargets.All, "hood", 60, false);
+            Assert.Equal("Damaged", door.condition);
+            Assert.True(hood.baseGameObject.activeSelf && hood.condition == "Normal");
+
+            view.RPC("SynchronizeVehicleDamageRPC", PhotonTargets.All, 880);
+            Assert.Equal("Damaged", door.condition);
+            Assert.Equal(880, other.damage.currentHealth);
+
+            view.RPC("SynchronizeDetachablePartRPC", PhotonTargets.All, "hood", 0, false);
+            view.RPC("SynchronizeDetachablePartRPC", PhotonTargets.All, "hood", 0, false);
+            Assert.Single(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), g => g.GetComponent<DestroyObjectAfterSpawn>());
+        }
+
+        // A body part's SetChar puts the paint into its "kuzov" slots.
+        [Fact]
+        public void TheBodyPartTakesThePaintInItsBodySlot()
+        {
+            Kuzov body = Obj("body").AddComponent<Kuzov>();
+            body.meshRenderer = body.gameObject.AddComponent<MeshRenderer>();
+            Material glass = new Material { name = "glass" }, paint = new Material { name = "red" };
+            body.meshRenderer.sharedMaterials = new[] { glass, new Material { name = "kuzov" } };
+            body.SetChar(paint, Color.red, 0, 0, null, null, null, null);
+            Assert.Same(paint, body.meshRenderer.sharedMaterials[1]);
+            Assert.NotSame(paint, body.meshRenderer.sharedMaterials[0]);
+        }
+
         // Job 3: another player asks for fuel; driving up to them offers help; helping fills their
         // tank and counts the daily quest; cancelling clears the request.
         [Fact]
@@ -362,14 +402,12 @@ namespace Game.Tests.Car
             Assert.Equal(500, PlayerData.money);
         }
 
-        // Job 5: a player asks for a tow; the helper hooks the asker's car behind its own,
-        // both are capped at 20; unhooking restores speeds and the towed car's brakes.
-        [Fact]
-        public void TowingJoinsTheCarsAndUnhookRestoresThem()
+        /// <summary>"other", z ahead, asks for a tow; our car ("me") hooks it from the help menu.</summary>
+        private Car[] HookATow(float z)
         {
             Car me = MakeCar("me", true);
             Car other = MakeCar("other", false);
-            other.go.transform.position = new Vector3(0, 0, 6);
+            other.go.transform.position = new Vector3(0, 0, z);
             other.go.GetComponent<PhotonView>().ownerId = 2;
             me.help.helpMenu = menu;
             EngineHost.RunFrames(1);
@@ -377,6 +415,16 @@ namespace Game.Tests.Car
             me.detector.SendMessage("OnTriggerStay", other.go.GetComponent<Collider>());
             Assert.Equal(1, menu.helpToPlayerType);
             menu.clickHelpToPlayer();
+            return new[] { me, other };
+        }
+
+        // Job 5: a player asks for a tow; the helper hooks the asker's car behind its own,
+        // both are capped at 20; unhooking restores speeds and the towed car's brakes.
+        [Fact]
+        public void TowingJoinsTheCarsAndUnhookRestoresThem()
+        {
+            Car[] cars = HookATow(6);
+            Car me = cars[0], other = cars[1];
 
             Towing hooked = me.towing;
             Assert.True(hooked.isHook);
@@ -395,6 +443,19 @@ namespace Game.Tests.Car
             Assert.Equal(2000f, me.rcc.brakeTorque);
             Assert.Equal(2000f, other.rcc.brakeTorque);
         }
+
+        // Job 5: tow points under a unit apart make one link, tied to both cars.
+        [Fact]
+        public void AOneLinkTowJoinsBothCars()
+        {
+            Car[] cars = HookATow(0.5f);
+            Car me = cars[0], other = cars[1];
+
+            GameObject link = Assert.Single(me.towing.towLinks);
+            Assert.Same(me.go.GetComponent<Rigidbody>(), link.GetComponent<ConfigurableJoint>().connectedBody);
+            Assert.Same(link.GetComponent<Rigidbody>(), other.go.GetComponent<ConfigurableJoint>().connectedBody);
+        }
+
         // Job 5, the towed player's side: our unhook button, once the helper has hooked our car,
         // releases both cars.
         [Fact]
@@ -461,9 +522,9 @@ namespace Game.Tests.Car
             sos.btn_Brake = Make<RCC_UIController>();
             sos.btn_Gas.pressing = true;
 
-            EngineHost.RunFrames(32, 0.5f);
+            EngineHost.RunFrames(36, 0.5f);
             Assert.True(sos.sos_plashka.activeSelf);
-            Assert.Contains(EngineHost.Log, l => l.Contains("typeMessage: 7"));
+            Assert.Single(EngineHost.Log, l => l.Contains("typeMessage: 7"));
 
             body.transform.position = new Vector3(30, 0, 0);
             EngineHost.RunFrames(3, 0.5f);
