@@ -369,7 +369,8 @@ public class UI_Map : MonoBehaviour {
     /// </summary>
     public void removeTargetFromMap(string playfabID)
     {
-        for (int i = 0; i < list_MapTarget.Count; i++)
+        // Backwards, so a removal does not skip the entry after it.
+        for (int i = list_MapTarget.Count - 1; i >= 0; i--)
         {
 
             if (list_MapTarget[i].playerID == playfabID)
@@ -393,7 +394,7 @@ public class UI_Map : MonoBehaviour {
             }
         }
 
-        for (int i = 0; i < list_Icon.Count; i++)
+        for (int i = list_Icon.Count - 1; i >= 0; i--)
         {
 
             if (list_Icon[i].playerID == playfabID)
@@ -622,6 +623,8 @@ public class UI_Map : MonoBehaviour {
     /// </summary>
     public void setFiltres(GameObject toggle)
     {
+        // Kept for the icons of this type added later too.
+        filter[int.Parse(toggle.name)] = toggle.GetComponent<Toggle>().isOn ? 1 : 0;
 
         for (int i = 0; i < list_Icon.Count; i++)
         {
@@ -812,7 +815,7 @@ public class UI_Map : MonoBehaviour {
 
                             case 15:
 
-                                hud.Huds[i2].m_Icon = icon_Gas;
+                                hud.Huds[i2].m_Icon = icon_STO;
                                 hud.Huds[i2].m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_СТО");
                                 hud.Huds[i2].Hide = isHide;
                                 list_Icon[i].isAnim = true;

@@ -670,6 +670,42 @@ namespace Game.Tests.Quests
             w.NoErrors();
         }
 
+        // The map: a filter turned off before any icon of its type hides the ones added later; a
+        // player's entries all go with the player; the workshop marker keeps its icon.
+        [Fact]
+        public void TheMapKeepsFiltersDropsAPlayersEntriesAndShowsTheWorkshop()
+        {
+            World w = new World();
+            GameObject toggle = World.Go("6");
+            toggle.AddComponent<Toggle>().isOn = false;
+            w.map.setFiltres(toggle);
+            MapTarget repair = World.Go("Repair").AddComponent<MapTarget>();
+            repair.iconType = 6;
+            List<Transform> p2 = new List<Transform>();
+            foreach (string n in new[] { "p2car", "p2mark" })
+            {
+                MapTarget t = World.Go(n).AddComponent<MapTarget>();
+                t.iconType = 4;
+                t.playerID = "p2";
+                p2.Add(t.transform);
+            }
+            HelpStantion sto = World.Go("STO").AddComponent<HelpStantion>();
+            EngineHost.RunFrames(2);
+            Assert.False(repair.icon.gameObject.activeSelf);
+
+            w.map.removeTargetFromMap("p2");
+            Assert.DoesNotContain(w.map.list_MapTarget, t => t.playerID == "p2");
+            Assert.DoesNotContain(w.map.list_Icon, i => i.playerID == "p2");
+            Assert.DoesNotContain(w.map.hud.Huds, h => p2.Contains(h.m_Target));
+
+            bl_HudInfo marker = w.map.hud.Huds.Single(h => h.m_Target == sto.transform);
+            Texture2D stoIcon = marker.m_Icon;
+            w.map.callHelp(sto.transform, 15);
+            Assert.Same(stoIcon, marker.m_Icon);
+            Assert.False(marker.Hide);
+            w.NoErrors();
+        }
+
         [Fact]
         public void ThePhoneListsCategoriesGoesToARandomHardAreaAndCancelsIt()
         {
