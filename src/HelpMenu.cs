@@ -121,7 +121,7 @@ public class HelpMenu : MonoBehaviour {
     //нужна помощь отправляем
     public void FuelRequest()
     {
-        fuelButtonHelp.SetActive(false);
+        gasButtonRequest.SetActive(false);
         cancelFuelingButton.SetActive(true);
         GameObject.FindGameObjectWithTag("Player").GetComponent<PhotonView>().RPC("NeedGasHelpRPC", PhotonTargets.AllBuffered);
         CloseHelpMenu();

@@ -53,6 +53,8 @@ public class HornsAndPhrases : Photon.MonoBehaviour
     [PunRPC]
     public void playPhrase(string id)
     {
+        // Clears a horn's fade, as playHorn does.
+        isOff = false;
         audioSource.volume = 1f;
         // Phrases use a much shorter hearing range than horns, 2 to 50 against 10 to 500.
         audioSource.minDistance = 2;
