@@ -123,18 +123,21 @@ public class FriendsWindow : MonoBehaviour
         {
             if (PlayerData.friends_temp.Count > 0)
             {
-                for (int i = 0; i < friendList.Count; i++)
+                for (int i = 0; i < friendListGO.Count; i++)
                 {
                     for (int ii = 0; ii < PlayerData.friends_temp.Count; ii++)
                     {
-                        if (friendList[i].playfabID == PlayerData.friends_temp[ii])
+                        if (friendListGO[i].GetComponent<FriendsItem>().playfabID == PlayerData.friends_temp[ii])
                         {
-                            friendList[i].state = 2;
-                            friendList[i].init();
+                            friendListGO[i].GetComponent<FriendsItem>().state = 2;
+                            friendListGO[i].GetComponent<FriendsItem>().init();
                         }
                     }
                 }
             }
+
+            // Cleared as in updateFix, so each ID marks a row online only once.
+            PlayerData.friends_temp = new List<string>();
 
             return;
         }
@@ -290,6 +293,8 @@ public class FriendsWindow : MonoBehaviour
             FriendsItem fi = tempGO.GetComponent<FriendsItem>();
 
             fi.friendName.text = PlayerData.friends[i].TitleDisplayName;
+
+            fi.playfabID = PlayerData.friends[i].FriendPlayFabId;
 
             // A friend missing from the results keeps the state the prefab was saved with.
             for (int f = 0; f < photonFriendsTemp.Count; f++)

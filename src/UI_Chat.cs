@@ -136,7 +136,8 @@ public class UI_Chat : MonoBehaviour
             msg.transform.localScale = Vector3.one;
 
             UI_Chat_Msg msgScript = msg.GetComponent<UI_Chat_Msg>();
-            UI_PlayerInfo playerInfo = getPlayerInfoFromDataArchive(msgs[i][0]);
+            // A sender not seen yet (no car of his was listed) is shown with no name and no avatar.
+            UI_PlayerInfo playerInfo = getPlayerInfoFromDataArchive(msgs[i][0]) ?? new UI_PlayerInfo();
             msgScript.setup(msgs[i][0], msgs[i][1], playerInfo.playerAvatar, playerInfo.playerName);
 
             string id = msgs[i][0];
@@ -199,7 +200,7 @@ public class UI_Chat : MonoBehaviour
                 scrollRect.content.localPosition = new Vector3(scrollRect.content.localPosition.x, (msgsGO.Count - 5) * (scrollRect.content.GetComponent<GridLayoutGroup>().cellSize.y + scrollRect.content.GetComponent<GridLayoutGroup>().spacing.y), 0);
             }
 
-            UI_PlayerInfo playerInfo = getPlayerInfoFromData(cont[0]);
+            UI_PlayerInfo playerInfo = getPlayerInfoFromData(cont[0]) ?? new UI_PlayerInfo();
             RCC_PhotonDemo.instance.chatMsg.text = "" + playerInfo.playerName + ": " + cont[1];
 
             RCC_PhotonDemo.instance.chatNewMsgGO.SetActive(!chatWindow.activeSelf);

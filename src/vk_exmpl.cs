@@ -135,7 +135,6 @@ public class vk_exmpl : MonoBehaviour {
 
         foreach (GenericPlayFabIdPair pair in r.Data)
         {
-            playerName.text = pair.PlayFabId;
             AddFriendRequest request = new AddFriendRequest();
             request.FriendPlayFabId = pair.PlayFabId;
             PlayFabClientAPI.AddFriend(request, AddFriendResul, OnAddFailure);          

@@ -394,8 +394,14 @@ namespace Game.Tests.Rooms
             Assert.False(RCC_PhotonDemo.instance.chatNewMsgGO.activeSelf);
             Assert.Equal(string.Empty, chat.labelForSend.GetComponent<InputField>().text);
             Assert.False(chat.noLabel.activeSelf);
+            // A message from a player whose car was never listed.
+            PhotonNetwork.OnEventCall(50, new[] { "newcomer", "Привет" }, 2);
+            EngineHost.RunFrames(1);
+            Assert.Equal("Привет", chat.msgPrefabParent.GetChild(1).GetComponent<UI_Chat_Msg>().text_msg.text);
+            Assert.Equal(": Привет", RCC_PhotonDemo.instance.chatMsg.text);
 
             chat.playersMenu[0].GetComponent<Button>().onClick.Invoke();
+            Assert.Single(PhotonNetwork.EventsToOthers, e => e.Key == 51);
             Assert.Equal(Localisation.instanceLocalisation.GetText("т_получаемСтатистику"), ui.dialogs[0].GetComponentInChildren<Text>().text);
             EngineHost.RunFrames(1);
             Assert.True(ui.dialogs[0].activeSelf);
@@ -471,6 +477,10 @@ namespace Game.Tests.Rooms
             Assert.True(row("Mia").state_Offline.activeSelf);
             Assert.True(row("Pal").state_ForConnect.activeSelf);
             Assert.False(friends.noPlayers.activeSelf);
+            friends.friendList = new List<FriendsItem>();
+            PlayerData.friends_temp.Add(mia.PlayFabId);
+            friends.updateFix();
+            Assert.True(row("Mia").state_Online.activeSelf);
             row("Pal").btnConnect.onClick.Invoke();
             Assert.Equal("pals", PhotonNetwork.room.Name);
             EngineHost.RunFrames(1);
@@ -480,8 +490,10 @@ namespace Game.Tests.Rooms
             EngineHost.RunFrames(23, 1f);
             Assert.Equal(3, friends.friendListGO.Count);
             row("Lev").btnAdd.onClick.Invoke();
-            EngineHost.RunFrames(1);
+            EngineHost.RunFrames(2);
             Assert.Contains(lev.PlayFabId, me.Friends);
+            Assert.True(row("Lev").state_Online.activeSelf);
+            Assert.Empty(PlayerData.friends_temp);
         }
 
         [Fact]
@@ -560,6 +572,7 @@ namespace Game.Tests.Rooms
             EngineHost.RunFrames(2);
 
             Assert.Equal("1", me.GenericIds["vk"]);
+            Assert.Equal("1 Local Player", vk.playerName.text);
             Assert.Equal(new[] { pal.PlayFabId }, me.Friends);
             Assert.Equal("1/3", counter.txcoutn.text);
             Assert.Equal(1, vk.scrollAdapter.conternt.childCount);
