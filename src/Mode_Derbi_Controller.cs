@@ -191,7 +191,8 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 break;
             case 82:
                 removePlayer((string)content);
-                if (!isTest_ForAlone && players.Count <= 1 && gameState != 5)
+                // Only a game in play ends; in the lobby removePlayer goes back to waiting.
+                if (!isTest_ForAlone && players.Count <= 1 && gameState == 3)
                 {
                     endGame();
                 }
@@ -460,6 +461,9 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     private void endGame()
     {
         Quest_Player_Data bestPlayer = getBestPlayer();
+        // With no player left there is nobody to show as the best, and no end to send.
+        if (bestPlayer == null)
+            return;
         Debug.LogError("bestPlayer: " + bestPlayer.username);
         string[] sendContent = new string[] { bestPlayer.playdabID };
         PhotonNetwork.RaiseEvent(eventCode_endGame, sendContent, false, eventOptions_cache);
@@ -530,9 +534,11 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
     private int getAvailablePos()
     {
+        // The lowest place that no player holds: after a leave the count can name a taken one.
         int result = 0;
         if (players != null)
-            result = players.Count;
+            while (players.Exists(p => p.playerTeam_Pos == result))
+                result++;
         return result;
     }
 

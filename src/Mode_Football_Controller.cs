@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.SceneManagement;
 
 
@@ -199,7 +200,9 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     else countTeam2++;
                 }
 
-                if (!isTest_ForAlone)
+                // The master alone ends a game in play (3, or 4 after a goal or a half), as endGame
+                // sends a cached event to all; in the lobby removePlayer goes back to waiting.
+                if (!isTest_ForAlone && PhotonNetwork.isMasterClient && (gameState == 3 || gameState == 4))
                 if(players.Count == 1 || ( countTeam2 == 0 || countTeam1 == 0))
                 {
                     endGame();
@@ -235,7 +238,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 string[] hitInfo = content as string[];
                 if (PhotonNetwork.isMasterClient)
                 {
-                    hitBall(float.Parse(hitInfo[0]), hitInfo[1], new Vector3(float.Parse(hitInfo[2]), float.Parse(hitInfo[3]), float.Parse(hitInfo[4])));
+                    hitBall(float.Parse(hitInfo[0], CultureInfo.InvariantCulture), hitInfo[1], new Vector3(float.Parse(hitInfo[2], CultureInfo.InvariantCulture), float.Parse(hitInfo[3], CultureInfo.InvariantCulture), float.Parse(hitInfo[4], CultureInfo.InvariantCulture)));
                 }
                 break;
 
@@ -249,7 +252,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     {
                         if(cars[i].playfabID == hitPlayerInfo[1])
                         {
-                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(hitPlayerInfo[2]), cars[i].transform.position);
+                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(hitPlayerInfo[2], CultureInfo.InvariantCulture), cars[i].transform.position);
                         }
                     }
                 }
@@ -260,7 +263,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public void hitPlayerSend(string toPlayer, float force)
     {
-        string[] param = new string[3] { toPlayer, PlayerData.PlayFabId, force.ToString()};
+        string[] param = new string[3] { toPlayer, PlayerData.PlayFabId, force.ToString(CultureInfo.InvariantCulture)};
         PhotonNetwork.RaiseEvent(eventCode_HitPlayer, param, true, eventOptions_other);
     }
 
@@ -268,7 +271,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            string[] param = new string[5] { Mathf.RoundToInt(force).ToString(), PlayerData.PlayFabId, Mathf.RoundToInt(pos.x).ToString(), Mathf.RoundToInt(pos.y).ToString(), Mathf.RoundToInt(pos.z).ToString() };
+            string[] param = new string[5] { Mathf.RoundToInt(force).ToString(CultureInfo.InvariantCulture), PlayerData.PlayFabId, Mathf.RoundToInt(pos.x).ToString(CultureInfo.InvariantCulture), Mathf.RoundToInt(pos.y).ToString(CultureInfo.InvariantCulture), Mathf.RoundToInt(pos.z).ToString(CultureInfo.InvariantCulture) };
             PhotonNetwork.RaiseEvent(eventCode_HitBall, param, true, eventOptions_other);
         }
         else
@@ -317,6 +320,11 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                  if (cars.Length > 1)
                    for (int i = 0; i < cars.Length; i++)
                     {
+                        // A car whose player is not listed (or with no player of mine yet) keeps its colour.
+                        if (getPlayer(cars[i].playfabID) == null || myPlayer == null)
+                        {
+                            continue;
+                        }
                         if (getPlayer(cars[i].playfabID).playerTeam == myPlayer.playerTeam)
                         {
                             cars[i].transform.FindChild("Player/GameObject").GetComponent<SpriteRenderer>().color = Color.blue;
@@ -338,7 +346,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 UI_FootBall_Stat.instance.score_blue.text = "" + score[0];
                 UI_FootBall_Stat.instance.score_red.text = "" + score[1];
                 UI_Controller.instance.closeUI();
-                if (myPlayer.isReady)
+                if (myPlayer != null && myPlayer.isReady)
                 {
                     GetComponent<RCC_CarControllerV3>().canControl = true;
                     if (photonView.isMine)
@@ -554,13 +562,16 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         if (countTeam1 < countTeam2 || countTeam1 == countTeam2)
         {
             returner[0] = 1;
-            returner[1] = countTeam1;
         }
         else
         {
             returner[0] = 2;
-            returner[1] = countTeam2;
         }
+
+        // The lowest place in the team that no player holds: after a leave the team's count can
+        // name a taken one.
+        while (players.Exists(p => p.playerTeam == returner[0] && p.playerTeam_Pos == returner[1]))
+            returner[1]++;
 
         return returner;
     }

@@ -63,9 +63,10 @@ public class Mode_Football_HitSensor : MonoBehaviour
         {
             if (!isTimeHit)
             {
-                isTimeHit = true;
                 if (collision.gameObject.name.StartsWith("Ball", System.StringComparison.Ordinal) && Mode_Football_Controller.instance != null)
                 {
+                    // Only a ball hit starts the pause; other colliders in the sensor do not.
+                    isTimeHit = true;
                     Mode_Football_Controller.instance.hitBallSend(rigid.velocity.magnitude, transform.position);
                 }
             }

@@ -11,7 +11,8 @@ public class Weapon_Bullet : UnityEngine.MonoBehaviour {
     
     void Start () 
 	{
-		
+		// A bullet that hits no car is gone after 10 seconds.
+		Destroy(gameObject, 10f);
 	}
 	
 	void Update () 

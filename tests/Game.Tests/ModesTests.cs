@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using PlayFab;
@@ -339,7 +340,42 @@ namespace Game.Tests.Modes
             Assert.Single(Object.FindObjectsOfType<Weapon_Explosion>());
             EngineHost.RunFrames(10, 0.02f);
             Assert.Empty(Object.FindObjectsOfType<Weapon_Explosion>());
+
+            // A bullet that hits nothing is gone after 10 seconds.
+            Weapon_Bullet[] before = mine();
+            EngineHost.RunFrames(50, 0.02f);
+            Weapon_Bullet missed = mine().Except(before).Single();
+            EngineHost.RunFrames(490, 0.02f);
+            Assert.True(missed != null);
+            EngineHost.RunFrames(12, 0.02f);
+            Assert.True(missed == null);
         }
+
+        [Theory]
+        [InlineData("Derbi", "derbi")]
+        [InlineData("Football", "football")]
+        public void ALeaversPlaceGoesToTheNextToJoinAndTheLastLeaverPutsTheLobbyBackToWaiting(string button, string scene)
+        {
+            Stage();
+            FootballField();
+            Join(button, scene);
+            Func<string, Quest_Player_Data> player = button == "Derbi" ? Mode_Derbi_Controller.instance.getPlayer : (Func<string, Quest_Player_Data>)Mode_Football_Controller.instance.getPlayer;
+            Func<string, PhotonPlayer> joins = id => { PhotonPlayer p = PutPlayer(PhotonNetwork.room.Name, id, id); EngineHost.RunFrames(1); return p; };
+            Action<PhotonPlayer> leaves = p => { myCar.SendMessage("OnPhotonPlayerDisconnected", p); EngineHost.RunFrames(2); };
+            PhotonPlayer a = joins("a"), b = joins("b"), c = joins("c");
+            Quest_Player_Data left = player("a");
+            leaves(a);
+            PhotonPlayer d = joins("d");
+            Assert.Null(player("a"));
+            Assert.Equal(new[] { left.playerTeam, left.playerTeam_Pos }, new[] { player("d").playerTeam, player("d").playerTeam_Pos });
+
+            // The countdown runs; the others leave one by one.
+            foreach (PhotonPlayer p in new[] { b, c, d })
+                leaves(p);
+            Assert.Equal(1, button == "Derbi" ? Mode_Derbi_Controller.instance.gameState : Mode_Football_Controller.instance.gameState);
+            Assert.Equal(0, PlayFabTitle.GetBalance(me.PlayFabId, "SC"));
+        }
+
         // ---- 3. football ----
 
         /// <summary>The football scene: the ball's spawn and the two goals (a goal's team is the team that defends it).</summary>
@@ -376,6 +412,7 @@ namespace Game.Tests.Modes
             Assert.Equal("Rider", lobby.team_blue[0].text);
             GameObject rivalCar = RivalCar();
             RivalJoins();
+            RivalCar("unlisted").GetComponent<PhotonView>().viewID = 2003;
             Assert.Equal("Rival", lobby.team_red[0].text);
             Assert.Equal(2, match.getPlayer("rival").playerTeam);
             Assert.Equal(2, match.gameState);
@@ -385,6 +422,14 @@ namespace Game.Tests.Modes
             Assert.False(win["FootballMode"].activeSelf);
             Assert.Equal(Color.red, rivalCar.transform.FindChild("Player/GameObject").GetComponent<SpriteRenderer>().color);
             Assert.Equal("1/2", stat.time.text);
+            // A push on my car reported by the rival, and one sent by me, in a locale with a decimal comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            FromRival(79, new[] { me.PlayFabId, "rival", "2.5" });
+            match.hitPlayerSend("rival", 2.5f);
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(2.5f * myCar.GetComponent<VehicleDamage>().hitForceK * Time.fixedDeltaTime, myCar.GetComponent<Rigidbody>().velocity.magnitude, 3);
+            Assert.Equal("2.5", ((string[])PhotonNetwork.EventsToOthers.Last().Value)[2]);
             GameObject ball = Object.FindObjectOfType<Mode_Football_Ball>().gameObject;
             Assert.Same(ball, match.ball);
             ball.transform.position = new Vector3(0, 0, 30);
@@ -478,6 +523,7 @@ namespace Game.Tests.Modes
             // My hit sensor reports a touch of the ball to the master.
             Mode_Football_HitSensor sensor = myCar.GetComponentInChildren<Mode_Football_HitSensor>();
             PhotonNetwork.EventsToOthers.Clear();
+            sensor.SendMessage("OnTriggerStay", rivalCar.GetComponent<BoxCollider>());
             sensor.SendMessage("OnTriggerStay", ball.GetComponent<BoxCollider>());
             KeyValuePair<byte, object> hit = PhotonNetwork.EventsToOthers.Single();
             Assert.Equal(78, hit.Key);
