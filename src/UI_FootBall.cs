@@ -178,10 +178,10 @@ public class UI_FootBall : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The handler is added on every call, so pressing twice before the ad finishes registers it
-	/// twice and pays twice.
+	/// The handler is added once however often the button is pressed before the ad finishes.
 	/// </summary>
 	public void viewAD(){
+		ads.AdsFinished -= GetMoreReward2;
 		ads.AdsFinished += GetMoreReward2;
 		ads.ShowRewardedAd();
 
