@@ -468,6 +468,9 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     private void endGame()
     {
         Quest_Player_Data bestPlayer = getBestPlayer();
+        // With no player left there is nobody to show as the best, and no end to send.
+        if (bestPlayer == null)
+            return;
 
         Debug.LogError("teamWin: " + getWinner() + " bestPlayer: "+ bestPlayer.username);
         string[] param = new string[2] { getWinner().ToString(), bestPlayer.playdabID };
