@@ -153,7 +153,7 @@ public class FPlayerPrefs
 
     /// <summary>
     /// The type of the key is not known here, so it is removed from all four caches and all four
-    /// lists.
+    /// lists, and its value from both PlayerPrefs and ObscuredPrefs.
     /// </summary>
     public static void DeleteKey(string key)
     {
@@ -162,6 +162,7 @@ public class FPlayerPrefs
             return;
         }
         PlayerPrefs.DeleteKey(key);
+        ObscuredPrefs.DeleteKey(key);
         _cacheInt.Remove(key);
         _cacheFloat.Remove(key);
         _cacheString.Remove(key);
@@ -187,8 +188,9 @@ public class FPlayerPrefs
 
     /// <summary>
     /// Snapshot layout: four sections joined by '&amp;', each holding '|' separated "key=value"
-    /// pairs. For example, "coins=5&amp;&amp;name=Bob&amp;" has one int and one string. Section
-    /// order must match LoadSaveData.
+    /// pairs. For example, "coins=5&amp;&amp;name==Bob&amp;" has one int and one string. A string
+    /// value is escaped after a second '=', so its '=', '|' and '&amp;' survive; one without it, as
+    /// older snapshots wrote, is read as it stands. Section order must match LoadSaveData.
     /// </summary>
     public static string GetSaveData()
     {
@@ -239,8 +241,8 @@ public class FPlayerPrefs
         }
         foreach (string key in parsedArr)
         {
-            // Entries that do not split into exactly one key and one value are skipped.
-            string[] unionKeyData = key.Split('=');
+            // Entries with no '=' are skipped; the value is all that follows the first '='.
+            string[] unionKeyData = key.Split(new char[] { '=' }, 2);
             if (unionKeyData.Length != 2)
             {
                 continue;
@@ -264,7 +266,7 @@ public class FPlayerPrefs
                     }
                     break;
                 case DataType.String:
-                    SetString(unionKeyData[0], unionKeyData[1]);
+                    SetString(unionKeyData[0], unionKeyData[1].StartsWith("=") ? Uri.UnescapeDataString(unionKeyData[1].Substring(1)) : unionKeyData[1]);
                     break;
                 case DataType.Vector3:
                     Vector3 defaultVector = Vector3.zero;
@@ -299,10 +301,10 @@ public class FPlayerPrefs
                     defValue = GetFloat(parsed).ToString();
                     break;
                 case DataType.String:
-                    defValue = GetString(parsed);
+                    defValue = "=" + Uri.EscapeDataString(GetString(parsed));
                     break;
                 case DataType.Vector3:
-                    defValue = GetVector3(parsed).ToString();
+                    defValue = GetVector3(parsed).ToString("R");
                     break;
             }
 

@@ -34,7 +34,8 @@ namespace Game.Tests
             FPlayerPrefs.SetInt("gold", 7);
             FPlayerPrefs.SetFloat("UAZ_fuel", 12.5f);
             FPlayerPrefs.SetString("car", "UAZ");
-            FPlayerPrefs.SetVector3("pos", new Vector3(1.5f, -2f, 30f));
+            FPlayerPrefs.SetString("note", "a=b|c&d");
+            FPlayerPrefs.SetVector3("pos", new Vector3(1.25f, -2f, 30.125f));
             string data = FPlayerPrefs.GetSaveData();
 
             FPlayerPrefs.DeleteAll();
@@ -44,7 +45,13 @@ namespace Game.Tests
             Assert.Equal(7, FPlayerPrefs.GetInt("gold"));
             Assert.Equal(12.5f, FPlayerPrefs.GetFloat("UAZ_fuel"));
             Assert.Equal("UAZ", FPlayerPrefs.GetString("car"));
-            Assert.Equal(new Vector3(1.5f, -2f, 30f).ToString(), FPlayerPrefs.GetVector3("pos").ToString());
+            Assert.Equal("a=b|c&d", FPlayerPrefs.GetString("note"));
+            Assert.Equal(new Vector3(1.25f, -2f, 30.125f), FPlayerPrefs.GetVector3("pos"));
+
+            FPlayerPrefs.DeleteKey("pos");
+            Assert.Equal(Vector3.zero, FPlayerPrefs.GetVector3("pos"));
+            FPlayerPrefs.LoadSaveData("&&car=ZIL%41&"); // an older snapshot, its strings as they stand
+            Assert.Equal("ZIL%41", FPlayerPrefs.GetString("car"));
         }
 
         [Fact]

@@ -105,5 +105,12 @@ namespace UnityEngine
         {
             return "(" + Mathf.Format(x, 1) + ", " + Mathf.Format(y, 1) + ", " + Mathf.Format(z, 1) + ")";
         }
+
+        // As Unity's: each component in the given number format, invariant culture.
+        public string ToString(string format)
+        {
+            IFormatProvider c = System.Globalization.CultureInfo.InvariantCulture;
+            return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ")";
+        }
     }
 }
