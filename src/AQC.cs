@@ -205,8 +205,8 @@ public class AQC : MonoBehaviour {
         }
 
         PlayerPrefs.SetString("Terrain", 1 + "");
-        PlayerPrefs.SetString("Grass", "0.5");
-        PlayerPrefs.SetString("Trees", "0.5");
+        PlayerPrefs.SetString("Grass", 0.5f.ToString());
+        PlayerPrefs.SetString("Trees", 0.5f.ToString());
         PlayerPrefs.SetString("FPS", "false");
         PlayerPrefs.SetString("Sound", 1 + "");
 

@@ -18,9 +18,9 @@ public class UI_Settings : MonoBehaviour {
 
         instance = this;
 
-        // The screen size at start is the 100% base for the resolution steps. Applying scale and
-        // then re-reading would shrink it further each launch.
-        defRes = new Vector2(Screen.width, Screen.height);
+        // The display's native size is the 100% base for the resolution steps. The screen size
+        // already holds the step applied at an earlier launch or load, so it would shrink each time.
+        defRes = new Vector2(Display.main.systemWidth, Display.main.systemHeight);
         // "QualityLevel" is only checked here, never written by this class, so loadSettings runs
         // only once some other code saves it. Until then 75% resolution is forced, e.g. 1920x1080
         // becomes 1440x810.
@@ -48,13 +48,13 @@ public class UI_Settings : MonoBehaviour {
         applySetting("Texture", PlayerPrefs.GetString("Texture", "1"));
         applySetting("Resolution", PlayerPrefs.GetString("Resolution", "1"));
         applySetting("Terrain", PlayerPrefs.GetString("Terrain", "1"));
-        applySetting("Grass", PlayerPrefs.GetString("Grass", "0.5"));
-        applySetting("Trees", PlayerPrefs.GetString("Trees", "0.5"));
+        applySetting("Grass", PlayerPrefs.GetString("Grass", 0.5f.ToString()));
+        applySetting("Trees", PlayerPrefs.GetString("Trees", 0.5f.ToString()));
         applySetting("FPS", PlayerPrefs.GetString("FPS", "false"));
         applySetting("Control", PlayerPrefs.GetString("Control", "0"));
         applySetting("Language", PlayerPrefs.GetString("Language", "0"));
-        applySetting("Music", PlayerPrefs.GetString("Music", "0.5"));
-        applySetting("Sound", PlayerPrefs.GetString("Sound", "0.5"));
+        applySetting("Music", PlayerPrefs.GetString("Music", 0.5f.ToString()));
+        applySetting("Sound", PlayerPrefs.GetString("Sound", 0.5f.ToString()));
         applySetting("Notification", PlayerPrefs.GetString("Notification", "true"));
         applySetting("Camera", PlayerPrefs.GetString("Camera", "400"));
     }

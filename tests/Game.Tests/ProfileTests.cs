@@ -441,6 +441,34 @@ namespace Game.Tests.Profile
             NoExceptions();
         }
 
+        // A device with a comma decimal separator loads the missing settings' defaults, and the 75%
+        // step stays 75% of the display when the settings screen loads again.
+        [Fact]
+        public void SettingsLoadTheirDefaultsUnderACommaCultureAndEachLoadScalesTheDisplaySize()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+            try
+            {
+                PlayerPrefs.SetInt("QualityLevel", 1);
+                for (int load = 0; load < 2; load++)
+                {
+                    EngineHost.LoadScene("Garage");
+                    new GameObject("Localisation").AddComponent<Localisation>();
+                    new GameObject("Settings").AddComponent<UI_Settings>().options = new VolumeController[0];
+                    EngineHost.RunFrames(1);
+                    Assert.Equal(1440, Screen.width);
+                }
+                Assert.Equal(0.5f, AudioListener.volume);
+                Assert.Equal("400", PlayerPrefs.GetString("Camera"));
+                NoExceptions();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData(0.05f, 0)]
         [InlineData(0.02f, 2)]

@@ -71,6 +71,15 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The device's display: its native size is 1920x1080, whatever Screen.SetResolution renders at.</summary>
+    public class Display
+    {
+        public static readonly Display main = new Display();
+
+        public int systemWidth { get { return 1920; } }
+        public int systemHeight { get { return 1080; } }
+    }
+
     /// <summary>1920x1080 at start and after EngineHost.Reset.</summary>
     public static class Screen
     {
