@@ -121,6 +121,7 @@ public class UI_NotMoney : MonoBehaviour {
 
     public void click_AD ()
     {
+        ads.AdsFinished -= GetFreeMoney;
         ads.AdsFinished += GetFreeMoney;
         ads.ShowRewardedAd();
     }

@@ -546,6 +546,21 @@ namespace Game.Tests.Shop
 
         // ---- 7. ads ----
 
+        [Fact]
+        public void AdTapsThatFoundNoAdDoNotMultiplyTheNextAdsReward()
+        {
+            Garage();
+            UI_NotMoney dialog = NotMoney();
+            Make<AdsManager>(); // not started yet: no ad is ready
+            dialog.setupWindow(25000, "SC");
+            dialog.click_AD();
+            dialog.click_AD();
+            EngineHost.RunFrames(1);
+            dialog.click_AD();
+            EngineHost.RunFrames(1);
+            Assert.Equal(300, Balance("SC"));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
