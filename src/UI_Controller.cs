@@ -788,7 +788,10 @@ public class UI_Controller : MonoBehaviour
             if (windows[i].name == "Quest_Panel_Race")
             {
                 windows[i].SetActive(isView);
-                Invoke("QuestPanelOff_Race", 10f);
+                if (isView)
+                {
+                    Invoke("QuestPanelOff_Race", 10f);
+                }
             }
         }
     }

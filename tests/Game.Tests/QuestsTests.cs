@@ -535,6 +535,9 @@ namespace Game.Tests.Quests
             Assert.Equal(525, w.Money);
             Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
+            EngineHost.RunFrames(12, 1f); // the race panel is hidden, with no hide left pending
+            Assert.False(w.panelRace.gameObject.activeSelf);
+            Assert.False(w.ui.IsInvoking("QuestPanelOff_Race"));
             w.NoErrors();
         }
 
