@@ -68,8 +68,8 @@ public class CatalogLocal : MonoBehaviour
             if (items[i] != null)
             {
                 // Only items with both price and priceType get a PlayFab virtual currency price; a
-                // non-numeric price throws.
-                if (items[i].price != null && items[i].priceType != null)
+                // blank price, as the Inspector leaves it, counts as none; a non-numeric price throws.
+                if (!string.IsNullOrEmpty(items[i].price) && items[i].priceType != null)
                 {
                     items[i].VirtualCurrencyPrices = new Dictionary<string, uint>();
                     items[i].VirtualCurrencyPrices.Add(items[i].priceType, uint.Parse(items[i].price));

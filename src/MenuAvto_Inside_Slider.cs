@@ -49,8 +49,8 @@ public class MenuAvto_Inside_Slider : MonoBehaviour {
 			}
 			else
 			{
-				slider_curr.value = val_installed;
-				slider_mod.value = val_installed + (val_installed * (p/100));
+				slider_curr.value = val_installed + (val_installed * (p/100));
+				slider_mod.value = val_installed;
 				slider_mod.fillRect.GetComponent<Image>().color = Color.green;
 			}
 		}

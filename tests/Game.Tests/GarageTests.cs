@@ -459,6 +459,30 @@ namespace Game.Tests.Garage
             Assert.True(Shown(cars["UAZ"], "Car_Disc_Standart", 3));
         }
 
+        // A catalogue item whose price the Inspector left blank gets no price, and the items after it
+        // still get theirs.
+        [Fact]
+        public void CatalogueItemsAfterOneWithABlankPriceGetTheirPrices()
+        {
+            CatalogLocal catalog = new GameObject("CatalogLocal").AddComponent<CatalogLocal>();
+            catalog.items = new List<CatalogLocal.CatalogLocalItem> { Item("UAZ", "Car", "", ""), Item("Horn_1", "Horn", "100", "SC") };
+            EngineHost.RunFrames(3, 0.5f);
+            Assert.Null(catalog.items[0].VirtualCurrencyPrices);
+            Assert.Equal(100u, catalog.items[1].VirtualCurrencyPrices["SC"]);
+        }
+
+        // An inverted stat (fuel consumption) that falls: the lower bar holds the new value and the
+        // green bar above it the installed one.
+        [Fact]
+        public void AnInvertedStatThatFallsShowsTheGapAboveTheNewValue()
+        {
+            MenuAvto_Inside_Slider slider = Filled<MenuAvto_Inside_Slider>("slider_fuelConsum");
+            slider.setup(0.5f, -20, true);
+            Assert.Equal(0.4f, slider.slider_curr.value, 4);
+            Assert.Equal(0.5f, slider.slider_mod.value, 4);
+            Assert.Equal(Color.green, slider.slider_mod.fillRect.GetComponent<Image>().color);
+        }
+
         [Fact]
         public void AnInsideUpgradeIsComparedAndSoldOnlyAfterThePreviousLevel()
         {
