@@ -251,6 +251,16 @@ namespace Game.Tests.Tutorial
             Assert.Equal(3, PlayerPrefs.GetInt("adviceShopButton"));
         }
 
+        // Job 2: a target placed with no hint object still counts and saves its enables.
+        [Fact]
+        public void ATargetWithNoHintCountsAndSavesItsEnables()
+        {
+            GameObject target = Obj("GarageButton", null, false);
+            target.AddComponent<AdviceTarget>().needActivate = 1;
+            target.SetActive(true);
+            Assert.Contains("adviceGarageButton", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+        }
+
         // Job 2: the loading screen's tip changes first after about 5 s, then every 15 s; the bar
         // fills at its speed; hide fills it and starts the fade.
         [Fact]
@@ -355,8 +365,8 @@ namespace Game.Tests.Tutorial
             Assert.All(labels, l => Assert.True(l.text == "@" && l.fontSize == 96 && l.alignment == TextAlignmentOptions.Center && l.color == new Color(1, 1, 0, 1)));
         }
 
-        // Job 4: VertexShakeB shakes its characters every 0.1 s, each keeping its size within 5%,
-        // without moving textInfo's own vertices, and keeps shaking after the text grows.
+        // Job 4: VertexShakeB shakes its characters in place every 0.1 s, each keeping its size within
+        // 5%, without moving textInfo's own vertices, and keeps shaking after the text grows.
         [Fact]
         public void VertexShakeBShakesTheCharactersAndFollowsTextChanges()
         {
@@ -371,6 +381,7 @@ namespace Game.Tests.Tutorial
             float diagonal = Vector3.Distance(source[0], source[2]);
             float shaken = Vector3.Distance(first[0], first[2]);
             Assert.InRange(shaken, diagonal * 0.95f - 0.01f, diagonal * 1.05f + 0.01f);
+            Assert.InRange(Vector3.Distance((source[0] + source[2]) / 2, (first[0] + first[2]) / 2), 0f, 0.1f); // shaken in place
             EngineHost.RunFrames(6);
             Assert.NotEqual(first, text.mesh.vertices);
             Assert.Equal(source, text.textInfo.meshInfo[0].vertices);

@@ -146,7 +146,7 @@ namespace TMPro.Examples
                         float zoomFactor = UnityEngine.Random.Range(0.95f, 1.05f);
 
 
-                        Matrix4x4 matrix = Matrix4x4.TRS(Vector3.one, Quaternion.identity, Vector3.one * zoomFactor);
+                        Matrix4x4 matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one * zoomFactor);
 
                         copyOfVertices[materialIndex][startIndex + 0] =  matrix.MultiplyPoint3x4(copyOfVertices[materialIndex][startIndex + 0]);
                         copyOfVertices[materialIndex][startIndex + 1] =  matrix.MultiplyPoint3x4(copyOfVertices[materialIndex][startIndex + 1]);
@@ -167,7 +167,7 @@ namespace TMPro.Examples
 
 
 
-                        matrix = Matrix4x4.TRS(Vector3.one, rotation, Vector3.one);
+                        matrix = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
 
                         copyOfVertices[materialIndex][startIndex + 0] = matrix.MultiplyPoint3x4(copyOfVertices[materialIndex][startIndex + 0]);
                         copyOfVertices[materialIndex][startIndex + 1] = matrix.MultiplyPoint3x4(copyOfVertices[materialIndex][startIndex + 1]);
