@@ -18,7 +18,7 @@ public class AdviceOfLoading : MonoBehaviour
     void OnEnable()
     {
 
-        img.fillAmount = 0;
+        progressBar.fillAmount = 0;
         // Starts at 1, so cars[0] is never picked; this needs at least two sprites.
         img.sprite = cars[Random.Range(1, cars.Length)];
         NewAdvice();

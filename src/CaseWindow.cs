@@ -67,11 +67,12 @@ public class CaseWindow : MonoBehaviour
 			scaleCurr = Vector3.one;
 			alphaCurr = 1f;
 			animState = 4;
+		} else {
+			scaleCurr.x -= Time.deltaTime;
+			scaleCurr.y -= Time.deltaTime;
+			scaleCurr.z -= Time.deltaTime;
+			alphaCurr += Time.deltaTime;
 		}
-		scaleCurr.x -= Time.deltaTime;
-		scaleCurr.y -= Time.deltaTime;
-		scaleCurr.z -= Time.deltaTime;
-		alphaCurr += Time.deltaTime;
 		for (int a = 0; a < image_reward.Length; a++) {
 			image_reward [a].GetComponent<CanvasRenderer> ().SetAlpha (alphaCurr);
 			image_reward [a].transform.localScale = scaleCurr;

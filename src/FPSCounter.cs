@@ -21,7 +21,7 @@ public class FPSCounter : MonoBehaviour
     {
         timeleft -= Time.deltaTime;
         // Sums per-frame rates scaled by timeScale; with timeScale 0 the frame adds nothing.
-        accum += Time.timeScale / Time.deltaTime;
+        accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
         ++frames;
 
         if (timeleft <= 0.0)

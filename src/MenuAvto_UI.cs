@@ -71,6 +71,7 @@ public class MenuAvto_UI : MonoBehaviour {
 	}
 
 	void OnEnable(){
+		SceneManager.sceneLoaded -= OnLevelFinishedLoading;
 		SceneManager.sceneLoaded += OnLevelFinishedLoading;
 	}
 

@@ -13,13 +13,14 @@ namespace Assets.SimpleAndroidNotifications
 
         #region Main
         /// <summary>
-        /// A second copy destroys its object, yet still takes over instance and goes on.
+        /// A second copy destroys its object and leaves instance to the first.
         /// </summary>
         void Start()
         {
             if (instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
             DontDestroyOnLoad(this);
