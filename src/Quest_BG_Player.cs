@@ -209,9 +209,9 @@ public class Quest_BG_Player : Photon.MonoBehaviour
         }
         else
         { // конечная позиция
-            isDist = false;
             posDistEnd = transform.position;
             stat_Distance += Vector3.Distance(posDistStart, posDistEnd);
+            posDistStart = posDistEnd;
         }
     }
 
@@ -282,6 +282,7 @@ public class Quest_BG_Player : Photon.MonoBehaviour
         stat_Checkpoint = 0;
         stat_Checkpoint_Hunt = 0;
         stat_Case = 0;
+        isDist = false;
         isHunter = true;
     }
 }

@@ -224,9 +224,12 @@ namespace Game.Tests.BgQuests
             w.car.transform.position = new Vector3(0, 0, 30);
             World.Sec(1.1f);
             Assert.Equal(30f, w.me.stat_Distance, 3);
-            w.TheirStat(distance: 50);
+            w.car.transform.position = new Vector3(0, 0, 50); // every second's stretch counts
             World.Sec(1.1f);
-            Assert.Equal(new[] { 30, 50 }, w.bg.players.Select(p => p.score).OrderBy(s => s));
+            Assert.Equal(50f, w.me.stat_Distance, 3);
+            w.TheirStat(distance: 80);
+            World.Sec(1.1f);
+            Assert.Equal(new[] { 50, 80 }, w.bg.players.Select(p => p.score).OrderBy(s => s));
             World.Raise(21, "Distance_1");
             Assert.True(w.panel.type_2.activeSelf);
             Assert.Equal("2", w.panel.place.text);
