@@ -313,7 +313,7 @@ public class Quest_HUD : MonoBehaviour
         }
         // This ranking replaces any names and rewards set above for the taxi and cargo types
         // whenever the list has players.
-        if (playersData_ != null && playersData_.Count > 0 && Quest_BG_Controller.instance.currentQuest != null)
+        if (playersData_ != null && playersData_.Count > 0 && quest != null)
         {
             // Sort uses the element's own comparison; Reverse then puts the highest first.
             playersData_.Sort(); 

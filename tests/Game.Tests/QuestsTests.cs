@@ -510,6 +510,9 @@ namespace Game.Tests.Quests
             PhotonNetwork.RaiseEvent(7, new[] { "other", "Other" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
             EngineHost.RunFrames(1);
             Assert.Equal(2, race.players.Count);
+            PhotonNetwork.RaiseEvent(10, new[] { "me", "1", "1" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(15);
+            Assert.Equal("Me", w.hud.player_1_username.text); // the HUD ranks the race's players
             while (race.state == 0) EngineHost.RunFrames(1, 1f);
             EngineHost.RunFrames(1);
             Assert.Equal(1, race.state);
