@@ -77,7 +77,11 @@ public class Quest_HardArea_Start : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        // Any collider leaving clears the state, unlike toExit, which checks the owner.
+        // Only the local car leaving clears the state, as in toEnter and toExit.
+        if (!other.gameObject.GetComponent<PhotonView>() || !other.gameObject.GetComponent<PhotonView>().isMine)
+        {
+            return;
+        }
         isPlayerInTrigger = false;
         UI_Controller.instance.closeUI(false);
         UI_Controller.instance.btnQuest.SetActive(false);

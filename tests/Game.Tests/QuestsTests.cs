@@ -451,6 +451,11 @@ namespace Game.Tests.Quests
             World w = new World();
             w.Enter(w.hardStart);
             EngineHost.RunFrames(1);
+            GameObject other = World.Go("OtherCar");
+            other.AddComponent<PhotonView>().viewID = 2001;
+            w.hardStart.SendMessage("OnTriggerExit", other.AddComponent<BoxCollider>()); // another player's car leaves
+            EngineHost.RunFrames(1);
+            Assert.True(w.hardStart.isPlayerInTrigger);
             Assert.True(w.btnQuest.activeSelf);
             w.ui.clickBtnOpenWindow();
             w.win.subscribe();
