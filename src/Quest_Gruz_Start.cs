@@ -26,8 +26,7 @@ public class Quest_Gruz_Start : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		for (int i = 0; i < transform.childCount; i++) {
-			// Substring(0, 8) throws for child names shorter than 8 characters.
-			if (transform.GetChild (i).name.Substring (0, 8) == "PointEnd") {
+			if (transform.GetChild (i).name.StartsWith ("PointEnd")) {
 				listPointEnd.Add (transform.GetChild (i).GetComponent<Quest_Gruz_Waypoint> ());
 				transform.GetChild (i).gameObject.SetActive (false);
 			}

@@ -24,9 +24,7 @@ public class Quest_Taxi_Start : MonoBehaviour
 	{
 		for(int i=0; i<transform.childCount; i++)
 		{
-			// Substring(0,8) throws for child names shorter than 8 characters, so every child
-			// needs a name at least that long.
-			if(transform.GetChild(i).name.Substring(0,8) == "PointEnd") 
+			if(transform.GetChild(i).name.StartsWith("PointEnd")) 
 			{
 				listPointEnd.Add(transform.GetChild(i).GetComponent<Quest_Taxi_Waypoint>());
 				transform.GetChild(i).gameObject.SetActive(false);

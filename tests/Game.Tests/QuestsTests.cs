@@ -162,6 +162,7 @@ namespace Game.Tests.Quests
             taxiStart.idQuest = "Taxi_1";
             taxiStart.listPointEnd = new List<Quest_Taxi_Waypoint>();
             taxiStart.goForVisible = Go("goForVisible", ts.transform);
+            Go("Mesh", ts.transform); // a short name before the drop-off
             Go("PointEnd_1", ts.transform).AddComponent<Quest_Taxi_Waypoint>().time = 50;
 
             GameObject gs = Go("Gruz_2");
@@ -171,6 +172,7 @@ namespace Game.Tests.Quests
             gruzStart.damageVehicle_Max = 100;
             gruzStart.listPointEnd = new List<Quest_Gruz_Waypoint>();
             gruzStart.goForVisible = Go("goForVisible", gs.transform);
+            Go("Mesh", gs.transform);
             Go("PointEnd_1", gs.transform).AddComponent<Quest_Gruz_Waypoint>().time = 90;
 
             GameObject hs = Go("HardArea_1");
