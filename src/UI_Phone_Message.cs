@@ -40,8 +40,7 @@ public class UI_Phone_Message : MonoBehaviour
             }
             else
             {
-                // call disables the timer through setTimer, but only once isWasStartFromPhone is
-                // true; until then call keeps being hit every frame.
+                // call stops the timer, so each countdown rings once.
                 call();
             }
         }
@@ -51,6 +50,7 @@ public class UI_Phone_Message : MonoBehaviour
     {
         phoneAnim.isAnim = true;
         setTimer(false);
+        isTimer = false;
     }
 
     public void call_stop()

@@ -711,8 +711,9 @@ namespace Game.Tests.Quests
             Assert.True(w.phoneAnim.isAnim);
             UnityEngine.Random.InitState(3);
             w.phoneAnim.click();
+            EngineHost.RunFrames(2);
             Assert.True(w.phoneAnim.speedQuest.activeSelf);
-            Assert.False(w.phoneAnim.isAnim);
+            Assert.False(w.phoneAnim.isAnim); // answered, the phone stops ringing
             MapTarget offer = w.level.mapTarget;
             Assert.Equal("" + World.Q(offer.questID).money, w.phoneMsg.money.text);
             w.phoneMsg.click_subscribe();
