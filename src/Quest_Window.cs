@@ -701,8 +701,8 @@ public class Quest_Window : MonoBehaviour
             m = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда
         }
 
-        // Kept before doubling or halving, so GetMoreReward's bonus is half the base reward; e.g.
-        // a base of 100 pays 50 extra either way.
+        // Kept before doubling or halving: after the double ad GetMoreReward pays it once more,
+        // after the fail ad half of it; e.g. a base of 100 pays 100 or 50 extra.
         reward_curr = m;//даже если умножились то все равно нужна награда без удвоения для обратной смены денег если выбрали бонус с рекламы
 
         if (isAfterAD)
@@ -968,8 +968,9 @@ public class Quest_Window : MonoBehaviour
         // The flag is set before the ad so GetMoreReward knows which reward view to redraw once
         // the ad ends.
         isFail = false;
-        // Each ad call adds one handler; GetMoreReward removes one after a finished ad, so
-        // repeated taps before it finishes can pay the bonus several times.
+        // The handler is taken off before it is added, so repeated taps or an ad that did not
+        // finish leave one handler, and the bonus is paid once.
+        ads.AdsFinished -= GetMoreReward;
         ads.AdsFinished += GetMoreReward;
         ads.ShowRewardedAd();
         if (GoogleAnalyticsV3.instance) {
@@ -979,6 +980,7 @@ public class Quest_Window : MonoBehaviour
 
     public void viewAD_forFail()
     {
+        ads.AdsFinished -= GetMoreReward;
         ads.AdsFinished += GetMoreReward;
         isFail = true;
         ads.ShowRewardedAd();
@@ -990,9 +992,9 @@ public class Quest_Window : MonoBehaviour
 
     void GetMoreReward()
     {
-        // The extra money is always half the undoubled reward, in "SC", both for doubling a win
-        // and for the fail bonus.
-        AccountManager.instance.addVC(reward_curr / 2, "SC");
+        // The extra money, in "SC", is the undoubled reward once more when doubling a win, as the
+        // window then shows, and half of it for the fail bonus.
+        AccountManager.instance.addVC(isFail ? reward_curr / 2 : reward_curr, "SC");
         ads.AdsFinished -= GetMoreReward;
         if (!isFail)
         {

@@ -1,5 +1,5 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): ready after Initialize; a shown ad finishes at
-// once and reports ShowResult.Finished. Nothing is shown.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): ready after Initialize; a shown ad ends at
+// once and reports Result (ShowResult.Finished unless the host part sets another). Nothing is shown.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,8 @@ namespace UnityEngine.Advertisements
     {
         // Host/test hook: the placement of every ad shown, in order ("" for the default one).
         public static readonly List<string> Shown = new List<string>();
+        // Host/test hook: how the next shown ads end, as a viewer who watches or skips them.
+        public static ShowResult Result = ShowResult.Finished;
 
         public static bool isInitialized { get; private set; }
         public static bool isShowing { get; private set; }
@@ -32,6 +34,7 @@ namespace UnityEngine.Advertisements
                 isInitialized = false;
                 isShowing = false;
                 Shown.Clear();
+                Result = ShowResult.Finished;
             };
         }
 
@@ -67,7 +70,7 @@ namespace UnityEngine.Advertisements
             Shown.Add(placementId);
             isShowing = false;
             if (showOptions != null && showOptions.resultCallback != null)
-                showOptions.resultCallback(ShowResult.Finished);
+                showOptions.resultCallback(Result);
         }
     }
 }

@@ -297,16 +297,21 @@ namespace Game.Tests.Quests
             Assert.Null(Quest_Player.instance.quest_main);
             Assert.False(w.win.arrowCar.activeSelf);
 
-            // The reward window: the ad adds half the reward once.
+            // The reward window: the ad pays the reward once more, once, also after a skipped ad.
             w.win.setup("HardArea_2", "toReward");
             Assert.True(w.win.btn_AD.activeSelf);
             Assert.Equal("+500", w.win.money.text);
+            UnityEngine.Advertisements.Advertisement.Result = UnityEngine.Advertisements.ShowResult.Skipped;
             w.win.viewAD();
-            Assert.Equal(250, w.Money);
+            w.win.viewAD();
+            Assert.Equal(0, w.Money);
+            UnityEngine.Advertisements.Advertisement.Result = UnityEngine.Advertisements.ShowResult.Finished;
+            w.win.viewAD();
+            Assert.Equal(500, w.Money);
             Assert.Equal("+1000", w.win.money.text);
             Assert.False(w.win.btn_AD.activeSelf);
             AdsManager.instance.RewardedFinished();
-            Assert.Equal(250, w.Money);
+            Assert.Equal(500, w.Money);
             w.NoErrors();
         }
 
@@ -354,7 +359,8 @@ namespace Game.Tests.Quests
             Assert.EndsWith(" - ПАССАЖИР ДОСТАВЛЕН!", w.win.title.text);
             Assert.Equal("+270", w.win.money.text);
             w.win.viewAD();
-            Assert.Equal(405, w.Money);
+            Assert.Equal(540, w.Money);
+            Assert.Equal("+540", w.win.money.text);
             w.NoErrors();
         }
 
@@ -542,7 +548,7 @@ namespace Game.Tests.Quests
             Assert.StartsWith("2 ", w.win.title.text);
             Assert.Equal("+350", w.win.money.text);
             w.win.viewAD();
-            Assert.Equal(525, w.Money);
+            Assert.Equal(700, w.Money);
             Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
             w.NoErrors();
