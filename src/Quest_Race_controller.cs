@@ -295,6 +295,11 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		switch(state)
 		{
 		case 0:
+			// The last round's state and track events leave the room cache, so a late joiner replays only this round's.
+			for(byte code = this.eventCode_Reset; code <= this.eventCode_changeTrack; code++)
+			{
+				PhotonNetwork.RaiseEvent(code, null, true, new RaiseEventOptions { CachingOption = EventCaching.RemoveFromRoomCache });
+			}
 			PhotonNetwork.RaiseEvent(this.eventCode_Reset, state, true, eventOptions_cache);
 			time = 60;
 			break;

@@ -227,6 +227,9 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         switch (state)
         {
             case 0:
+                // The last round's state and track events leave the room cache, so a late joiner replays only this round's.
+                for (byte code = eventCode_Reset; code <= eventCode_changeTrack; code++)
+                    PhotonNetwork.RaiseEvent(code, null, true, new RaiseEventOptions { CachingOption = EventCaching.RemoveFromRoomCache });
                 PhotonNetwork.RaiseEvent(eventCode_Reset, state, true, eventOptions_cache);
                 time = 60;
                 break;

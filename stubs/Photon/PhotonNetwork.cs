@@ -604,7 +604,8 @@ public static class PhotonNetwork
 
     /// <summary>Delivers to OnEventCall on the next frame when the receivers include the local player (All,
     /// MasterClient, or TargetActors listing its actor number; not Others), and keeps in EventsToOthers what goes to other
-    /// players. Only in a room, for event codes below 200.</summary>
+    /// players. Only in a room, for event codes below 200. Cached events also go to the room's CachedEvents; a
+    /// RemoveFromRoomCache event only drops cached ones.</summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
         if (currentRoom == null || eventCode >= 200)
@@ -615,6 +616,15 @@ public static class PhotonNetwork
         if (options == null)
         {
             options = RaiseEventOptions.Default;
+        }
+        if (options.CachingOption == EventCaching.RemoveFromRoomCache)
+        {
+            currentRoom.CachedEvents.RemoveAll(e => eventCode == 0 || e.Key == eventCode);
+            return true; // the server only drops the cached events: nothing is sent
+        }
+        if (options.CachingOption == EventCaching.AddToRoomCache || options.CachingOption == EventCaching.AddToRoomCacheGlobal)
+        {
+            currentRoom.CachedEvents.Add(new KeyValuePair<byte, object>(eventCode, eventContent));
         }
         bool toMe = options.TargetActors != null ? Array.IndexOf(options.TargetActors, player.ID) >= 0 : options.Receivers != ReceiverGroup.Others && (options.Receivers != ReceiverGroup.MasterClient || !MasterIsRemote);
         bool toOthers = options.TargetActors != null ? Array.Exists(options.TargetActors, a => a != player.ID) : options.Receivers != ReceiverGroup.MasterClient || MasterIsRemote;

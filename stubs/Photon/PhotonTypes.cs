@@ -137,6 +137,9 @@ public class Room : RoomInfo
 {
     /// <summary>The players other than the local one, put here by the host part.</summary>
     internal readonly List<PhotonPlayer> others = new List<PhotonPlayer>();
+    /// <summary>Host side: the events kept for players who join later (code and content), as
+    /// AddToRoomCache(Global) adds them and RemoveFromRoomCache drops them by code (0: any).</summary>
+    public readonly List<KeyValuePair<byte, object>> CachedEvents = new List<KeyValuePair<byte, object>>();
 
     internal Room(string name, RoomOptions options) : base(name, options)
     {

@@ -551,6 +551,9 @@ namespace Game.Tests.Quests
             Assert.Equal(700, w.Money);
             Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
+            while (race.state != 0) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(2); // the next round keeps only its own state and track in the room cache
+            Assert.Equal(new byte[] { 2, 6 }, PhotonNetwork.room.CachedEvents.Select(e => e.Key).Where(k => k >= 2 && k <= 6));
             w.NoErrors();
         }
 
@@ -581,6 +584,9 @@ namespace Game.Tests.Quests
             EngineHost.RunFrames(1);
             Assert.Equal(1000, w.Money);
             Assert.Equal(new Vector3(7, 0, 7), w.car.transform.position);
+            while (stunt.state != 0) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(2);
+            Assert.Equal(new byte[] { 61, 65 }, PhotonNetwork.room.CachedEvents.Select(e => e.Key).Where(k => k >= 61 && k <= 65));
             w.NoErrors();
         }
 
