@@ -547,7 +547,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
             }
         }
 
-        if (count == waypoints.Count)
+        if (count == waypoints.Count && PhotonNetwork.isMasterClient)
         {
             PhotonNetwork.RaiseEvent(eventCode_finishQuest, currentQuest.id, true, getEventOptions());
         }

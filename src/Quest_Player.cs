@@ -208,7 +208,7 @@ public class Quest_Player : Photon.MonoBehaviour
         Quest_Race_Start.instance.myMesh.enabled = isView;
 
         // StuntRace
-        Quest_StuntRace_Start.instance.gameObject.SetActive(true);
+        Quest_StuntRace_Start.instance.gameObject.SetActive(isView);
 
         // Taxi
         for (int i = 0; i < Quest_Taxi_Controller.instance.listPointStart.Count; i++)

@@ -121,6 +121,11 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		}
 	}
 
+	void OnDestroy()
+	{
+		PhotonNetwork.OnEventCall -= this.OnEventHandler;
+	}
+
 	private void OnEventHandler(byte eventCode, object content, int senderId){
 
 		switch(eventCode)
@@ -640,6 +645,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		time = 60;
 		players = new List<Quest_Player_Data>();
 
+		track_prev = track;
 		track = Mathf.RoundToInt(AccountManager.GetRandom(raceTrigger.tracks.Count));
 
 		if(track == track_prev)

@@ -569,7 +569,8 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).position;
             quat = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).rotation;
 
-            for (int j = 0; j < chooserMats.Length; j++)
+            b = true;
+            for (int j = 0; j < chooserMats.Length && b; j++)
             {
                 if (Vector3.Distance(pos, chooserMats[j].transform.position) < 10f)
                     b = false;
@@ -605,6 +606,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         players = new List<Quest_Player_Data>();
 
 
+        track_prev = track;
         track = Mathf.RoundToInt(AccountManager.GetRandom(raceTrigger.tracks.Count));
 
         if (track == track_prev)
