@@ -584,6 +584,12 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		time = 120;
 
 		
+		// Only a player in this race is released at its start, as toReady only brings them to it.
+		if(Quest_Player.instance == null || Quest_Player.instance.quest_main == null ||
+           Quest_Player.instance.quest_main.id != raceTrigger.idQuest)
+        {
+            return;
+        }
 		GetComponent<RCC_CarControllerV3>().canControl = true;
 		GetComponent<RCC_CarControllerV3>().maxspeed = 120f;
 		GetComponent<Rigidbody>().isKinematic = false;

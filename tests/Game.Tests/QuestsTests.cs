@@ -558,6 +558,24 @@ namespace Game.Tests.Quests
         }
 
         [Fact]
+        public void ARaceAndAStuntRaceOfOthersLeaveTheCarOfAPlayerOutsideThem()
+        {
+            World w = new World();
+            RCC_CarControllerV3 cc = w.car.GetComponent<RCC_CarControllerV3>();
+            cc.maxspeed = 5; // an empty tank
+            EngineHost.RunFrames(1);
+            RaiseEventOptions all = new RaiseEventOptions { Receivers = ReceiverGroup.All };
+            PhotonNetwork.RaiseEvent(7, new[] { "other", "Other" }, true, all);
+            PhotonNetwork.RaiseEvent(7, new[] { "third", "Third" }, true, all);
+            PhotonNetwork.RaiseEvent(66, new[] { "other", "Other" }, true, all);
+            while (Quest_Race_controller.instance.state != 2) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(10, 1f); // both rounds have started
+            Assert.Equal(2, Quest_Race_controller.instance.state);
+            Assert.Equal(5f, cc.maxspeed);
+            w.NoErrors();
+        }
+
+        [Fact]
         public void AStuntRaceRespawnsAtTheLastCheckpointAndPaysAtTheFinish()
         {
             World w = new World();
