@@ -121,6 +121,11 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		}
 	}
 
+	void OnDestroy()
+	{
+		PhotonNetwork.OnEventCall -= this.OnEventHandler;
+	}
+
 	private void OnEventHandler(byte eventCode, object content, int senderId){
 
 		switch(eventCode)
@@ -295,6 +300,11 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		switch(state)
 		{
 		case 0:
+			// The last round's state and track events leave the room cache, so a late joiner replays only this round's.
+			for(byte code = this.eventCode_Reset; code <= this.eventCode_changeTrack; code++)
+			{
+				PhotonNetwork.RaiseEvent(code, null, true, new RaiseEventOptions { CachingOption = EventCaching.RemoveFromRoomCache });
+			}
 			PhotonNetwork.RaiseEvent(this.eventCode_Reset, state, true, eventOptions_cache);
 			time = 60;
 			break;
@@ -574,6 +584,12 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		time = 120;
 
 		
+		// Only a player in this race is released at its start, as toReady only brings them to it.
+		if(Quest_Player.instance == null || Quest_Player.instance.quest_main == null ||
+           Quest_Player.instance.quest_main.id != raceTrigger.idQuest)
+        {
+            return;
+        }
 		GetComponent<RCC_CarControllerV3>().canControl = true;
 		GetComponent<RCC_CarControllerV3>().maxspeed = 120f;
 		GetComponent<Rigidbody>().isKinematic = false;
@@ -635,6 +651,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		time = 60;
 		players = new List<Quest_Player_Data>();
 
+		track_prev = track;
 		track = Mathf.RoundToInt(AccountManager.GetRandom(raceTrigger.tracks.Count));
 
 		if(track == track_prev)

@@ -227,6 +227,9 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         switch (state)
         {
             case 0:
+                // The last round's state and track events leave the room cache, so a late joiner replays only this round's.
+                for (byte code = eventCode_Reset; code <= eventCode_changeTrack; code++)
+                    PhotonNetwork.RaiseEvent(code, null, true, new RaiseEventOptions { CachingOption = EventCaching.RemoveFromRoomCache });
                 PhotonNetwork.RaiseEvent(eventCode_Reset, state, true, eventOptions_cache);
                 time = 60;
                 break;
@@ -480,6 +483,10 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         state = state_;
         time = raceTrigger.tracks[track].time;
 
+        // Only a player in this race is released at its start, as toReady only brings them to it.
+        if (Quest_Player.instance == null || Quest_Player.instance.quest_main == null || Quest_Player.instance.quest_main.id != raceTrigger.idQuest)
+            return;
+
         GetComponent<RCC_CarControllerV3>().canControl = true;
         GetComponent<RCC_CarControllerV3>().maxspeed = 120f;
         GetComponent<Rigidbody>().isKinematic = false;
@@ -566,7 +573,8 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).position;
             quat = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).rotation;
 
-            for (int j = 0; j < chooserMats.Length; j++)
+            b = true;
+            for (int j = 0; j < chooserMats.Length && b; j++)
             {
                 if (Vector3.Distance(pos, chooserMats[j].transform.position) < 10f)
                     b = false;
@@ -602,6 +610,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         players = new List<Quest_Player_Data>();
 
 
+        track_prev = track;
         track = Mathf.RoundToInt(AccountManager.GetRandom(raceTrigger.tracks.Count));
 
         if (track == track_prev)

@@ -162,6 +162,7 @@ namespace Game.Tests.Quests
             taxiStart.idQuest = "Taxi_1";
             taxiStart.listPointEnd = new List<Quest_Taxi_Waypoint>();
             taxiStart.goForVisible = Go("goForVisible", ts.transform);
+            Go("Mesh", ts.transform); // a short name before the drop-off
             Go("PointEnd_1", ts.transform).AddComponent<Quest_Taxi_Waypoint>().time = 50;
 
             GameObject gs = Go("Gruz_2");
@@ -171,6 +172,7 @@ namespace Game.Tests.Quests
             gruzStart.damageVehicle_Max = 100;
             gruzStart.listPointEnd = new List<Quest_Gruz_Waypoint>();
             gruzStart.goForVisible = Go("goForVisible", gs.transform);
+            Go("Mesh", gs.transform);
             Go("PointEnd_1", gs.transform).AddComponent<Quest_Gruz_Waypoint>().time = 90;
 
             GameObject hs = Go("HardArea_1");
@@ -295,16 +297,21 @@ namespace Game.Tests.Quests
             Assert.Null(Quest_Player.instance.quest_main);
             Assert.False(w.win.arrowCar.activeSelf);
 
-            // The reward window: the ad adds half the reward once.
+            // The reward window: the ad pays the reward once more, once, also after a skipped ad.
             w.win.setup("HardArea_2", "toReward");
             Assert.True(w.win.btn_AD.activeSelf);
             Assert.Equal("+500", w.win.money.text);
+            UnityEngine.Advertisements.Advertisement.Result = UnityEngine.Advertisements.ShowResult.Skipped;
             w.win.viewAD();
-            Assert.Equal(250, w.Money);
+            w.win.viewAD();
+            Assert.Equal(0, w.Money);
+            UnityEngine.Advertisements.Advertisement.Result = UnityEngine.Advertisements.ShowResult.Finished;
+            w.win.viewAD();
+            Assert.Equal(500, w.Money);
             Assert.Equal("+1000", w.win.money.text);
             Assert.False(w.win.btn_AD.activeSelf);
             AdsManager.instance.RewardedFinished();
-            Assert.Equal(250, w.Money);
+            Assert.Equal(500, w.Money);
             w.NoErrors();
         }
 
@@ -352,7 +359,8 @@ namespace Game.Tests.Quests
             Assert.EndsWith(" - ПАССАЖИР ДОСТАВЛЕН!", w.win.title.text);
             Assert.Equal("+270", w.win.money.text);
             w.win.viewAD();
-            Assert.Equal(405, w.Money);
+            Assert.Equal(540, w.Money);
+            Assert.Equal("+540", w.win.money.text);
             w.NoErrors();
         }
 
@@ -451,6 +459,11 @@ namespace Game.Tests.Quests
             World w = new World();
             w.Enter(w.hardStart);
             EngineHost.RunFrames(1);
+            GameObject other = World.Go("OtherCar");
+            other.AddComponent<PhotonView>().viewID = 2001;
+            w.hardStart.SendMessage("OnTriggerExit", other.AddComponent<BoxCollider>()); // another player's car leaves
+            EngineHost.RunFrames(1);
+            Assert.True(w.hardStart.isPlayerInTrigger);
             Assert.True(w.btnQuest.activeSelf);
             w.ui.clickBtnOpenWindow();
             w.win.subscribe();
@@ -510,6 +523,9 @@ namespace Game.Tests.Quests
             PhotonNetwork.RaiseEvent(7, new[] { "other", "Other" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
             EngineHost.RunFrames(1);
             Assert.Equal(2, race.players.Count);
+            PhotonNetwork.RaiseEvent(10, new[] { "me", "1", "1" }, true, new RaiseEventOptions { Receivers = ReceiverGroup.All });
+            EngineHost.RunFrames(15);
+            Assert.Equal("Me", w.hud.player_1_username.text); // the HUD ranks the race's players
             while (race.state == 0) EngineHost.RunFrames(1, 1f);
             EngineHost.RunFrames(1);
             Assert.Equal(1, race.state);
@@ -532,12 +548,33 @@ namespace Game.Tests.Quests
             Assert.StartsWith("2 ", w.win.title.text);
             Assert.Equal("+350", w.win.money.text);
             w.win.viewAD();
-            Assert.Equal(525, w.Money);
+            Assert.Equal(700, w.Money);
             Assert.Equal("+700", w.win.money.text);
             Assert.Null(Quest_Player.instance.quest_main);
             EngineHost.RunFrames(12, 1f); // the race panel is hidden, with no hide left pending
             Assert.False(w.panelRace.gameObject.activeSelf);
             Assert.False(w.ui.IsInvoking("QuestPanelOff_Race"));
+            while (race.state != 0) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(2); // the next round keeps only its own state and track in the room cache
+            Assert.Equal(new byte[] { 2, 6 }, PhotonNetwork.room.CachedEvents.Select(e => e.Key).Where(k => k >= 2 && k <= 6));
+            w.NoErrors();
+        }
+
+        [Fact]
+        public void ARaceAndAStuntRaceOfOthersLeaveTheCarOfAPlayerOutsideThem()
+        {
+            World w = new World();
+            RCC_CarControllerV3 cc = w.car.GetComponent<RCC_CarControllerV3>();
+            cc.maxspeed = 5; // an empty tank
+            EngineHost.RunFrames(1);
+            RaiseEventOptions all = new RaiseEventOptions { Receivers = ReceiverGroup.All };
+            PhotonNetwork.RaiseEvent(7, new[] { "other", "Other" }, true, all);
+            PhotonNetwork.RaiseEvent(7, new[] { "third", "Third" }, true, all);
+            PhotonNetwork.RaiseEvent(66, new[] { "other", "Other" }, true, all);
+            while (Quest_Race_controller.instance.state != 2) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(10, 1f); // both rounds have started
+            Assert.Equal(2, Quest_Race_controller.instance.state);
+            Assert.Equal(5f, cc.maxspeed);
             w.NoErrors();
         }
 
@@ -568,6 +605,9 @@ namespace Game.Tests.Quests
             EngineHost.RunFrames(1);
             Assert.Equal(1000, w.Money);
             Assert.Equal(new Vector3(7, 0, 7), w.car.transform.position);
+            while (stunt.state != 0) EngineHost.RunFrames(1, 1f);
+            EngineHost.RunFrames(2);
+            Assert.Equal(new byte[] { 61, 65 }, PhotonNetwork.room.CachedEvents.Select(e => e.Key).Where(k => k >= 61 && k <= 65));
             w.NoErrors();
         }
 
@@ -740,8 +780,9 @@ namespace Game.Tests.Quests
             Assert.True(w.phoneAnim.isAnim);
             UnityEngine.Random.InitState(3);
             w.phoneAnim.click();
+            EngineHost.RunFrames(2);
             Assert.True(w.phoneAnim.speedQuest.activeSelf);
-            Assert.False(w.phoneAnim.isAnim);
+            Assert.False(w.phoneAnim.isAnim); // answered, the phone stops ringing
             MapTarget offer = w.level.mapTarget;
             Assert.Equal("" + World.Q(offer.questID).money, w.phoneMsg.money.text);
             w.phoneMsg.click_subscribe();
