@@ -510,7 +510,8 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         {
             hunt_Animal_isViewAnim = false;
             string[] strArray = new string[] { currentQuest.id, animal_playfabID };
-            PhotonNetwork.RaiseEvent(eventCode_finishQuestHunt, strArray, true, getEventOptions());
+            if (PhotonNetwork.isMasterClient)
+                PhotonNetwork.RaiseEvent(eventCode_finishQuestHunt, strArray, true, getEventOptions());
         }
         else {
             // Зверь бежит

@@ -92,6 +92,11 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             Quest_HUD.instance.setup();
     }
 
+    void OnDestroy()
+    {
+        PhotonNetwork.OnEventCall -= this.OnEventHandler;
+    }
+
     void OnEventHandler(byte eventCode, object content, int senderId)
     {
         switch (eventCode)

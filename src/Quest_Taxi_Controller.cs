@@ -150,6 +150,11 @@ public class Quest_Taxi_Controller : Photon.MonoBehaviour
 	}
 
 
+	void OnDestroy()
+	{
+		PhotonNetwork.OnEventCall -= this.OnEventHandler;
+	}
+
 	//EventHandler
 	private void OnEventHandler (byte eventCode, object content, int senderId) 
 	{
