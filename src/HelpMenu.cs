@@ -337,19 +337,22 @@ public class HelpMenu : MonoBehaviour {
 
 	public void returToBaseAds()
 	{
-		// Each handler unsubscribes itself when the reward fires; an ad that never finishes leaves
-		// it subscribed, and the next ad would run it as well.
+		// Each handler unsubscribes itself when the reward fires, and is taken off before it is
+		// added, so taps again after an ad that never finished still pay once.
+		AdsManager.instance.AdsFinished -= ToBaseAds;
 		AdsManager.instance.AdsFinished += ToBaseAds;
 		AdsManager.instance.ShowRewardedAd();
 		GoogleAnalyticsV3.instance.LogEvent("service", "base", "ads", 1);
 	}
 	public void click_FuelStationAds()
 	{
+		AdsManager.instance.AdsFinished -= FuelAds;
 		AdsManager.instance.AdsFinished += FuelAds;
 		AdsManager.instance.ShowRewardedAd();
 	}
 	public void click_RepairStantionAds()
 	{
+		AdsManager.instance.AdsFinished -= RepaireAds;
 		AdsManager.instance.AdsFinished += RepaireAds;
 		AdsManager.instance.ShowRewardedAd();
 	}

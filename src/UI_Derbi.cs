@@ -86,6 +86,7 @@ public class UI_Derbi : MonoBehaviour {
 
     public void viewAD()
     {
+        ads.AdsFinished -= GetMoreReward2;
         ads.AdsFinished += GetMoreReward2;
         ads.ShowRewardedAd();
         if (GoogleAnalyticsV3.instance)
