@@ -117,27 +117,11 @@ public class FriendsWindow : MonoBehaviour
 
     public void updateFriendList()
     {
-        // While the gate is closed the rows are not rebuilt. Only rows whose ID is in friends_temp
-        // switch to online.
+        // While the gate is closed the rows are not rebuilt: updateFix switches only rows whose ID
+        // is in friends_temp to online, and clears the list.
         if (!isCanUpdateFriends)
         {
-            if (PlayerData.friends_temp.Count > 0)
-            {
-                for (int i = 0; i < friendListGO.Count; i++)
-                {
-                    for (int ii = 0; ii < PlayerData.friends_temp.Count; ii++)
-                    {
-                        if (friendListGO[i].GetComponent<FriendsItem>().playfabID == PlayerData.friends_temp[ii])
-                        {
-                            friendListGO[i].GetComponent<FriendsItem>().state = 2;
-                            friendListGO[i].GetComponent<FriendsItem>().init();
-                        }
-                    }
-                }
-            }
-
-            // Cleared as in updateFix, so each ID marks a row online only once.
-            PlayerData.friends_temp = new List<string>();
+            updateFix();
 
             return;
         }
