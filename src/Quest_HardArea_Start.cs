@@ -77,14 +77,8 @@ public class Quest_HardArea_Start : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        // Only the local car leaving clears the state, as in toEnter and toExit.
-        if (!other.gameObject.GetComponent<PhotonView>() || !other.gameObject.GetComponent<PhotonView>().isMine)
-        {
-            return;
-        }
-        isPlayerInTrigger = false;
-        UI_Controller.instance.closeUI(false);
-        UI_Controller.instance.btnQuest.SetActive(false);
+        // Only the local car leaving clears the state.
+        this.toExit(other.gameObject);
     }
 
 
