@@ -85,11 +85,11 @@ namespace UnityEngine
     {
         static Screen()
         {
-            EngineHost.Resetting += () => SetResolution(1920, 1080, true);
+            EngineHost.Resetting += () => SetResolution(Display.main.systemWidth, Display.main.systemHeight, true);
         }
 
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
+        public static int width { get; private set; } = Display.main.systemWidth;
+        public static int height { get; private set; } = Display.main.systemHeight;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
