@@ -1,5 +1,4 @@
 // Stand-in for the OneSignal Unity SDK: initialisation is recorded; no push service is contacted.
-using System;
 using UnityEngine;
 
 public class OSNotificationOpenedResult

@@ -1,6 +1,5 @@
 // Stand-in for Unity's audio types (AudioClip, AudioSource, AudioListener): data only, no sound.
 // Play sets isPlaying and Stop clears it; a clip plays until stopped (no clip has a length here).
-using System;
 
 namespace UnityEngine
 {

@@ -4,7 +4,6 @@
 // with a blank placeholder picture, as missing art is.
 using System;
 using System.Collections.Generic;
-using System.Net;
 
 namespace UnityEngine
 {

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Random: a seedable xorshift128 generator with Unity's ranges
 // (int Range excludes max, float Range and value include both ends). EngineHost.Reset re-seeds it
 // with DefaultSeed so that tests are repeatable.
-using System;
 
 namespace UnityEngine
 {

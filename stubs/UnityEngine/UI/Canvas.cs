@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Canvas, CanvasRenderer and RectTransformUtility: components
 // that keep their values; nothing is drawn.
-using System;
 
 namespace UnityEngine
 {

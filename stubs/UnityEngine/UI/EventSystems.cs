@@ -2,7 +2,6 @@
 // event data and the EventSystem. There is no pointer device: hosts and tests call the handlers
 // (OnPointerDown, OnPointerClick, ...) as the event system would. There are no raycasters, so
 // RaycastAll finds nothing.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
