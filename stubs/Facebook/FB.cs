@@ -99,7 +99,7 @@ namespace Facebook.Unity
         {
             Queries.Add(query);
             Dictionary<string, object> answer = null;
-            string error = null;
+            string error;
             if (!IsLoggedIn)
                 error = "An active access token must be used to query information about the current user.";
             else

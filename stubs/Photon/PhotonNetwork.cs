@@ -572,7 +572,7 @@ public static class PhotonNetwork
         {
             SetUp(prefabViews[i], ids[i], group, data);
         }
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
         for (int i = 0; i < prefabViews.Length; i++)
         {
             SetUp(prefabViews[i], 0, 0, null);

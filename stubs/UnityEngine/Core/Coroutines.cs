@@ -127,7 +127,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        internal Action m_Complete;
         internal bool m_Done;
         internal float m_Progress;
 
