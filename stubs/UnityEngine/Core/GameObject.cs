@@ -21,22 +21,18 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, false)
-        {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
-        internal GameObject(string name, bool cloning)
+        public GameObject(string name)
         {
             this.name = name;
             m_Scene = SceneManagement.SceneManager.ActiveSceneName;
             Attach(new Transform());
             EngineHost.Register(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type t in components)
+                AddComponent(t);
         }
 
         public Transform transform

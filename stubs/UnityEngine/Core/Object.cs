@@ -209,7 +209,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            GameObject copy = new GameObject(source.name, true);
+            GameObject copy = new GameObject(source.name);
             copy.m_ActiveSelf = source.m_ActiveSelf;
             copy.tag = source.tag;
             copy.layer = source.layer;
