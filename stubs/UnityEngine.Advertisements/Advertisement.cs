@@ -25,14 +25,12 @@ namespace UnityEngine.Advertisements
         public static ShowResult Result = ShowResult.Finished;
 
         public static bool isInitialized { get; private set; }
-        public static bool isShowing { get; private set; }
 
         static Advertisement()
         {
             EngineHost.Resetting += () =>
             {
                 isInitialized = false;
-                isShowing = false;
                 Shown.Clear();
                 Result = ShowResult.Finished;
             };
@@ -45,7 +43,7 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady()
         {
-            return isInitialized && !isShowing;
+            return isInitialized;
         }
 
         public static bool IsReady(string placementId)
@@ -66,9 +64,7 @@ namespace UnityEngine.Advertisements
                     showOptions.resultCallback(ShowResult.Failed);
                 return;
             }
-            isShowing = true;
             Shown.Add(placementId);
-            isShowing = false;
             if (showOptions != null && showOptions.resultCallback != null)
                 showOptions.resultCallback(Result);
         }
