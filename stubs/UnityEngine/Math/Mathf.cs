@@ -14,7 +14,7 @@ namespace UnityEngine
         // and no "-0.0".
         internal static string Format(float f, int decimals)
         {
-            double rounded = Math.Round((double)f, decimals, MidpointRounding.AwayFromZero);
+            double rounded = Math.Round(f, decimals, MidpointRounding.AwayFromZero);
             return (rounded == 0.0 ? 0.0 : rounded).ToString("F" + decimals, CultureInfo.InvariantCulture);
         }
 
