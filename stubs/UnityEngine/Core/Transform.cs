@@ -279,7 +279,7 @@ namespace UnityEngine
         }
     }
 
-    public partial class RectTransform : Transform
+    public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta;
