@@ -58,10 +58,10 @@ public class CasesController : MonoBehaviour
 			}
             // Remaining cooldown is last ad plus 24h minus now; last ad 20:00, now 08:00 next day,
             // gives 12:00:00.
-            var timer = (DailyRewards.instance.lastADTime - DailyRewards.instance.now).Add(new System.TimeSpan(0, 24, 0, 0));
+            var timeLeft = (DailyRewards.instance.lastADTime - DailyRewards.instance.now).Add(new System.TimeSpan(0, 24, 0, 0));
 			// At zero, CheckAD is asked to refresh the cooldown state.
-			if (timer.TotalSeconds <= 0) {				DailyRewards.instance.CheckAD();
-			} else {				string timeText = string.Format ("{0:D2}:{1:D2}:{2:D2}" ,timer.Hours, timer.Minutes, timer.Seconds);				this.timer.text = string.Format ("{0}", timeText);
+			if (timeLeft.TotalSeconds <= 0) {				DailyRewards.instance.CheckAD();
+			} else {				string timeText = string.Format ("{0:D2}:{1:D2}:{2:D2}" ,timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);				timer.text = string.Format ("{0}", timeText);
 			}
 		}else{
 			if (timerGO.activeSelf || !btnAD.activeSelf) {

@@ -51,61 +51,61 @@ public class CatalogLocal_Inside : MonoBehaviour
     void init() {
         // Both arrays are reused for every item, and generateItems changes v in place, so slots
         // 0–7 are reset each time.
-        float[] valuesFirstTime = new float[10];
-        float[] valuesSecondTimes = new float[10];
+        float[] baseValues = new float[10];
+        float[] multipliers = new float[10];
         for (int i = 0; i < items.Count; i++) {
             if (items[i] != null) {
-                valuesFirstTime[0] = 0;
-                valuesFirstTime[1] = 0;
-                valuesFirstTime[2] = 0;
-                valuesFirstTime[3] = 0;
-                valuesFirstTime[4] = 0;
-                valuesFirstTime[5] = 0;
-                valuesFirstTime[6] = 0;
-                valuesFirstTime[7] = 0;
+                baseValues[0] = 0;
+                baseValues[1] = 0;
+                baseValues[2] = 0;
+                baseValues[3] = 0;
+                baseValues[4] = 0;
+                baseValues[5] = 0;
+                baseValues[6] = 0;
+                baseValues[7] = 0;
 
                 // A stat starts at 1 only if its multiplier is positive; otherwise it stays 0 in
                 // every tier.
                 if (items[i].power_k > 0) {
-                    valuesFirstTime[0] = 1;
+                    baseValues[0] = 1;
                 }
                 if (items[i].speed_k > 0) {
-                    valuesFirstTime[1] = 1;
+                    baseValues[1] = 1;
                 }
                 if (items[i].fuel_k > 0) {
-                    valuesFirstTime[2] = 1;
+                    baseValues[2] = 1;
                 }
                 if (items[i].fuelConsum_k > 0) {
-                    valuesFirstTime[3] = 1;
+                    baseValues[3] = 1;
                 }
                 if (items[i].strength_k > 0) {
-                    valuesFirstTime[4] = 1;
+                    baseValues[4] = 1;
                 }
                 if (items[i].repair_k > 0) {
-                    valuesFirstTime[5] = 1;
+                    baseValues[5] = 1;
                 }
                 if (items[i].carry_k > 0) {
-                    valuesFirstTime[6] = 1;
+                    baseValues[6] = 1;
                 }
                 if (items[i].winch_k > 0) {
-                    valuesFirstTime[7] = 1;
+                    baseValues[7] = 1;
                 }
                 // Base prices come in as they are, not as flags.
-                valuesFirstTime[8] = items[i].price_SC;
-                valuesFirstTime[9] = items[i].price_GC;
+                baseValues[8] = items[i].price_SC;
+                baseValues[9] = items[i].price_GC;
 
-                valuesSecondTimes[0] = items[i].power_k;
-                valuesSecondTimes[1] = items[i].speed_k;
-                valuesSecondTimes[2] = items[i].fuel_k;
-                valuesSecondTimes[3] = items[i].fuelConsum_k;
-                valuesSecondTimes[4] = items[i].strength_k;
-                valuesSecondTimes[5] = items[i].repair_k;
-                valuesSecondTimes[6] = items[i].carry_k;
-                valuesSecondTimes[7] = items[i].winch_k;
-                valuesSecondTimes[8] = items[i].price_SC_k;
-                valuesSecondTimes[9] = items[i].price_GC_k;
+                multipliers[0] = items[i].power_k;
+                multipliers[1] = items[i].speed_k;
+                multipliers[2] = items[i].fuel_k;
+                multipliers[3] = items[i].fuelConsum_k;
+                multipliers[4] = items[i].strength_k;
+                multipliers[5] = items[i].repair_k;
+                multipliers[6] = items[i].carry_k;
+                multipliers[7] = items[i].winch_k;
+                multipliers[8] = items[i].price_SC_k;
+                multipliers[9] = items[i].price_GC_k;
 
-                CatalogLocal.instance.items.AddRange(generateItems(6, items[i].ItemId, items[i].ItemClass, items[i].DisplayName, items[i].price, items[i].priceType, items[i].img, valuesFirstTime, valuesSecondTimes));
+                CatalogLocal.instance.items.AddRange(generateItems(6, items[i].ItemId, items[i].ItemClass, items[i].DisplayName, items[i].price, items[i].priceType, items[i].img, baseValues, multipliers));
             }
         }
     }

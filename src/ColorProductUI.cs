@@ -29,7 +29,7 @@ public class ColorProductUI : ProductUI
         {
             GameManager.instance.carSpecifications.SetColor(GameManager.instance.carSpecifications.LoadColor(nameProduct));
             ShopManager.instance.SaveCurrentColor(color);
-            CheckPruduct();
+            CheckProduct();
             UpdateProducts();
         }
     }

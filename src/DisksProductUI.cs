@@ -20,7 +20,7 @@ public class DisksProductUI : ProductUI
         if (ShopManager.instance.GetProduct(nameProduct) == 1 || ShopManager.instance.isDefaultProduct(nameProduct))
         {
             ShopManager.instance.SaveCurrentDiskTire(nameProduct, string.Empty);
-            CheckPruduct();
+            CheckProduct();
             UpdateProducts();
         }
     }

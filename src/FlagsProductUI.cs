@@ -40,7 +40,7 @@ public class FlagsProductUI : ProductUI
                 ShopManager.instance.SaveCurrentFlag(string.Empty, nameProduct);
                 GameManager.instance.carSpecifications.SetLeftFlags(nameProduct);
             }
-            CheckPruduct();
+            CheckProduct();
             UpdateProducts();
         }
     }

@@ -59,10 +59,10 @@ public class InnerCharacteristicsMenu : MonoBehaviour
         ResetCharacteristicsMenu();
     }
 
-    public void SetPrice(int priceBucks, int priceCold)
+    public void SetPrice(int priceBucks, int priceGold)
     {
         buyButtonBucks.bucksPrice.text = priceBucks.ToString();
-        buyButtonGold.goldPrice.text = priceCold.ToString();
+        buyButtonGold.goldPrice.text = priceGold.ToString();
     }
 
     public void Open()

@@ -625,9 +625,9 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
     /// </summary>
     public void CheckingDependencies()
     {
-        foreach (InnerImprovementsNode inn in dependingNodes)
+        foreach (InnerImprovementsNode node in dependingNodes)
         {
-            if (!inn.bought)
+            if (!node.bought)
             {
                 InnerCharacteristicsMenu.fadeButtons.SetActive(true);
 

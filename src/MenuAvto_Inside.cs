@@ -32,7 +32,7 @@ public class MenuAvto_Inside : MonoBehaviour
     public string itemID;
     public CatalogLocal.CatalogLocalItem item;
 
-    private MenuAvto_Inside_Item item_temp;
+    private MenuAvto_Inside_Item item_opened;
 
     private static Dictionary<string, int> abv;
 
@@ -78,7 +78,7 @@ public class MenuAvto_Inside : MonoBehaviour
 
     public void openInfo(MenuAvto_Inside_Item item_)
     {
-        this.item_temp = item_;
+        this.item_opened = item_;
 
         infoWindow.gameObject.SetActive(true);
 
@@ -168,12 +168,12 @@ public class MenuAvto_Inside : MonoBehaviour
 
     private void installItem()
     {
-        CarData truckData = PlayerData.getCurrentCar();
-        truckData.setChar(item.ItemId, getCSubClass(item.ItemId), false, true);
+        CarData carData = PlayerData.getCurrentCar();
+        carData.setChar(item.ItemId, getCSubClass(item.ItemId), false, true);
         this.setup();
 
         // Reopening refreshes prices and comparison for the just-installed item.
-        this.openInfo(item_temp);
+        this.openInfo(item_opened);
     }
 
     /// <summary>

@@ -453,14 +453,14 @@ public class MenuAvto_UI : MonoBehaviour {
         // Indices 9 and 8 hold ride height and wheel radius as text. They are scaled to slider
         // positions from 0 to 1. Example: min 0.1, max 0.3 and a stored 0.2 give 0.5. When min
         // equals max, the division is by zero.
-        float curr = float.Parse(PlayerData.getCurrentCar().carCharacter[9]);
-        float vaule = (curr - carUpgrade.min_Clirens) / (carUpgrade.max_Clirens - carUpgrade.min_Clirens);
+        float currClirens = float.Parse(PlayerData.getCurrentCar().carCharacter[9]);
+        float clirensValue = (currClirens - carUpgrade.min_Clirens) / (carUpgrade.max_Clirens - carUpgrade.min_Clirens);
 
-        float curr2 = float.Parse(PlayerData.getCurrentCar().carCharacter[8]);
-        float vaule2 = (curr2 - carUpgrade.min_Radius) / (carUpgrade.max_Radius - carUpgrade.min_Radius);
+        float currRadius = float.Parse(PlayerData.getCurrentCar().carCharacter[8]);
+        float radiusValue = (currRadius - carUpgrade.min_Radius) / (carUpgrade.max_Radius - carUpgrade.min_Radius);
 
-        clirens.value = vaule;
-        radius.value = vaule2;
+        clirens.value = clirensValue;
+        radius.value = radiusValue;
     }
     
     public void updateNumberAvto(){
@@ -661,10 +661,10 @@ public class MenuAvto_UI : MonoBehaviour {
         CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
         item = PlayerData.getItem(carUpgrade.carName);
         int value = 0;
-        string valuteID = "SC";
+        string currencyID = "SC";
         
         if(isGold){
-            valuteID = "GC";
+            currencyID = "GC";
             value = Mathf.RoundToInt(item.price_GC);
         }else{
             value= Mathf.RoundToInt(item.price_SC);
@@ -703,7 +703,7 @@ public class MenuAvto_UI : MonoBehaviour {
         dataToSend.Add("car_current", PlayerData.car_current);
 
         AccountManager.instance.updateData(dataToSend);
-        AccountManager.instance.subVC(value, valuteID);
+        AccountManager.instance.subVC(value, currencyID);
         playSound(true);
         selectCar(PlayerData.car_current, false);
     }

@@ -25,7 +25,7 @@ public abstract class ProductUI : MenuSUVs
     // Use this for initialization
     void Start()
     {
-        CheckPruduct();
+        CheckProduct();
         if (forGold)
         {
             iconBucks.SetActive(false);
@@ -54,7 +54,7 @@ public abstract class ProductUI : MenuSUVs
             {
                 GameManager.instance.Gold -= priceForGold;
                 ShopManager.instance.SaveProduct(nameProduct);
-                CheckPruduct();
+                CheckProduct();
                 SetProduct();
             }
         }
@@ -64,7 +64,7 @@ public abstract class ProductUI : MenuSUVs
             {
                 GameManager.instance.Bucks -= priceForBucks;
                 ShopManager.instance.SaveProduct(nameProduct);
-                CheckPruduct();
+                CheckProduct();
                 SetProduct();
             }
         }
@@ -75,7 +75,7 @@ public abstract class ProductUI : MenuSUVs
     /// There are three button states. Equipped hides both buttons. Owned or default shows Set.
     /// Otherwise Buy is shown.
     /// </summary>
-    protected void CheckPruduct()
+    protected void CheckProduct()
     {
         if (ShopManager.instance.isCurrentProduct(nameProduct))
         {
@@ -108,7 +108,7 @@ public abstract class ProductUI : MenuSUVs
         {
             foreach (ProductUI product in products)
             {
-                product.CheckPruduct();
+                product.CheckProduct();
             }
         }
     }

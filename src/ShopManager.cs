@@ -139,7 +139,7 @@ public class ShopManager : MonoBehaviour
         return FPlayerPrefs.GetString(GameManager.instance.carSpecifications.carName + "_CurentFlag", string.Empty);
     }
 
-    public void savedWheelSize(float size)
+    public void SaveWheelSize(float size)
     {
         FPlayerPrefs.SetFloat(GameManager.instance.carSpecifications.carName + "_wheelSize_", size);
     }

@@ -19,7 +19,7 @@ public class TiresProductUI : ProductUI
         if (ShopManager.instance.GetProduct(nameProduct) == 1 || ShopManager.instance.isDefaultProduct(nameProduct))
         {
             ShopManager.instance.SaveCurrentDiskTire(string.Empty, nameProduct);
-            CheckPruduct();
+            CheckProduct();
             UpdateProducts();
         }
     }

@@ -134,8 +134,8 @@ public class UI_CarTimer : MonoBehaviour
         timerEmpty = timerEmpty.AddMinutes(3);
         string emptyStr = ">" + timerEmpty.Year + "/" + timerEmpty.Month + "/" + timerEmpty.Day + "/" + timerEmpty.Hour + "/" + timerEmpty.Minute + "/" + timerEmpty.Second + "/<";
 
-        string str1 = FPlayerPrefs.GetString(carName + "_" + tag, emptyStr);
-        string[] splits = AccountManager.instance.rasparseStrFromDB(str1, 6);
+        string storedTimer = FPlayerPrefs.GetString(carName + "_" + tag, emptyStr);
+        string[] splits = AccountManager.instance.rasparseStrFromDB(storedTimer, 6);
         DateTime timerLoad = new DateTime(int.Parse(splits[0]), int.Parse(splits[1]), int.Parse(splits[2]), int.Parse(splits[3]), int.Parse(splits[4]), int.Parse(splits[5]));
 
         Debug.Log("ЗАГРУЗИЛИ ВРЕМЯ ОКОНЧАНИЯ РЕМОНТА/ЗАПРАВКИ: " + timerLoad.ToLongTimeString() + " / " + timerType_);
@@ -147,7 +147,7 @@ public class UI_CarTimer : MonoBehaviour
 
             // With no stored value, a fresh timer is started using the menu's repair or fuel
             // duration instead of the 3-minute default.
-            if (str1 == emptyStr)
+            if (storedTimer == emptyStr)
             {
                 setTimer(carName_, timerType_, MenuAvto_UI.instance.repairMinutes);
             }
@@ -157,7 +157,7 @@ public class UI_CarTimer : MonoBehaviour
             timer_End_Fuel = timerLoad;
             timer_Left_Fuel = timer_End_Fuel.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
 
-            if (str1 == emptyStr)
+            if (storedTimer == emptyStr)
             {
                 setTimer(carName_, timerType_, MenuAvto_UI.instance.fuelMinutes);
             }

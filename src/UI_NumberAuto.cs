@@ -122,18 +122,18 @@ public class UI_NumberAuto : MonoBehaviour {
         // from the input fields.
         string[] chars = new string[] { "", "", "", "", "", "", "", "", "", "", "" };
 
-        string mass = eng;
+        string letters = eng;
 
         if (!isGold)
         {
             // GetRandom never reaches its range exactly, so rounding gives index 0 to Length-1 and
             // favours low indices (early letters, small digits).
-            chars[0] = "" + mass[Mathf.RoundToInt(GetRandom(mass.Length - 1))];
+            chars[0] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
             chars[1] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
             chars[2] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
             chars[3] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
-            chars[4] = "" + mass[Mathf.RoundToInt(GetRandom(mass.Length - 1))];
-            chars[5] = "" + mass[Mathf.RoundToInt(GetRandom(mass.Length - 1))];
+            chars[4] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
+            chars[5] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
             view_Number.text = chars[0] + chars[1] + chars[2] + chars[3] + chars[4] + chars[5];
             view_Region.text = change_Region.text;
             view_Country.text = change_Country.text;
@@ -144,16 +144,16 @@ public class UI_NumberAuto : MonoBehaviour {
         {
             // Gold plates look patterned: the first letter is either followed by the next two
             // alphabet letters (A..BC) or repeated (A..AA).
-            int rnd1 = Mathf.RoundToInt(GetRandom(mass.Length - 1));
-            chars[0] = "" + mass[rnd1];
+            int rnd1 = Mathf.RoundToInt(GetRandom(letters.Length - 1));
+            chars[0] = "" + letters[rnd1];
 
             bool isCont1 = GetRandom(100) > 50;
             // A run is only possible when two letters follow rnd1, so X, Y or Z always fall back
             // to repeats.
-            if (isCont1 && rnd1 + 2 <= mass.Length - 1)
+            if (isCont1 && rnd1 + 2 <= letters.Length - 1)
             {
-                chars[4] = "" + mass[rnd1 + 1];
-                chars[5] = "" + mass[rnd1 + 2];
+                chars[4] = "" + letters[rnd1 + 1];
+                chars[5] = "" + letters[rnd1 + 2];
             }
             else
             {

@@ -106,7 +106,7 @@ public class WheelProductUI : ProductUI
             // The wheel name is saved separately, so isCurrentProduct can mark this wheel as
             // current.
             ShopManager.instance.SaveCurrentWheelTruck(nameProduct);
-            CheckPruduct();
+            CheckProduct();
             UpdateProducts();
         }
     }

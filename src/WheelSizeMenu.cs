@@ -88,7 +88,7 @@ public class WheelSizeMenu : MonoBehaviour
         if (GameManager.instance.Bucks >= price)
         {
             GameManager.instance.Bucks -= price;
-            ShopManager.instance.savedWheelSize(val);
+            ShopManager.instance.SaveWheelSize(val);
             FindObjectOfType<InitMainMenu>().UpdateMoneyUI();
         }
     }
