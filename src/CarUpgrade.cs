@@ -123,7 +123,6 @@ public class CarUpgrade : MonoBehaviour
             wS = max_Radius;
 
         this.WheelsSize = new Vector3(wS, wS, wS);
-        this.WheelsSize = new Vector3(wS, wS, wS);
 
         this.Clearance = float.Parse(carSet[9]);
         if (Clearance < min_Clirens)
@@ -162,7 +161,6 @@ public class CarUpgrade : MonoBehaviour
         fC.fuelConsumPerKM = this.engine.fuelConsum * this.def.fuelConsum;
         fC.SetVehicleFuel(false, this.tank.fuel * this.def.fuel, isNeedResetFuelAndHP);
 
-        CarInnerCharacteristics cinc = GetComponent<CarInnerCharacteristics>();
         // Torque is engine power times 28 times the car's power factor: power 10 with factor 1.5
         // gives 420.
         this.rCC_CarControllerV3.engineTorque = this.engine.power * 28f * this.def.power;

@@ -61,7 +61,7 @@ public class CasesController : MonoBehaviour
             var timeLeft = (DailyRewards.instance.lastADTime - DailyRewards.instance.now).Add(new System.TimeSpan(0, 24, 0, 0));
 			// At zero, CheckAD is asked to refresh the cooldown state.
 			if (timeLeft.TotalSeconds <= 0) {				DailyRewards.instance.CheckAD();
-			} else {				string timeText = string.Format ("{0:D2}:{1:D2}:{2:D2}" ,timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);				timer.text = string.Format ("{0}", timeText);
+			} else {				timer.text = string.Format ("{0:D2}:{1:D2}:{2:D2}" ,timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
 			}
 		}else{
 			if (timerGO.activeSelf || !btnAD.activeSelf) {
@@ -79,7 +79,7 @@ public class CasesController : MonoBehaviour
 		cases = new List<GameObject> ();
 
 		for (int i = 0; i < PlayerData.cases; i++) {
-			var obj = Instantiate (casePrefab) as GameObject;
+			var obj = Instantiate (casePrefab);
 			cases.Add (obj);
 			obj.transform.SetParent (casePrefabParent);
 			obj.transform.localScale = Vector3.one;

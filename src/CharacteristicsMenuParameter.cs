@@ -16,12 +16,12 @@ public class CharacteristicsMenuParameter : MonoBehaviour
     {
         // The width is 350 × current/max, e.g. 70 of 100 gives 245. A max of 0 makes the width
         // infinite or NaN.
-        greenLine.GetComponent<RectTransform>().sizeDelta = new Vector2(350 * (currentValue * 1f / maxValue * 1f), greenLine.GetComponent<RectTransform>().sizeDelta.y);
+        greenLine.GetComponent<RectTransform>().sizeDelta = new Vector2(350 * (currentValue / maxValue), greenLine.GetComponent<RectTransform>().sizeDelta.y);
     }
 
     public void SetYellowLine(float currentValue, float maxValue)
     {
-        yellowLine.GetComponent<RectTransform>().sizeDelta = new Vector2(350 * (currentValue * 1f / maxValue * 1f), yellowLine.GetComponent<RectTransform>().sizeDelta.y);
+        yellowLine.GetComponent<RectTransform>().sizeDelta = new Vector2(350 * (currentValue / maxValue), yellowLine.GetComponent<RectTransform>().sizeDelta.y);
     }
 
     public void SetColorValue(Color color)

@@ -9,8 +9,8 @@ using UnityEngine.EventSystems;
 public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
 {
     /// <summary>
-    /// The numeric values are what the switch statements cast to and match on, so renumbering a
-    /// member breaks every switch in this class.
+    /// Scenes store the member by its number, so renumbering a member changes the type of every
+    /// node already placed.
     /// </summary>
     public enum TypeImprovement { Trailer = 1, Protection = 2, Engine = 3, Winch = 4, Tank = 5, ModuleRepair = 6, ChargingModule = 7 }
     public TypeImprovement typeImprovement;
@@ -125,9 +125,9 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
 
         // Each bar is scaled against the last table entry, the maximum level. For example, a
         // trailer table of {500, 1000, 2000} at level 2 draws 1000 of 2000.
-        switch ((int)typeImprovement)
+        switch (typeImprovement)
         {
-            case (int)TypeImprovement.Trailer:
+            case TypeImprovement.Trailer:
                 {
                     // Trailer reads Trailer - 1 with no zero check, so an owned Trailer level of 0
                     // indexes -1 and throws here.
@@ -141,7 +141,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.Gryzopodem.SetValue(valueToSet.ToString() + " кг");
                     break;
                 }
-            case (int)TypeImprovement.Protection:
+            case TypeImprovement.Protection:
                 {
                     // Needs an active object tagged Player with a VehicleDamage component, or this
                     // line throws.
@@ -181,7 +181,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.Prochnosti.SetValue(valueToSet.ToString() + " ед.");
                     break;
                 }
-            case (int)TypeImprovement.Engine:
+            case TypeImprovement.Engine:
                 {
                     if (needSetColorValue)
                     {
@@ -258,7 +258,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.MaxSpeed.SetValue(valueToSet.ToString() +" км/ч");
                     break;
                 }
-            case (int)TypeImprovement.Winch:
+            case TypeImprovement.Winch:
                 {
                     if (needSetColorValue)
                         InnerCharacteristicsMenu.Lebedka.SetGreenLine(GameManager.instance.carInnerCharacteristics.winchLevels[level - 1], GameManager.instance.carInnerCharacteristics.winchLevels[GameManager.instance.carInnerCharacteristics.winchLevels.Length - 1]);
@@ -288,7 +288,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.Lebedka.SetValue(valueToSet.ToString() + " м");
                     break;
                 }
-            case (int)TypeImprovement.Tank:
+            case TypeImprovement.Tank:
                 {
                     if (needSetColorValue)
                         InnerCharacteristicsMenu.Tank.SetGreenLine(GameManager.instance.carInnerCharacteristics.tankLevels[level - 1] + GameManager.instance.carInnerCharacteristics.baseTank, GameManager.instance.carInnerCharacteristics.tankLevels[GameManager.instance.carInnerCharacteristics.tankLevels.Length - 1] + GameManager.instance.carInnerCharacteristics.baseTank);
@@ -312,7 +312,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
 
                     break;
                 }
-            case (int)TypeImprovement.ModuleRepair:
+            case TypeImprovement.ModuleRepair:
                 {
                     if (needSetColorValue)
                     {
@@ -337,7 +337,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     }
                     break;
                 }
-            case (int)TypeImprovement.ChargingModule:
+            case TypeImprovement.ChargingModule:
                 {
                     if (needSetColorValue)
                         InnerCharacteristicsMenu.Zapravka.SetGreenLine(GameManager.instance.carInnerCharacteristics.chargingModuleLevels[level - 1], GameManager.instance.carInnerCharacteristics.chargingModuleLevels[GameManager.instance.carInnerCharacteristics.chargingModuleLevels.Length - 1]);
@@ -375,39 +375,39 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
     public void SetImprovement()
     {
         print("SetImprovement");
-        switch ((int)typeImprovement)
+        switch (typeImprovement)
         {
-            case (int)TypeImprovement.Trailer:
+            case TypeImprovement.Trailer:
                 {
                     GameManager.instance.carInnerCharacteristics.Trailer = level;
                     break;
                 }
-            case (int)TypeImprovement.Protection:
+            case TypeImprovement.Protection:
                 {
                     GameManager.instance.carInnerCharacteristics.Protection = level;
                     break;
                 }
-            case (int)TypeImprovement.Engine:
+            case TypeImprovement.Engine:
                 {
                     GameManager.instance.carInnerCharacteristics.Engine = level;
                     break;
                 }
-            case (int)TypeImprovement.Winch:
+            case TypeImprovement.Winch:
                 {
                     GameManager.instance.carInnerCharacteristics.Winch = level;
                     break;
                 }
-            case (int)TypeImprovement.Tank:
+            case TypeImprovement.Tank:
                 {
                     GameManager.instance.carInnerCharacteristics.Tank = level;
                     break;
                 }
-            case (int)TypeImprovement.ModuleRepair:
+            case TypeImprovement.ModuleRepair:
                 {
                     GameManager.instance.carInnerCharacteristics.RepairModule = level;
                     break;
                 }
-            case (int)TypeImprovement.ChargingModule:
+            case TypeImprovement.ChargingModule:
                 {
                     GameManager.instance.carInnerCharacteristics.ChargingModule = level;
 
@@ -444,39 +444,39 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
 
     void GetBuyLevel()
     {
-        switch ((int)typeImprovement)
+        switch (typeImprovement)
         {
-            case (int)TypeImprovement.Trailer:
+            case TypeImprovement.Trailer:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.Trailer;
                     break;
                 }
-            case (int)TypeImprovement.Protection:
+            case TypeImprovement.Protection:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.Protection;
                     break;
                 }
-            case (int)TypeImprovement.Engine:
+            case TypeImprovement.Engine:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.Engine;
                     break;
                 }
-            case (int)TypeImprovement.Winch:
+            case TypeImprovement.Winch:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.Winch;
                     break;
                 }
-            case (int)TypeImprovement.Tank:
+            case TypeImprovement.Tank:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.Tank;
                     break;
                 }
-            case (int)TypeImprovement.ModuleRepair:
+            case TypeImprovement.ModuleRepair:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.RepairModule;
                     break;
                 }
-            case (int)TypeImprovement.ChargingModule:
+            case TypeImprovement.ChargingModule:
                 {
                     buylevel = GameManager.instance.carInnerCharacteristics.ChargingModule;
                     break;
@@ -518,9 +518,9 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
     /// </summary>
     public void SetDefaultValue()
     {
-        switch ((int)typeImprovement)
+        switch (typeImprovement)
         {
-            case (int)TypeImprovement.Trailer:
+            case TypeImprovement.Trailer:
                 {
                     // Trailer reads Trailer - 1 unguarded, so an owned Trailer level of 0 indexes
                     // -1 and throws here.
@@ -528,7 +528,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.Gryzopodem.SetValue(valueToSet.ToString() + " кг");
                     break;
                 }
-            case (int)TypeImprovement.Protection:
+            case TypeImprovement.Protection:
                 {
                     VehicleDamage vehicleDamage = GameObject.FindGameObjectWithTag("Player").GetComponent<VehicleDamage>();
 
@@ -546,7 +546,7 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.Prochnosti.SetValue(valueToSet.ToString() + " ед.");
                     break;
                 }
-            case (int)TypeImprovement.Engine:
+            case TypeImprovement.Engine:
                 {
                     float valueToSet;
 
@@ -592,23 +592,23 @@ public class InnerImprovementsNode : MonoBehaviour, IPointerDownHandler
                     InnerCharacteristicsMenu.MaxSpeed.SetValue(valueToSet.ToString() + " км/ч");
                     break;
                 }
-            case (int)TypeImprovement.Winch:
+            case TypeImprovement.Winch:
                 {
                     float valueToSet = GameManager.instance.carInnerCharacteristics.Winch == 0 ? 0 : GameManager.instance.carInnerCharacteristics.winchLevels[level - 1];
                     InnerCharacteristicsMenu.Lebedka.SetValue(valueToSet.ToString() + " м");
                     break;
                 }
-            case (int)TypeImprovement.Tank:
+            case TypeImprovement.Tank:
                 {
                     float valueToSet = GameManager.instance.carInnerCharacteristics.Tank == 0 ? GameManager.instance.carInnerCharacteristics.baseTank : GameManager.instance.carInnerCharacteristics.tankLevels[level - 1] + GameManager.instance.carInnerCharacteristics.baseTank;
                     InnerCharacteristicsMenu.Tank.SetValue(valueToSet.ToString() + " л");
                     break;
                 }
-            case (int)TypeImprovement.ModuleRepair:
+            case TypeImprovement.ModuleRepair:
                 {
                     break;
                 }
-            case (int)TypeImprovement.ChargingModule:
+            case TypeImprovement.ChargingModule:
                 {
                     float valueToSet = GameManager.instance.carInnerCharacteristics.ChargingModule == 0 ? 0 : GameManager.instance.carInnerCharacteristics.chargingModuleLevels[level - 1];
                     InnerCharacteristicsMenu.Zapravka.SetValue(valueToSet.ToString() + " л");

@@ -70,7 +70,7 @@ public class MenuAvto_Inside : MonoBehaviour
                 CatalogLocal.CatalogLocalItem item_c = PlayerData.getItem(this.items[a].itemID);
                 this.items[a].setup(
                     PlayerData.isInCar(PlayerData.car_current, this.items[a].itemID),
-                    local.GetText(item_c.DisplayName) + " " + item_c.ItemId.Substring(item_c.ItemId.Length - 1, 1) + string.Empty,
+                    local.GetText(item_c.DisplayName) + " " + item_c.ItemId.Substring(item_c.ItemId.Length - 1, 1),
                     item_c.img);
             }
         }

@@ -41,7 +41,7 @@ public class MenuAvto_Inside_Item : MonoBehaviour
             return;
 
         if (itemID_buffer != "Car")
-            this.itemID = PlayerData.getCurrentCar().carCharacter[0] + "_" + this.itemID_buffer + string.Empty + this.gameObject.name;
+            this.itemID = PlayerData.getCurrentCar().carCharacter[0] + "_" + this.itemID_buffer + this.gameObject.name;
         else
         {
             this.img.sprite = MenuAvto_Inside.instance.getIconCar();

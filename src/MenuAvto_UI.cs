@@ -202,7 +202,6 @@ public class MenuAvto_UI : MonoBehaviour {
 			selectCarID = cars.Count-1;
 
         carUpgrade.gameObject.SetActive(false);
-		carUpgrade = null;
 		carUpgrade = cars[selectCarID];
 
 		carUpgrade.gameObject.SetActive(true);
@@ -222,7 +221,6 @@ public class MenuAvto_UI : MonoBehaviour {
 			if(cars[i].carName == carName){
 				cars[i].gameObject.SetActive(true);
 				selectCarID = i;
-				carUpgrade = null;
 				carUpgrade = cars[selectCarID];
 			}
 		}
@@ -254,7 +252,6 @@ public class MenuAvto_UI : MonoBehaviour {
             }
         }
         cars[carID].gameObject.SetActive(true);
-        carUpgrade = null;
         carUpgrade = cars[selectCarID];
 
 		
@@ -279,8 +276,7 @@ public class MenuAvto_UI : MonoBehaviour {
             carUpgrade.setColor();
         }
 
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
-		item = PlayerData.getItem(carUpgrade.carName);
+        CatalogLocal.CatalogLocalItem item = PlayerData.getItem(carUpgrade.carName);
         bool isCarInInventory = PlayerData.isCarBuyed(carUpgrade.carName);
         // Index 0 of carCharacter holds the car name. The same index is compared against carName
         // elsewhere in this class.
@@ -400,7 +396,7 @@ public class MenuAvto_UI : MonoBehaviour {
 			footer_category.SetActive(!carUpgrade.isTruck);
 		}else{			
 			footer_category_truck.SetActive(false);
-			footer_category.SetActive(false);;
+			footer_category.SetActive(false);
 		}
 		window_inside.gameObject.SetActive(category == "Inside");
 
@@ -591,7 +587,7 @@ public class MenuAvto_UI : MonoBehaviour {
             if (isInCurrentClass && PlayerData.catalogItems[i].ItemClass == category)
             {
                 state = 1;
-                GameObject item = Instantiate(itemPrefab) as GameObject;
+                GameObject item = Instantiate(itemPrefab);
 		        listItemsGO.Add(item);
 		        item.transform.SetParent(scroll_itemParent);
 		        item.transform.localScale = Vector3.one;
@@ -658,8 +654,7 @@ public class MenuAvto_UI : MonoBehaviour {
 
     public void buyCar(bool isGold)
     {
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
-        item = PlayerData.getItem(carUpgrade.carName);
+        CatalogLocal.CatalogLocalItem item = PlayerData.getItem(carUpgrade.carName);
         int value = 0;
         string currencyID = "SC";
         
@@ -733,7 +728,7 @@ public class MenuAvto_UI : MonoBehaviour {
         if(PlayerData.getItem(itemID) != null && !PlayerData.getItem(itemID).isAvailable){
             return;
         }
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
+        CatalogLocal.CatalogLocalItem item;
 
         // For height and radius, itemID holds the chosen value as text, so the price comes from
         // the category item instead.

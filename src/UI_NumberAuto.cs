@@ -172,14 +172,14 @@ public class UI_NumberAuto : MonoBehaviour {
             {
                 chars[1] = "0";
                 chars[2] = "0";
-                chars[3] = "" + s;
+                chars[3] = s;
             }
             else
             {
                 bool isCont2 = GetRandom(100) > 50;
                 if (isCont2 && rnd2 + 2 <= num.Length - 1)
                 {
-                    chars[1] = "" + num[rnd2]; ;
+                    chars[1] = "" + num[rnd2];
                     chars[2] = "" + num[rnd2 + 1];
                     chars[3] = "" + num[rnd2 + 2];
                 }
