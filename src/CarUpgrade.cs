@@ -116,13 +116,13 @@ public class CarUpgrade : MonoBehaviour
         this.setGO(carSet[6], wheels);
 
         // Parsed with the current culture, so the stored decimal separator must match it.
-        float wS = float.Parse(carSet[8]);
-        if (wS < min_Radius)
-            wS = min_Radius;
-        if (wS > max_Radius)
-            wS = max_Radius;
+        float wheelSize = float.Parse(carSet[8]);
+        if (wheelSize < min_Radius)
+            wheelSize = min_Radius;
+        if (wheelSize > max_Radius)
+            wheelSize = max_Radius;
 
-        this.WheelsSize = new Vector3(wS, wS, wS);
+        this.WheelsSize = new Vector3(wheelSize, wheelSize, wheelSize);
 
         this.Clearance = float.Parse(carSet[9]);
         if (Clearance < min_Clirens)
@@ -176,8 +176,8 @@ public class CarUpgrade : MonoBehaviour
         this.isNeedResetFuelAndHP = false;
 
 
-        Towing t = this.GetComponent<Towing>();
-        t.distanceWinch = this.winch.winch * this.def.winch;
+        Towing towing = this.GetComponent<Towing>();
+        towing.distanceWinch = this.winch.winch * this.def.winch;
 
         //GaraveView
         if (SceneManager.GetActiveScene().name == "Garage")

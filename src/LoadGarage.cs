@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using SmartLocalization;
 
 public class LoadGarage : MonoBehaviour {
-	AdviceOfLoading al;
+	AdviceOfLoading advice;
 	public bool delPrefs=false;
 	public bool isTest=false;
 	public bool isWeapon=false;
@@ -20,8 +20,8 @@ public class LoadGarage : MonoBehaviour {
 		PlayerData.isWeapon=isWeapon;
 		// Stored as a string that defaults to true, so a fresh install loads the tutorial scene.
 		PlayerData.isTutorial=bool.Parse (PlayerPrefs.GetString ("isTutorial", "true"));
-		al = FindObjectOfType<AdviceOfLoading> ();
-		al.isCanAnim=false;
+		advice = FindObjectOfType<AdviceOfLoading> ();
+		advice.isCanAnim=false;
 		if (!PlayerData.isTutorial) {
 			StartCoroutine(LoadSceneAsyncByName ("Garage",OnLoadLevelProgressUpdate));
 		}
@@ -41,7 +41,7 @@ public class LoadGarage : MonoBehaviour {
 	}
 	void OnLoadLevelProgressUpdate(float progress)
 	{
-		al.progressBar.fillAmount = progress;
+		advice.progressBar.fillAmount = progress;
 		Debug.Log ("async.progress: "+progress);
 
 	}

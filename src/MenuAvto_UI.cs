@@ -591,7 +591,7 @@ public class MenuAvto_UI : MonoBehaviour {
 		        listItemsGO.Add(item);
 		        item.transform.SetParent(scroll_itemParent);
 		        item.transform.localScale = Vector3.one;
-		        MenuAvto_Item script = item.GetComponent<MenuAvto_Item>();
+		        MenuAvto_Item menuItem = item.GetComponent<MenuAvto_Item>();
 
                 if (isInInventory(PlayerData.catalogItems[i].ItemId)){
                     state = 2;
@@ -629,13 +629,13 @@ public class MenuAvto_UI : MonoBehaviour {
                     state = 4;
                 }
 
-                script.setup(state ,PlayerData.catalogItems[i].img,PlayerData.catalogItems[i].price ,PlayerData.catalogItems[i].priceType);
-                Button btnBuy = script.btnBuy;
-                Button btnPreview = script.btnPreview;
+                menuItem.setup(state ,PlayerData.catalogItems[i].img,PlayerData.catalogItems[i].price ,PlayerData.catalogItems[i].priceType);
+                Button btnBuy = menuItem.btnBuy;
+                Button btnPreview = menuItem.btnPreview;
 
                 if (PlayerData.catalogItems[i].ItemClass == "Color")
                 {
-                    script.img.color = PlayerData.getItem(itemID).color;
+                    menuItem.img.color = PlayerData.getItem(itemID).color;
                 }
 
                 switch(state){

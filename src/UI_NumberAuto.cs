@@ -17,7 +17,7 @@ public class UI_NumberAuto : MonoBehaviour {
 
     string eng = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
     string rus = "абвгдеёжзийклмнопрстуфхцчшщъыьэюя";
-    string num = "0123456789";
+    string digits = "0123456789";
 
     //запустится после создания всех объектов
     void Start () {
@@ -104,9 +104,9 @@ public class UI_NumberAuto : MonoBehaviour {
     /// </summary>
     void changeNumber()
     {
-        Dictionary<string, string> MyData = new Dictionary<string, string>();
-        MyData.Add("numberAvto", PlayerData.numberAvto);
-        AccountManager.instance.updateData(MyData);
+        Dictionary<string, string> data = new Dictionary<string, string>();
+        data.Add("numberAvto", PlayerData.numberAvto);
+        AccountManager.instance.updateData(data);
 
         if (SceneManager.GetActiveScene().name == "Garage")
         {
@@ -129,9 +129,9 @@ public class UI_NumberAuto : MonoBehaviour {
             // GetRandom never reaches its range exactly, so rounding gives index 0 to Length-1 and
             // favours low indices (early letters, small digits).
             chars[0] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
-            chars[1] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
-            chars[2] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
-            chars[3] = "" + num[Mathf.RoundToInt(GetRandom(num.Length - 1))];
+            chars[1] = "" + digits[Mathf.RoundToInt(GetRandom(digits.Length - 1))];
+            chars[2] = "" + digits[Mathf.RoundToInt(GetRandom(digits.Length - 1))];
+            chars[3] = "" + digits[Mathf.RoundToInt(GetRandom(digits.Length - 1))];
             chars[4] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
             chars[5] = "" + letters[Mathf.RoundToInt(GetRandom(letters.Length - 1))];
             view_Number.text = chars[0] + chars[1] + chars[2] + chars[3] + chars[4] + chars[5];
@@ -144,16 +144,16 @@ public class UI_NumberAuto : MonoBehaviour {
         {
             // Gold plates look patterned: the first letter is either followed by the next two
             // alphabet letters (A..BC) or repeated (A..AA).
-            int rnd1 = Mathf.RoundToInt(GetRandom(letters.Length - 1));
-            chars[0] = "" + letters[rnd1];
+            int letterIndex = Mathf.RoundToInt(GetRandom(letters.Length - 1));
+            chars[0] = "" + letters[letterIndex];
 
-            bool isCont1 = GetRandom(100) > 50;
-            // A run is only possible when two letters follow rnd1, so X, Y or Z always fall back
-            // to repeats.
-            if (isCont1 && rnd1 + 2 <= letters.Length - 1)
+            bool isLetterRun = GetRandom(100) > 50;
+            // A run is only possible when two letters follow letterIndex, so X, Y or Z always fall
+            // back to repeats.
+            if (isLetterRun && letterIndex + 2 <= letters.Length - 1)
             {
-                chars[4] = "" + letters[rnd1 + 1];
-                chars[5] = "" + letters[rnd1 + 2];
+                chars[4] = "" + letters[letterIndex + 1];
+                chars[5] = "" + letters[letterIndex + 2];
             }
             else
             {
@@ -163,29 +163,29 @@ public class UI_NumberAuto : MonoBehaviour {
 
             // The digit is drawn from 0 to 7, so a run of three consecutive digits (e.g. 7,8,9)
             // always fits.
-            int rnd2 = Mathf.RoundToInt(GetRandom(num.Length - 3));
-            string s = "" + num[rnd2];
+            int digitIndex = Mathf.RoundToInt(GetRandom(digits.Length - 3));
+            string digit = "" + digits[digitIndex];
 
             // About half the gold plates get the form 00d, e.g. A007AA.
-            bool isAll0123 = GetRandom(100) > 50;
-            if (isAll0123)
+            bool isLeadingZeros = GetRandom(100) > 50;
+            if (isLeadingZeros)
             {
                 chars[1] = "0";
                 chars[2] = "0";
-                chars[3] = s;
+                chars[3] = digit;
             }
             else
             {
-                bool isCont2 = GetRandom(100) > 50;
-                if (isCont2 && rnd2 + 2 <= num.Length - 1)
+                bool isDigitRun = GetRandom(100) > 50;
+                if (isDigitRun && digitIndex + 2 <= digits.Length - 1)
                 {
-                    chars[1] = "" + num[rnd2];
-                    chars[2] = "" + num[rnd2 + 1];
-                    chars[3] = "" + num[rnd2 + 2];
+                    chars[1] = "" + digits[digitIndex];
+                    chars[2] = "" + digits[digitIndex + 1];
+                    chars[3] = "" + digits[digitIndex + 2];
                 }
                 else
                 {
-                    chars[1] = s;
+                    chars[1] = digit;
                     chars[2] = chars[1];
                     chars[3] = chars[1];
                 }
