@@ -157,20 +157,20 @@ public class CarUpgrade : MonoBehaviour
         // rounded.
         this.carry = Mathf.RoundToInt(this.def.carry * PlayerData.getItem(this.carName + "_carry_" + level_trailer).carry);
 
-        FuelController2 fC = this.GetComponent<FuelController2>();
-        fC.fuelConsumPerKM = this.engine.fuelConsum * this.def.fuelConsum;
-        fC.SetVehicleFuel(false, this.tank.fuel * this.def.fuel, isNeedResetFuelAndHP);
+        FuelController2 fuelController = this.GetComponent<FuelController2>();
+        fuelController.fuelConsumPerKM = this.engine.fuelConsum * this.def.fuelConsum;
+        fuelController.SetVehicleFuel(false, this.tank.fuel * this.def.fuel, isNeedResetFuelAndHP);
 
         // Torque is engine power times 28 times the car's power factor: power 10 with factor 1.5
         // gives 420.
         this.rCC_CarControllerV3.engineTorque = this.engine.power * 28f * this.def.power;
         this.rCC_CarControllerV3.maxspeed = this.engine.speed * this.def.speed;
 
-        VehicleDamage vD = this.GetComponent<VehicleDamage>();
-        vD.vehicleHealth = Mathf.RoundToInt(this.carcas.strength * this.def.strength);
-        vD.currentHealth = Mathf.RoundToInt(this.carcas.strength * this.def.strength);
-        vD.maxSpeed = this.engine.speed * this.def.speed;
-        vD.SetVehicleHealth(false, isNeedResetFuelAndHP);
+        VehicleDamage vehicleDamage = this.GetComponent<VehicleDamage>();
+        vehicleDamage.vehicleHealth = Mathf.RoundToInt(this.carcas.strength * this.def.strength);
+        vehicleDamage.currentHealth = Mathf.RoundToInt(this.carcas.strength * this.def.strength);
+        vehicleDamage.maxSpeed = this.engine.speed * this.def.speed;
+        vehicleDamage.SetVehicleHealth(false, isNeedResetFuelAndHP);
 
         // Fuel and health are reset only on the first setup; later setups keep the current values.
         this.isNeedResetFuelAndHP = false;
@@ -184,13 +184,13 @@ public class CarUpgrade : MonoBehaviour
         {
             // Garage view restores saved fuel and health, defaulting to the freshly derived
             // values.
-            fC.fuelCurr = FPlayerPrefs.GetFloat(this.carName + "_fuel", fC.fuelCurr);
-            vD.currentHealth = FPlayerPrefs.GetInt(this.carName + "_currentHealth_", vD.currentHealth);
+            fuelController.fuelCurr = FPlayerPrefs.GetFloat(this.carName + "_fuel", fuelController.fuelCurr);
+            vehicleDamage.currentHealth = FPlayerPrefs.GetInt(this.carName + "_currentHealth_", vehicleDamage.currentHealth);
 
             // Full health means no damage, so damaged parts are reset and paint reapplied.
-            if (vD.vehicleHealth == vD.currentHealth)
+            if (vehicleDamage.vehicleHealth == vehicleDamage.currentHealth)
             {
-                vD.setParts(false);
+                vehicleDamage.setParts(false);
                 this.setColor();
             }
 

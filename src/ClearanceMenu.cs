@@ -13,7 +13,7 @@ public class ClearanceMenu : MonoBehaviour
     [SerializeField]
     private float сlearanceSetSpeed = 3f;
     public int price;
-    private float val;
+    private float valClearance;
     private float valAntiRoll;
     public Text priceUI;
 
@@ -50,14 +50,14 @@ public class ClearanceMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Called by the scrollbar. With percent 0.5, min 0.2 and max 0.6, val = 0.2 + 0.4 * 0.5 = 0.4.
-    /// Anti-roll is applied at once, but clearance eases toward val.
+    /// Called by the scrollbar. With percent 0.5, min 0.2 and max 0.6, valClearance = 0.2 + 0.4 *
+    /// 0.5 = 0.4. Anti-roll is applied at once, but clearance eases toward valClearance.
     /// </summary>
     public void SetClearence(float percent)
     {
         float total = GameManager.instance.carSpecifications.maxClearance - GameManager.instance.carSpecifications.minClearance;
 
-        val = GameManager.instance.carSpecifications.minClearance + (total * percent);
+        valClearance = GameManager.instance.carSpecifications.minClearance + (total * percent);
 
         SetAntiRoll(percent);
 
@@ -67,7 +67,7 @@ public class ClearanceMenu : MonoBehaviour
         {
             StopCoroutine(cor_SetClearance);
         }
-        cor_SetClearance = StartCoroutine(DoSetClearance(val));
+        cor_SetClearance = StartCoroutine(DoSetClearance(valClearance));
 
     }
 
@@ -108,14 +108,14 @@ public class ClearanceMenu : MonoBehaviour
 
     /// <summary>
     /// Saves the last values chosen on the slider, not necessarily the values shown after the tween
-    /// ends. If SetClearence was never called, val and valAntiRoll are still 0.
+    /// ends. If SetClearence was never called, valClearance and valAntiRoll are still 0.
     /// </summary>
     public void BuyClearance()
     {
         if (GameManager.instance.Bucks >= price)
         {
             GameManager.instance.Bucks -= price;
-            ShopManager.instance.SaveClearance(val, valAntiRoll);
+            ShopManager.instance.SaveClearance(valClearance, valAntiRoll);
             FindObjectOfType<InitMainMenu>().UpdateMoneyUI();
         }
     }

@@ -91,8 +91,8 @@ public class InnerCharacteristicsMenu : MonoBehaviour
         Tank.Reset();
         Lebedka.Reset();
         Remont.Reset();
-        InnerImprovementsNode[] arr = FindObjectsOfType<InnerImprovementsNode>();
-        foreach(InnerImprovementsNode node in arr)
+        InnerImprovementsNode[] nodes = FindObjectsOfType<InnerImprovementsNode>();
+        foreach(InnerImprovementsNode node in nodes)
         {
             node.SetDefaultValue();
         }

@@ -67,22 +67,22 @@ public class MenuAvto_Inside_Info : MonoBehaviour
     //Slider
     public void openInfo(CatalogLocal.CatalogLocalItem data_new, CatalogLocal.CatalogLocalItem data_prev)
     {
-        CarData cData = PlayerData.getCurrentCar();
-        CarCharDefault.CarCharDefault_Item carDef = CarCharDefault.instance.getCarDataDefault(cData.carCharacter[0]);
+        CarData carData = PlayerData.getCurrentCar();
+        CarCharDefault.CarCharDefault_Item carDef = CarCharDefault.instance.getCarDataDefault(carData.carCharacter[0]);
 
-        setVal(this.slider_power, PlayerData.getItem(cData.carCharacter[10]).power, carDef.power, data_prev.power, data_new.power, carDef.power_max, "л.с.");
-        setVal(this.slider_speed, PlayerData.getItem(cData.carCharacter[10]).speed, carDef.speed, data_prev.speed, data_new.speed, carDef.speed_max, "км/ч");
-        setVal(this.slider_fuel, PlayerData.getItem(cData.carCharacter[11]).fuel, carDef.fuel, data_prev.fuel, data_new.fuel, carDef.fuel_max, "ед.");
-        setVal(this.slider_fuelConsum, PlayerData.getItem(cData.carCharacter[10]).fuelConsum, carDef.fuelConsum, data_prev.fuelConsum, data_new.fuelConsum, carDef.fuelConsum_max, "л/100км.");
-        setVal(this.slider_strength, PlayerData.getItem(cData.carCharacter[12]).strength, carDef.strength, data_prev.strength, data_new.strength, carDef.strength_max, "ед.");
-        setVal(this.slider_carry, PlayerData.getItem(cData.carCharacter[13]).carry, carDef.carry, data_prev.carry, data_new.carry, carDef.carry_max, "кг.");
-        setVal(this.slider_winch, PlayerData.getItem(cData.carCharacter[14]).winch, carDef.winch, data_prev.winch, data_new.winch, carDef.winch_max, "м.");
+        setVal(this.slider_power, PlayerData.getItem(carData.carCharacter[10]).power, carDef.power, data_prev.power, data_new.power, carDef.power_max, "л.с.");
+        setVal(this.slider_speed, PlayerData.getItem(carData.carCharacter[10]).speed, carDef.speed, data_prev.speed, data_new.speed, carDef.speed_max, "км/ч");
+        setVal(this.slider_fuel, PlayerData.getItem(carData.carCharacter[11]).fuel, carDef.fuel, data_prev.fuel, data_new.fuel, carDef.fuel_max, "ед.");
+        setVal(this.slider_fuelConsum, PlayerData.getItem(carData.carCharacter[10]).fuelConsum, carDef.fuelConsum, data_prev.fuelConsum, data_new.fuelConsum, carDef.fuelConsum_max, "л/100км.");
+        setVal(this.slider_strength, PlayerData.getItem(carData.carCharacter[12]).strength, carDef.strength, data_prev.strength, data_new.strength, carDef.strength_max, "ед.");
+        setVal(this.slider_carry, PlayerData.getItem(carData.carCharacter[13]).carry, carDef.carry, data_prev.carry, data_new.carry, carDef.carry_max, "кг.");
+        setVal(this.slider_winch, PlayerData.getItem(carData.carCharacter[14]).winch, carDef.winch, data_prev.winch, data_new.winch, carDef.winch_max, "м.");
     }
 
     /// <summary>
     /// Zero current or new values count as 1 to avoid zero stats and division by zero.
     /// </summary>
-    private void setVal(MenuAvto_Inside_Slider slider, float val_curr, float val_Def, float val_prev, float val_new, float val_max, string str)
+    private void setVal(MenuAvto_Inside_Slider slider, float val_curr, float val_Def, float val_prev, float val_new, float val_max, string unit)
     {
         if (val_curr == 0f)
             val_curr = 1f;
@@ -108,12 +108,12 @@ public class MenuAvto_Inside_Info : MonoBehaviour
             if (slider == slider_fuelConsum)
                 slider.txt_value.color = Color.red;
 
-            slider.txt_value.text = string.Empty + val_value + " " + str + " +" + Mathf.RoundToInt(val_comp) + "%";
+            slider.txt_value.text = string.Empty + val_value + " " + unit + " +" + Mathf.RoundToInt(val_comp) + "%";
         }
         else if (val_comp == 0)
         {
             slider.txt_value.color = Color.white;
-            slider.txt_value.text = string.Empty + val_value + " " + str;
+            slider.txt_value.text = string.Empty + val_value + " " + unit;
 
         }
         else
@@ -123,10 +123,10 @@ public class MenuAvto_Inside_Info : MonoBehaviour
             {
                 val_comp *= -1f;
                 slider.txt_value.color = Color.green;
-                slider.txt_value.text = string.Empty + val_value + " " + str + " -" + Mathf.RoundToInt(val_comp) + "%";
+                slider.txt_value.text = string.Empty + val_value + " " + unit + " -" + Mathf.RoundToInt(val_comp) + "%";
             }
             else
-                slider.txt_value.text = string.Empty + val_value + " " + str + " " + Mathf.RoundToInt(val_comp) + "%";
+                slider.txt_value.text = string.Empty + val_value + " " + unit + " " + Mathf.RoundToInt(val_comp) + "%";
         }
 
         slider.setup(val_curr, val_comp, slider == slider_fuelConsum);

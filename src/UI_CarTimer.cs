@@ -75,14 +75,14 @@ public class UI_CarTimer : MonoBehaviour
         }
 
         carName = carName_;
-        string tag = "";
+        string timerKey = "";
         if (timerType_ == 1)
         {
-            tag = "timer_Repair";
+            timerKey = "timer_Repair";
         }
         if (timerType_ == 2)
         {
-            tag = "timer_Fuel";
+            timerKey = "timer_Fuel";
         }
 
         // Copies the current time without fractions of a second so the saved form round-trips
@@ -103,7 +103,7 @@ public class UI_CarTimer : MonoBehaviour
 
         // Stored as ">Y/M/D/h/m/s/<", e.g. ">2000/1/2/3/4/5/<", which loadTimer splits into six
         // fields.
-        FPlayerPrefs.SetString(carName + "_" + tag, ">" + timerTemp.Year + "/" + timerTemp.Month + "/" + timerTemp.Day + "/" + timerTemp.Hour + "/" + timerTemp.Minute + "/" + timerTemp.Second + "/<");
+        FPlayerPrefs.SetString(carName + "_" + timerKey, ">" + timerTemp.Year + "/" + timerTemp.Month + "/" + timerTemp.Day + "/" + timerTemp.Hour + "/" + timerTemp.Minute + "/" + timerTemp.Second + "/<");
     }
 
     public void loadTimer(string carName_, int timerType_)
@@ -117,14 +117,14 @@ public class UI_CarTimer : MonoBehaviour
         }
 
         carName = carName_;
-        string tag = "";
+        string timerKey = "";
         if (timerType_ == 1)
         {
-            tag = "timer_Repair";
+            timerKey = "timer_Repair";
         }
         if (timerType_ == 2)
         {
-            tag = "timer_Fuel";
+            timerKey = "timer_Fuel";
         }
 
 
@@ -134,7 +134,7 @@ public class UI_CarTimer : MonoBehaviour
         timerEmpty = timerEmpty.AddMinutes(3);
         string emptyStr = ">" + timerEmpty.Year + "/" + timerEmpty.Month + "/" + timerEmpty.Day + "/" + timerEmpty.Hour + "/" + timerEmpty.Minute + "/" + timerEmpty.Second + "/<";
 
-        string storedTimer = FPlayerPrefs.GetString(carName + "_" + tag, emptyStr);
+        string storedTimer = FPlayerPrefs.GetString(carName + "_" + timerKey, emptyStr);
         string[] splits = AccountManager.instance.rasparseStrFromDB(storedTimer, 6);
         DateTime timerLoad = new DateTime(int.Parse(splits[0]), int.Parse(splits[1]), int.Parse(splits[2]), int.Parse(splits[3]), int.Parse(splits[4]), int.Parse(splits[5]));
 

@@ -13,7 +13,7 @@ public class WheelSizeMenu : MonoBehaviour
     [SerializeField]
     private float wheelSizeSetSpeed = 3f;
     public int price;
-    private float val;
+    private float valWheelSize;
     public Text priceUI;
 
     void Start()
@@ -48,13 +48,13 @@ public class WheelSizeMenu : MonoBehaviour
     {
         float total = GameManager.instance.carSpecifications.maxWheelSize - GameManager.instance.carSpecifications.minWheelSize;
 
-        val = GameManager.instance.carSpecifications.minWheelSize + (total * percent);
+        valWheelSize = GameManager.instance.carSpecifications.minWheelSize + (total * percent);
 
         if (cor_SetWheelSize != null)
         {
             StopCoroutine(cor_SetWheelSize);
         }
-        cor_SetWheelSize = StartCoroutine(DoWheelSize(val));
+        cor_SetWheelSize = StartCoroutine(DoWheelSize(valWheelSize));
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ public class WheelSizeMenu : MonoBehaviour
         if (GameManager.instance.Bucks >= price)
         {
             GameManager.instance.Bucks -= price;
-            ShopManager.instance.SaveWheelSize(val);
+            ShopManager.instance.SaveWheelSize(valWheelSize);
             FindObjectOfType<InitMainMenu>().UpdateMoneyUI();
         }
     }
