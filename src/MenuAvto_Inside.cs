@@ -186,7 +186,7 @@ public class MenuAvto_Inside : MonoBehaviour
 
         char[] chars = str_class.ToCharArray();
 
-        int status = 0;//0 - up, 1 - up_, 2 - static
+        int status = 0;//0 - before the first _, 1 - in the sub class, 2 - past it
 
         for (int a = 0; a < chars.Length; a++)
         {

@@ -18,23 +18,23 @@ public class MenuAvto_Inside_Slider : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// p is a percentage change applied to val_installed. The smaller of the two values always goes
-	/// to slider_curr, so the modified bar shows the gap. For example, val 100 and p 20 give curr
-	/// 100 and mod 120. With p -20 they give curr 80 and mod 100.
+	/// percent is a percentage change applied to val_installed. The smaller of the two values always
+	/// goes to slider_curr, so the modified bar shows the gap. For example, val 100 and percent 20
+	/// give curr 100 and mod 120. With percent -20 they give curr 80 and mod 100.
 	/// </summary>
-	public void setup(float val_installed, float p, bool isInvert)
+	public void setup(float val_installed, float percent, bool isInvert)
 	{
-		if(p > 0)
+		if(percent > 0)
 		{
 			if(!isInvert)
 			{				
 				slider_curr.value = val_installed;
-				slider_mod.value = val_installed + (val_installed * (p/100));
+				slider_mod.value = val_installed + (val_installed * (percent/100));
 				slider_mod.fillRect.GetComponent<Image>().color = Color.green;
 			}
 			else
 			{
-				slider_curr.value = val_installed - (val_installed * (p/100));
+				slider_curr.value = val_installed - (val_installed * (percent/100));
 				slider_mod.value = val_installed;
 				slider_mod.fillRect.GetComponent<Image>().color = Color.red;
 			}
@@ -43,13 +43,13 @@ public class MenuAvto_Inside_Slider : MonoBehaviour {
 		{
 			if(!isInvert)
 			{				
-				slider_curr.value = val_installed + (val_installed * (p/100));
+				slider_curr.value = val_installed + (val_installed * (percent/100));
 				slider_mod.value = val_installed;
 				slider_mod.fillRect.GetComponent<Image>().color = Color.red;
 			}
 			else
 			{
-				slider_curr.value = val_installed + (val_installed * (p/100));
+				slider_curr.value = val_installed + (val_installed * (percent/100));
 				slider_mod.value = val_installed;
 				slider_mod.fillRect.GetComponent<Image>().color = Color.green;
 			}

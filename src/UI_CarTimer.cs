@@ -87,23 +87,23 @@ public class UI_CarTimer : MonoBehaviour
 
         // Copies the current time without fractions of a second so the saved form round-trips
         // exactly.
-        DateTime timerTemp = new DateTime(DailyRewardsCore<DailyRewards>.instance.now.Year, DailyRewardsCore<DailyRewards>.instance.now.Month, DailyRewardsCore<DailyRewards>.instance.now.Day, DailyRewardsCore<DailyRewards>.instance.now.Hour, DailyRewardsCore<DailyRewards>.instance.now.Minute, DailyRewardsCore<DailyRewards>.instance.now.Second);
-        timerTemp = timerTemp.AddMinutes(onMinutes);
+        DateTime timerEnd = new DateTime(DailyRewardsCore<DailyRewards>.instance.now.Year, DailyRewardsCore<DailyRewards>.instance.now.Month, DailyRewardsCore<DailyRewards>.instance.now.Day, DailyRewardsCore<DailyRewards>.instance.now.Hour, DailyRewardsCore<DailyRewards>.instance.now.Minute, DailyRewardsCore<DailyRewards>.instance.now.Second);
+        timerEnd = timerEnd.AddMinutes(onMinutes);
 
         if (timerType_ == 1)
         {
-            timer_End_Repair = timerTemp;
+            timer_End_Repair = timerEnd;
             timer_Left_Repair = timer_End_Repair.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
         }
         if (timerType_ == 2)
         {
-            timer_End_Fuel = timerTemp;
+            timer_End_Fuel = timerEnd;
             timer_Left_Fuel = timer_End_Fuel.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
         }
 
         // Stored as ">Y/M/D/h/m/s/<", e.g. ">2000/1/2/3/4/5/<", which loadTimer splits into six
         // fields.
-        FPlayerPrefs.SetString(carName + "_" + timerKey, ">" + timerTemp.Year + "/" + timerTemp.Month + "/" + timerTemp.Day + "/" + timerTemp.Hour + "/" + timerTemp.Minute + "/" + timerTemp.Second + "/<");
+        FPlayerPrefs.SetString(carName + "_" + timerKey, ">" + timerEnd.Year + "/" + timerEnd.Month + "/" + timerEnd.Day + "/" + timerEnd.Hour + "/" + timerEnd.Minute + "/" + timerEnd.Second + "/<");
     }
 
     public void loadTimer(string carName_, int timerType_)
