@@ -59,10 +59,10 @@ public class InnerCharacteristicsMenu : MonoBehaviour
         ResetCharacteristicsMenu();
     }
 
-    public void SetPrice(int priceBucks, int priceCold)
+    public void SetPrice(int priceBucks, int priceGold)
     {
         buyButtonBucks.bucksPrice.text = priceBucks.ToString();
-        buyButtonGold.goldPrice.text = priceCold.ToString();
+        buyButtonGold.goldPrice.text = priceGold.ToString();
     }
 
     public void Open()
@@ -91,8 +91,8 @@ public class InnerCharacteristicsMenu : MonoBehaviour
         Tank.Reset();
         Lebedka.Reset();
         Remont.Reset();
-        InnerImprovementsNode[] arr = FindObjectsOfType<InnerImprovementsNode>();
-        foreach(InnerImprovementsNode node in arr)
+        InnerImprovementsNode[] nodes = FindObjectsOfType<InnerImprovementsNode>();
+        foreach(InnerImprovementsNode node in nodes)
         {
             node.SetDefaultValue();
         }

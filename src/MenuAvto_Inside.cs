@@ -32,7 +32,7 @@ public class MenuAvto_Inside : MonoBehaviour
     public string itemID;
     public CatalogLocal.CatalogLocalItem item;
 
-    private MenuAvto_Inside_Item item_temp;
+    private MenuAvto_Inside_Item item_opened;
 
     private static Dictionary<string, int> abv;
 
@@ -70,7 +70,7 @@ public class MenuAvto_Inside : MonoBehaviour
                 CatalogLocal.CatalogLocalItem item_c = PlayerData.getItem(this.items[a].itemID);
                 this.items[a].setup(
                     PlayerData.isInCar(PlayerData.car_current, this.items[a].itemID),
-                    local.GetText(item_c.DisplayName) + " " + item_c.ItemId.Substring(item_c.ItemId.Length - 1, 1) + string.Empty,
+                    local.GetText(item_c.DisplayName) + " " + item_c.ItemId.Substring(item_c.ItemId.Length - 1, 1),
                     item_c.img);
             }
         }
@@ -78,7 +78,7 @@ public class MenuAvto_Inside : MonoBehaviour
 
     public void openInfo(MenuAvto_Inside_Item item_)
     {
-        this.item_temp = item_;
+        this.item_opened = item_;
 
         infoWindow.gameObject.SetActive(true);
 
@@ -168,12 +168,12 @@ public class MenuAvto_Inside : MonoBehaviour
 
     private void installItem()
     {
-        CarData truckData = PlayerData.getCurrentCar();
-        truckData.setChar(item.ItemId, getCSubClass(item.ItemId), false, true);
+        CarData carData = PlayerData.getCurrentCar();
+        carData.setChar(item.ItemId, getCSubClass(item.ItemId), false, true);
         this.setup();
 
         // Reopening refreshes prices and comparison for the just-installed item.
-        this.openInfo(item_temp);
+        this.openInfo(item_opened);
     }
 
     /// <summary>
@@ -186,7 +186,7 @@ public class MenuAvto_Inside : MonoBehaviour
 
         char[] chars = str_class.ToCharArray();
 
-        int status = 0;//0 - up, 1 - up_, 2 - static
+        int status = 0;//0 - before the first _, 1 - in the sub class, 2 - past it
 
         for (int a = 0; a < chars.Length; a++)
         {

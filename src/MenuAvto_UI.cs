@@ -202,7 +202,6 @@ public class MenuAvto_UI : MonoBehaviour {
 			selectCarID = cars.Count-1;
 
         carUpgrade.gameObject.SetActive(false);
-		carUpgrade = null;
 		carUpgrade = cars[selectCarID];
 
 		carUpgrade.gameObject.SetActive(true);
@@ -222,7 +221,6 @@ public class MenuAvto_UI : MonoBehaviour {
 			if(cars[i].carName == carName){
 				cars[i].gameObject.SetActive(true);
 				selectCarID = i;
-				carUpgrade = null;
 				carUpgrade = cars[selectCarID];
 			}
 		}
@@ -254,7 +252,6 @@ public class MenuAvto_UI : MonoBehaviour {
             }
         }
         cars[carID].gameObject.SetActive(true);
-        carUpgrade = null;
         carUpgrade = cars[selectCarID];
 
 		
@@ -279,8 +276,7 @@ public class MenuAvto_UI : MonoBehaviour {
             carUpgrade.setColor();
         }
 
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
-		item = PlayerData.getItem(carUpgrade.carName);
+        CatalogLocal.CatalogLocalItem item = PlayerData.getItem(carUpgrade.carName);
         bool isCarInInventory = PlayerData.isCarBuyed(carUpgrade.carName);
         // Index 0 of carCharacter holds the car name. The same index is compared against carName
         // elsewhere in this class.
@@ -400,7 +396,7 @@ public class MenuAvto_UI : MonoBehaviour {
 			footer_category.SetActive(!carUpgrade.isTruck);
 		}else{			
 			footer_category_truck.SetActive(false);
-			footer_category.SetActive(false);;
+			footer_category.SetActive(false);
 		}
 		window_inside.gameObject.SetActive(category == "Inside");
 
@@ -453,14 +449,14 @@ public class MenuAvto_UI : MonoBehaviour {
         // Indices 9 and 8 hold ride height and wheel radius as text. They are scaled to slider
         // positions from 0 to 1. Example: min 0.1, max 0.3 and a stored 0.2 give 0.5. When min
         // equals max, the division is by zero.
-        float curr = float.Parse(PlayerData.getCurrentCar().carCharacter[9]);
-        float vaule = (curr - carUpgrade.min_Clirens) / (carUpgrade.max_Clirens - carUpgrade.min_Clirens);
+        float currClirens = float.Parse(PlayerData.getCurrentCar().carCharacter[9]);
+        float clirensValue = (currClirens - carUpgrade.min_Clirens) / (carUpgrade.max_Clirens - carUpgrade.min_Clirens);
 
-        float curr2 = float.Parse(PlayerData.getCurrentCar().carCharacter[8]);
-        float vaule2 = (curr2 - carUpgrade.min_Radius) / (carUpgrade.max_Radius - carUpgrade.min_Radius);
+        float currRadius = float.Parse(PlayerData.getCurrentCar().carCharacter[8]);
+        float radiusValue = (currRadius - carUpgrade.min_Radius) / (carUpgrade.max_Radius - carUpgrade.min_Radius);
 
-        clirens.value = vaule;
-        radius.value = vaule2;
+        clirens.value = clirensValue;
+        radius.value = radiusValue;
     }
     
     public void updateNumberAvto(){
@@ -591,11 +587,11 @@ public class MenuAvto_UI : MonoBehaviour {
             if (isInCurrentClass && PlayerData.catalogItems[i].ItemClass == category)
             {
                 state = 1;
-                GameObject item = Instantiate(itemPrefab) as GameObject;
+                GameObject item = Instantiate(itemPrefab);
 		        listItemsGO.Add(item);
 		        item.transform.SetParent(scroll_itemParent);
 		        item.transform.localScale = Vector3.one;
-		        MenuAvto_Item script = item.GetComponent<MenuAvto_Item>();
+		        MenuAvto_Item menuItem = item.GetComponent<MenuAvto_Item>();
 
                 if (isInInventory(PlayerData.catalogItems[i].ItemId)){
                     state = 2;
@@ -633,13 +629,13 @@ public class MenuAvto_UI : MonoBehaviour {
                     state = 4;
                 }
 
-                script.setup(state ,PlayerData.catalogItems[i].img,PlayerData.catalogItems[i].price ,PlayerData.catalogItems[i].priceType);
-                Button btnBuy = script.btnBuy;
-                Button btnPreview = script.btnPreview;
+                menuItem.setup(state ,PlayerData.catalogItems[i].img,PlayerData.catalogItems[i].price ,PlayerData.catalogItems[i].priceType);
+                Button btnBuy = menuItem.btnBuy;
+                Button btnPreview = menuItem.btnPreview;
 
                 if (PlayerData.catalogItems[i].ItemClass == "Color")
                 {
-                    script.img.color = PlayerData.getItem(itemID).color;
+                    menuItem.img.color = PlayerData.getItem(itemID).color;
                 }
 
                 switch(state){
@@ -658,13 +654,12 @@ public class MenuAvto_UI : MonoBehaviour {
 
     public void buyCar(bool isGold)
     {
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
-        item = PlayerData.getItem(carUpgrade.carName);
+        CatalogLocal.CatalogLocalItem item = PlayerData.getItem(carUpgrade.carName);
         int value = 0;
-        string valuteID = "SC";
+        string currencyID = "SC";
         
         if(isGold){
-            valuteID = "GC";
+            currencyID = "GC";
             value = Mathf.RoundToInt(item.price_GC);
         }else{
             value= Mathf.RoundToInt(item.price_SC);
@@ -703,7 +698,7 @@ public class MenuAvto_UI : MonoBehaviour {
         dataToSend.Add("car_current", PlayerData.car_current);
 
         AccountManager.instance.updateData(dataToSend);
-        AccountManager.instance.subVC(value, valuteID);
+        AccountManager.instance.subVC(value, currencyID);
         playSound(true);
         selectCar(PlayerData.car_current, false);
     }
@@ -733,7 +728,7 @@ public class MenuAvto_UI : MonoBehaviour {
         if(PlayerData.getItem(itemID) != null && !PlayerData.getItem(itemID).isAvailable){
             return;
         }
-        CatalogLocal.CatalogLocalItem item = new CatalogLocal.CatalogLocalItem();
+        CatalogLocal.CatalogLocalItem item;
 
         // For height and radius, itemID holds the chosen value as text, so the price comes from
         // the category item instead.

@@ -75,35 +75,35 @@ public class UI_CarTimer : MonoBehaviour
         }
 
         carName = carName_;
-        string tag = "";
+        string timerKey = "";
         if (timerType_ == 1)
         {
-            tag = "timer_Repair";
+            timerKey = "timer_Repair";
         }
         if (timerType_ == 2)
         {
-            tag = "timer_Fuel";
+            timerKey = "timer_Fuel";
         }
 
         // Copies the current time without fractions of a second so the saved form round-trips
         // exactly.
-        DateTime timerTemp = new DateTime(DailyRewardsCore<DailyRewards>.instance.now.Year, DailyRewardsCore<DailyRewards>.instance.now.Month, DailyRewardsCore<DailyRewards>.instance.now.Day, DailyRewardsCore<DailyRewards>.instance.now.Hour, DailyRewardsCore<DailyRewards>.instance.now.Minute, DailyRewardsCore<DailyRewards>.instance.now.Second);
-        timerTemp = timerTemp.AddMinutes(onMinutes);
+        DateTime timerEnd = new DateTime(DailyRewardsCore<DailyRewards>.instance.now.Year, DailyRewardsCore<DailyRewards>.instance.now.Month, DailyRewardsCore<DailyRewards>.instance.now.Day, DailyRewardsCore<DailyRewards>.instance.now.Hour, DailyRewardsCore<DailyRewards>.instance.now.Minute, DailyRewardsCore<DailyRewards>.instance.now.Second);
+        timerEnd = timerEnd.AddMinutes(onMinutes);
 
         if (timerType_ == 1)
         {
-            timer_End_Repair = timerTemp;
+            timer_End_Repair = timerEnd;
             timer_Left_Repair = timer_End_Repair.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
         }
         if (timerType_ == 2)
         {
-            timer_End_Fuel = timerTemp;
+            timer_End_Fuel = timerEnd;
             timer_Left_Fuel = timer_End_Fuel.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
         }
 
         // Stored as ">Y/M/D/h/m/s/<", e.g. ">2000/1/2/3/4/5/<", which loadTimer splits into six
         // fields.
-        FPlayerPrefs.SetString(carName + "_" + tag, ">" + timerTemp.Year + "/" + timerTemp.Month + "/" + timerTemp.Day + "/" + timerTemp.Hour + "/" + timerTemp.Minute + "/" + timerTemp.Second + "/<");
+        FPlayerPrefs.SetString(carName + "_" + timerKey, ">" + timerEnd.Year + "/" + timerEnd.Month + "/" + timerEnd.Day + "/" + timerEnd.Hour + "/" + timerEnd.Minute + "/" + timerEnd.Second + "/<");
     }
 
     public void loadTimer(string carName_, int timerType_)
@@ -117,14 +117,14 @@ public class UI_CarTimer : MonoBehaviour
         }
 
         carName = carName_;
-        string tag = "";
+        string timerKey = "";
         if (timerType_ == 1)
         {
-            tag = "timer_Repair";
+            timerKey = "timer_Repair";
         }
         if (timerType_ == 2)
         {
-            tag = "timer_Fuel";
+            timerKey = "timer_Fuel";
         }
 
 
@@ -134,8 +134,8 @@ public class UI_CarTimer : MonoBehaviour
         timerEmpty = timerEmpty.AddMinutes(3);
         string emptyStr = ">" + timerEmpty.Year + "/" + timerEmpty.Month + "/" + timerEmpty.Day + "/" + timerEmpty.Hour + "/" + timerEmpty.Minute + "/" + timerEmpty.Second + "/<";
 
-        string str1 = FPlayerPrefs.GetString(carName + "_" + tag, emptyStr);
-        string[] splits = AccountManager.instance.rasparseStrFromDB(str1, 6);
+        string storedTimer = FPlayerPrefs.GetString(carName + "_" + timerKey, emptyStr);
+        string[] splits = AccountManager.instance.rasparseStrFromDB(storedTimer, 6);
         DateTime timerLoad = new DateTime(int.Parse(splits[0]), int.Parse(splits[1]), int.Parse(splits[2]), int.Parse(splits[3]), int.Parse(splits[4]), int.Parse(splits[5]));
 
         Debug.Log("ЗАГРУЗИЛИ ВРЕМЯ ОКОНЧАНИЯ РЕМОНТА/ЗАПРАВКИ: " + timerLoad.ToLongTimeString() + " / " + timerType_);
@@ -147,7 +147,7 @@ public class UI_CarTimer : MonoBehaviour
 
             // With no stored value, a fresh timer is started using the menu's repair or fuel
             // duration instead of the 3-minute default.
-            if (str1 == emptyStr)
+            if (storedTimer == emptyStr)
             {
                 setTimer(carName_, timerType_, MenuAvto_UI.instance.repairMinutes);
             }
@@ -157,7 +157,7 @@ public class UI_CarTimer : MonoBehaviour
             timer_End_Fuel = timerLoad;
             timer_Left_Fuel = timer_End_Fuel.Subtract(DailyRewardsCore<DailyRewards>.instance.now);
 
-            if (str1 == emptyStr)
+            if (storedTimer == emptyStr)
             {
                 setTimer(carName_, timerType_, MenuAvto_UI.instance.fuelMinutes);
             }
