@@ -133,9 +133,7 @@ public class CarSpecifications : Photon.MonoBehaviour {
         float b = float.Parse(m_Color[2]);
         float a = float.Parse(m_Color[3]);
         // A value above 255 wraps around when cast to byte.
-        Color32 myColor = new Color32((byte)r, (byte)g, (byte)b, (byte)a);
-
-        return myColor;
+        return new Color32((byte)r, (byte)g, (byte)b, (byte)a);
     }
 
     /// <summary>

@@ -149,7 +149,7 @@ public class DetachablePart : Photon.MonoBehaviour
 
         // The int overload of Random.Range excludes the top value, so the index is always within 0
         // to Length-1. joints must hold at least one entry.
-        PartJoint tempJoint = joints[Mathf.RoundToInt(UnityEngine.Random.Range(0, joints.Length))];
+        PartJoint tempJoint = joints[UnityEngine.Random.Range(0, joints.Length)];
         initialAnchor = tempJoint.hingeAnchor;
         displacedAnchor = initialAnchor;
 
@@ -391,7 +391,6 @@ public class DetachablePart : Photon.MonoBehaviour
     public void Repair(bool isSave = true)
     {
         baseGameObject.SetActive(true);
-        currentHealth = 0;
         currentHealth = maxHealth;
         gameObject.SetActive(true);
         Destroy(duplicateGO);

@@ -41,7 +41,7 @@ public class FuelController : Photon.MonoBehaviour {
 		carCharacteristicsUI = GameObject.FindGameObjectWithTag("HUD").GetComponent<CarCharacteristicsUI>();
 
 		currentChargingModule = GameManager.instance.carInnerCharacteristics.CurrentChargingModule;
-		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentChargingModule * 1.0f / (GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()*1.0f)), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
+		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
 
 		maxSpeed = GetComponentInParent<RCC_CarControllerV3>().maxspeed;
 		
@@ -80,7 +80,7 @@ public class FuelController : Photon.MonoBehaviour {
 			if (distanceTtraveled >= fuelConsumption*kilometersPerLiter) {
 				if (!emptyTank) {
 					currentTank--;
-					carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentTank * 1.0f / (maxTank*1.0f)), carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta.y);
+					carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentTank / maxTank), carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta.y);
 				}
 				
 				distanceTtraveled = 0;
@@ -139,7 +139,7 @@ public class FuelController : Photon.MonoBehaviour {
 		}
 		
 		currentTank = FPlayerPrefs.GetFloat(GetComponent<CarSpecifications>().carName + "_currentTank", -100);
-		carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentTank * 1.0f / (maxTank*1.0f)), carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta.y);		
+		carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentTank / maxTank), carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta.y);		
 	}
 	
 	private void OnPhotonSerializeView (PhotonStream stream, PhotonMessageInfo info) {
@@ -164,7 +164,7 @@ public class FuelController : Photon.MonoBehaviour {
 			otherCar.GetComponent<PhotonView>().RPC("FillChargingModuleRPC",PhotonTargets.All,(otherCar.GetComponent<FuelController>().maxTank - otherCar.GetComponent<FuelController>().currentTank));
 		}
 
-		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (GameManager.instance.carInnerCharacteristics.CurrentChargingModule * 1.0f / (GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()*1.0f)), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
+		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (GameManager.instance.carInnerCharacteristics.CurrentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
 
 		currentChargingModule = GameManager.instance.carInnerCharacteristics.CurrentChargingModule;		
 	}

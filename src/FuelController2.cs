@@ -143,7 +143,7 @@ public class FuelController2 : Photon.MonoBehaviour
     private void updateIndicator()
     {
         // Fraction from 0 to 1, not 0 to 100.
-        percent = (fuelCurr * 1) / (fuelMax * 1);
+        percent = fuelCurr / fuelMax;
     }
 
     /// <summary>

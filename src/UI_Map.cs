@@ -139,7 +139,7 @@ public class UI_Map : MonoBehaviour {
     public UI_Map_Icon addTargetToMap(MapTarget mapTarget)
     {
 
-        GameObject g = (GameObject)Instantiate(mapIconPrefab);
+        GameObject g = Instantiate(mapIconPrefab);
         gos.Add(g);
         g.transform.parent = map;
 
