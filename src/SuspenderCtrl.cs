@@ -81,10 +81,10 @@ public class SuspenderCtrl : MonoBehaviour
             // Расчитываем трансформ,
             // для точки вращения подвеса
 
-            var currentWheelTransform = Wheels[i].Wheel1.transform.position - Wheels[i].Wheel2.transform.position;
+            var wheelsDirection = Wheels[i].Wheel1.transform.position - Wheels[i].Wheel2.transform.position;
             // The pivot faces along the line from Wheel2 to Wheel1. If the two wheels are at the
             // same point, LookRotation gets a zero vector.
-            Wheels[i].Pivot.transform.rotation = Quaternion.LookRotation(currentWheelTransform);
+            Wheels[i].Pivot.transform.rotation = Quaternion.LookRotation(wheelsDirection);
            
             // Определяем локальное смещение,
             // для точки вращения подвеса
@@ -106,11 +106,11 @@ public class SuspenderCtrl : MonoBehaviour
 
 
     // Задает размер абсорбера,
-    void ScaleAbsorber(Transform startPos, Vector3 endPos)
+    void ScaleAbsorber(Transform absorber, Vector3 wheelPos)
     {
-        float currentDist = Mathf.Abs(startPos.localPosition.y - endPos.y);
+        float currentDist = Mathf.Abs(absorber.localPosition.y - wheelPos.y);
         // Height scale is 8 times the vertical gap, so a 0.25 gap gives a y scale of 2; this
         // assumes the mesh's unit height fits that factor.
-        startPos.localScale = new Vector3(startPos.localScale.x, currentDist * 8, startPos.localScale.z);
+        absorber.localScale = new Vector3(absorber.localScale.x, currentDist * 8, absorber.localScale.z);
     }
 }

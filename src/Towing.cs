@@ -309,8 +309,8 @@ public class Towing : Photon.MonoBehaviour
             // in the scene.
             if (!synchronizedHook)
             {
-                Towing takeTowing = GameObject.Find(nameSlaveCar).GetComponent<Towing>();
-                GameObject closestTowPointOtherCar = takeTowing.towPoints.Find(towPoint =>
+                Towing slaveTowing = GameObject.Find(nameSlaveCar).GetComponent<Towing>();
+                GameObject closestTowPointOtherCar = slaveTowing.towPoints.Find(towPoint =>
                     towPoint.name == hookOtherCar);
                 GameObject closestMyTowPoint = towPoints.Find(towPoint => towPoint.name == hookMyCar);
 

@@ -315,14 +315,14 @@ public class UI_Map : MonoBehaviour {
     {
         if (sprite.rect.width != sprite.texture.width)
         {
-            Texture2D newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
+            Texture2D newTexture = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
             Color[] newColors = sprite.texture.GetPixels((int)sprite.textureRect.x,
                                                          (int)sprite.textureRect.y,
                                                          (int)sprite.textureRect.width,
                                                          (int)sprite.textureRect.height);
-            newText.SetPixels(newColors);
-            newText.Apply();
-            return newText;
+            newTexture.SetPixels(newColors);
+            newTexture.Apply();
+            return newTexture;
         }
         else
             return sprite.texture;
@@ -399,9 +399,9 @@ public class UI_Map : MonoBehaviour {
 
             if (list_Icon[i].playerID == playfabID)
             {
-                UI_Map_Icon mapTarget = list_Icon[i];
+                UI_Map_Icon icon = list_Icon[i];
                 list_Icon.Remove(list_Icon[i]);
-                Destroy(mapTarget.gameObject);
+                Destroy(icon.gameObject);
             }
         }
     }
@@ -718,15 +718,15 @@ public class UI_Map : MonoBehaviour {
     /// Changes the icon type of the map icon whose target is tr, and updates that target's HUD
     /// marker to match.
     /// </summary>
-    public void callHelp(Transform tr, int t, bool isHide = false)
+    public void callHelp(Transform tr, int iconType, bool isHide = false)
     {
 
         for (int i = 0; i < list_Icon.Count; i++)
         {
             if (list_Icon[i] != null && list_Icon[i].target != null && list_Icon[i].target.transform != null && list_Icon[i].target.transform == tr)
             {
-                list_Icon[i].iconType = t;
-                list_Icon[i].icon.sprite = icons[t];
+                list_Icon[i].iconType = iconType;
+                list_Icon[i].icon.sprite = icons[iconType];
 
                 // for local player help icon - set local help icon
                 if (tr.GetComponent<HelpManager>())
