@@ -6,13 +6,13 @@ public class DestroyObjectAfterSpawn : MonoBehaviour {
 
     private void Start()
     {       
-        StartCoroutine(Destroy());
+        StartCoroutine(DestroyAfterDelay());
     }
 
     /// <summary>
     /// Waits TimeDestroy seconds after Start, then destroys the whole object with all its children.
     /// </summary>
-    public IEnumerator Destroy ()
+    public IEnumerator DestroyAfterDelay ()
     {
         yield return new WaitForSeconds(TimeDestroy);
         Destroy(gameObject);

@@ -46,15 +46,15 @@ public class FuelingRepairDetector : MonoBehaviour
     /// </summary>
     void OnTriggerStay(Collider col)
     {                
-        ActivateFuelButton(true, col);
+        ActivateHelpButtons(true, col);
     }
 
     void OnTriggerExit(Collider col)
     {
-        ActivateFuelButton(false, col);
+        ActivateHelpButtons(false, col);
     }
 
-    void ActivateFuelButton(bool activate, Collider col)
+    void ActivateHelpButtons(bool activate, Collider col)
     {
         // These modes turn the detector off for the rest of the session.
         if (SceneManager.GetActiveScene().name == "football" || SceneManager.GetActiveScene().name == "derbi")

@@ -78,7 +78,7 @@ public class VehicleDamage : Photon.MonoBehaviour
 	}
 	
 	private void OnEnable () {
-		RepeatCarInGarage();
+		UpdateGarageRepairTimer();
 	}
 
 	
@@ -141,7 +141,7 @@ public class VehicleDamage : Photon.MonoBehaviour
 			}
 		}
 
-		RepeatCarInGarage();
+		UpdateGarageRepairTimer();
 
 
 		SetHealth();
@@ -157,7 +157,7 @@ public class VehicleDamage : Photon.MonoBehaviour
 		}
 	}
 
-	void RepeatCarInGarage(){
+	void UpdateGarageRepairTimer(){
 		if(FindObjectOfType<GarageRepair>()){
 			if(currentHealth < vehicleHealth){
 				FindObjectOfType<GarageRepair>().timerParentGo.SetActive(true);
