@@ -6,7 +6,7 @@ public class DestroyFence : MonoBehaviour {
 
 	public AudioClip[] ac;
 
-	Transform[] childs;
+	Transform[] children;
 
 	// Use this for initialization
 	void Start () {
@@ -30,9 +30,9 @@ public class DestroyFence : MonoBehaviour {
 			
 			// Collects this object too, so the check below keeps the root active; disabling it
 			// would stop the audio just started.
-			childs = GetComponentsInChildren<Transform>();
+			children = GetComponentsInChildren<Transform>();
 			
-			foreach(Transform child in childs){
+			foreach(Transform child in children){
 				if(gameObject != child.gameObject){
 					child.gameObject.SetActive(false);
 				}

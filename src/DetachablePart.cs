@@ -279,7 +279,7 @@ public class DetachablePart : Photon.MonoBehaviour
 
             if (currentHealth <= 0)
             {
-                detachablePartDestroyd();
+                detachablePartDestroyed();
             }
             else if ((currentHealth * 100 / maxHealth) < 90 && !detached && destroyedGameObject)
             {
@@ -303,7 +303,7 @@ public class DetachablePart : Photon.MonoBehaviour
     /// Spawns a loose 20 kg copy of the damaged model, or of the base model if there is none. It
     /// gets a box collider and is removed after 5 s, and the part itself is hidden.
     /// </summary>
-    void detachablePartDestroyd()
+    void detachablePartDestroyed()
     {
         GameObject go;
         Rigidbody rb2 = null;
@@ -530,7 +530,7 @@ public class DetachablePart : Photon.MonoBehaviour
             }
             else
             {
-                detachablePartDestroyd();
+                detachablePartDestroyed();
             }
         }
     }

@@ -10,7 +10,7 @@ public class FuelController : Photon.MonoBehaviour {
 	
 	public float kilometersPerLiter;
 
-	private float distanceTtraveled;
+	private float distanceTravelled;
 
 	private CarCharacteristicsUI carCharacteristicsUI;
 
@@ -74,16 +74,16 @@ public class FuelController : Photon.MonoBehaviour {
 		
 		
 		if (currentPos != oldPos) {
-			distanceTtraveled += Vector3.Distance(oldPos, currentPos);
+			distanceTravelled += Vector3.Distance(oldPos, currentPos);
 			oldPos = currentPos;
 			
-			if (distanceTtraveled >= fuelConsumption*kilometersPerLiter) {
+			if (distanceTravelled >= fuelConsumption*kilometersPerLiter) {
 				if (!emptyTank) {
 					currentTank--;
 					carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentTank / maxTank), carCharacteristicsUI.fuelIndicator.GetComponent<RectTransform>().sizeDelta.y);
 				}
 				
-				distanceTtraveled = 0;
+				distanceTravelled = 0;
 			}
 		}
 		

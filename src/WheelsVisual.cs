@@ -44,12 +44,12 @@ public class WheelsVisual : MonoBehaviour
 
         if (diskName != string.Empty)
         {
-            foreach (var mydisk in disks)
+            foreach (var disk in disks)
             {
-                if (mydisk.diskName == diskName)
-                    mydisk.gameObject.SetActive(true);
+                if (disk.diskName == diskName)
+                    disk.gameObject.SetActive(true);
                 else
-                    mydisk.gameObject.SetActive(false);
+                    disk.gameObject.SetActive(false);
             }
         }
     }

@@ -57,7 +57,7 @@ public class WinchUI : MonoBehaviour
         Destroy(_winchButton);
         // Pooled buttons are children of the root canvas, so they would stay after this object is
         // destroyed unless removed here.
-        foreach (RectTransform rt in _targetButtonsPull)
+        foreach (RectTransform rt in _targetButtonsPool)
         {
             Destroy(rt.gameObject);
         }
@@ -158,10 +158,10 @@ public class WinchUI : MonoBehaviour
     /// если не нашлось, создать новую
     /// </summary>
     /// <returns>The RectTransform of pull target button.</returns>
-    List<RectTransform> _targetButtonsPull = new List<RectTransform>();
+    List<RectTransform> _targetButtonsPool = new List<RectTransform>();
     private RectTransform GetTargetButton()
     {
-        foreach (RectTransform rt in _targetButtonsPull)
+        foreach (RectTransform rt in _targetButtonsPool)
         {
             // An inactive button is free to reuse.
             if (!rt.gameObject.activeSelf)
@@ -175,7 +175,7 @@ public class WinchUI : MonoBehaviour
         go.transform.localScale = Vector3.one;
         RectTransform rTrans = go.GetComponent<RectTransform>();
         rTrans.localPosition = Vector3.zero;
-        _targetButtonsPull.Add(rTrans);
+        _targetButtonsPool.Add(rTrans);
         return rTrans;
     }
     #endregion
