@@ -203,7 +203,7 @@ public class UI_Map : MonoBehaviour {
                icon.iconType == 4 ||
                icon.iconType == 5 ||
                icon.iconType == 6 ||
-               icon.iconType == 10 ||
+               icon.iconType == IconTypes.QuestStroika ||
                icon.iconType == 12 ||
                icon.iconType == 14 ||
                icon.iconType == 15
@@ -239,7 +239,7 @@ public class UI_Map : MonoBehaviour {
                     i.m_Icon = icon_Repair;
                     i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_починить");
                     break;
-                case 10:
+                case IconTypes.QuestStroika:
                     i.m_Icon = icon_cargo;
                     i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_найтиГруз");
                     break;
