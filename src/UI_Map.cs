@@ -210,69 +210,69 @@ public class UI_Map : MonoBehaviour {
                )
         {
 
-            bl_HudInfo i = new bl_HudInfo();
-            i.iconType = icon.iconType;
+            bl_HudInfo hudInfo = new bl_HudInfo();
+            hudInfo.iconType = icon.iconType;
 
             switch (icon.iconType)
             {
                 case 0:
-                    i.m_Icon = icon_player;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_игрок");
+                    hudInfo.m_Icon = icon_player;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_игрок");
                     break;
                 case 1:
-                    i.m_Icon = icon_AnotherPlayer;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_другойИгрок");
+                    hudInfo.m_Icon = icon_AnotherPlayer;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_другойИгрок");
                     break;
                 case 8:
-                    i.m_Icon = icon_Metka;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_метка");
+                    hudInfo.m_Icon = icon_Metka;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_метка");
                     break;
                 case 4:
-                    i.m_Icon = icon_Gas;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_заправить");
+                    hudInfo.m_Icon = icon_Gas;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_заправить");
                     break;
                 case 5:
-                    i.m_Icon = icon_Truck;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_буксировать");
+                    hudInfo.m_Icon = icon_Truck;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_буксировать");
                     break;
                 case 6:
-                    i.m_Icon = icon_Repair;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_починить");
+                    hudInfo.m_Icon = icon_Repair;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_починить");
                     break;
                 case IconTypes.QuestStroika:
-                    i.m_Icon = icon_cargo;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_найтиГруз");
+                    hudInfo.m_Icon = icon_cargo;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_найтиГруз");
                     break;
                 case 12:
-                    i.m_Icon = icon_taxi;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_довезти");
+                    hudInfo.m_Icon = icon_taxi;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_довезти");
                     break;
                 case 14:
-                    i.m_Icon = icon_cargo;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_доставитьГруз");
+                    hudInfo.m_Icon = icon_cargo;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_доставитьГруз");
                     break;
                 case 15:
-                    i.m_Icon = icon_STO;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_СТО");
+                    hudInfo.m_Icon = icon_STO;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_СТО");
                     break;
 
 
             }
-            i.m_Target = mapTarget.transform;
+            hudInfo.m_Target = mapTarget.transform;
             bl_HudInfo.m_Arrow newArrow = new bl_HudInfo.m_Arrow();
             newArrow.ArrowIcon = icon_Arrow;
             newArrow.ShowArrow = true;
-            i.Arrow = newArrow;
+            hudInfo.Arrow = newArrow;
 
             // Player and workshop markers are created hidden.
             if (icon.iconType == 0 ||
                 icon.iconType == 1 || icon.iconType == 15)
             {
-                i.Hide = true;
+                hudInfo.Hide = true;
             }
 
                 
-            hud.Huds.Add(i);
+            hud.Huds.Add(hudInfo);
         }
 
         checkIcons();
