@@ -208,7 +208,7 @@ public class CarInnerCharacteristics : Photon.MonoBehaviour {
 		
 	}
 
-	public float GetMaxChargingModul() {
+	public float GetMaxChargingModule() {
 		if (GameManager.instance.carInnerCharacteristics.ChargingModule == 0) {
 			return 0f;			
 		}

@@ -111,7 +111,7 @@ public class CarSpecifications : Photon.MonoBehaviour {
 
         foreach (var wheelsVisual in wheelsVisuals)
         {
-            wheelsVisual.SetWeel(diskName, tireName);
+            wheelsVisual.SetWheel(diskName, tireName);
         }
     }
 

@@ -41,7 +41,7 @@ public class FuelController : Photon.MonoBehaviour {
 		carCharacteristicsUI = GameObject.FindGameObjectWithTag("HUD").GetComponent<CarCharacteristicsUI>();
 
 		currentChargingModule = GameManager.instance.carInnerCharacteristics.CurrentChargingModule;
-		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
+		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (currentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModule()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
 
 		maxSpeed = GetComponentInParent<RCC_CarControllerV3>().maxspeed;
 		
@@ -164,7 +164,7 @@ public class FuelController : Photon.MonoBehaviour {
 			otherCar.GetComponent<PhotonView>().RPC("FillChargingModuleRPC",PhotonTargets.All,(otherCar.GetComponent<FuelController>().maxTank - otherCar.GetComponent<FuelController>().currentTank));
 		}
 
-		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (GameManager.instance.carInnerCharacteristics.CurrentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModul()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
+		carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta = new Vector2(240 * (GameManager.instance.carInnerCharacteristics.CurrentChargingModule / GameManager.instance.carInnerCharacteristics.GetMaxChargingModule()), carCharacteristicsUI.сhargingModuleIndicator.GetComponent<RectTransform>().sizeDelta.y);
 
 		currentChargingModule = GameManager.instance.carInnerCharacteristics.CurrentChargingModule;		
 	}

@@ -12,7 +12,7 @@ public class WheelsVisual : MonoBehaviour
 
     private void Init()
     {
-        // Both lists are filled lazily on the first SetWeel call and never rebuilt, so variants
+        // Both lists are filled lazily on the first SetWheel call and never rebuilt, so variants
         // added later are not found.
         tires = new List<Tire>(GetComponentsInChildren<Tire>());
         disks = new List<Disk>(GetComponentsInChildren<Disk>());
@@ -26,7 +26,7 @@ public class WheelsVisual : MonoBehaviour
         inited = true;
     }
 
-    public void SetWeel(string diskName, string tireName)
+    public void SetWheel(string diskName, string tireName)
     {
         if (!inited)
             Init();
