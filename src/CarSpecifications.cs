@@ -65,11 +65,11 @@ public class CarSpecifications : Photon.MonoBehaviour {
         }
         set
         {
-            foreach (RCC_WheelCollider m_wheelCollider in rCC_CarControllerV3.allWheelColliders)
+            foreach (RCC_WheelCollider wheel in rCC_CarControllerV3.allWheelColliders)
             {
-                if (m_wheelCollider != null)
+                if (wheel != null)
                 {
-                    m_wheelCollider.wheelCollider.suspensionDistance = value;
+                    wheel.wheelCollider.suspensionDistance = value;
                 }
             }
         }
@@ -84,11 +84,11 @@ public class CarSpecifications : Photon.MonoBehaviour {
         }
         set
         {
-            foreach (RCC_WheelCollider m_wheelCollider in rCC_CarControllerV3.allWheelColliders)
+            foreach (RCC_WheelCollider wheel in rCC_CarControllerV3.allWheelColliders)
             {
-                if (m_wheelCollider != null)
+                if (wheel != null)
                 {
-                    m_wheelCollider.wheelModel.localScale = value;
+                    wheel.wheelModel.localScale = value;
                 }
             }
         }
@@ -127,11 +127,11 @@ public class CarSpecifications : Photon.MonoBehaviour {
     // Конвертируем цвет из string в Color32
     public Color32 LoadColor(string color)
     {
-        string[] m_Color = color.Split(' ');
-        float r = float.Parse(m_Color[0]);
-        float g = float.Parse(m_Color[1]);
-        float b = float.Parse(m_Color[2]);
-        float a = float.Parse(m_Color[3]);
+        string[] channels = color.Split(' ');
+        float r = float.Parse(channels[0]);
+        float g = float.Parse(channels[1]);
+        float b = float.Parse(channels[2]);
+        float a = float.Parse(channels[3]);
         // A value above 255 wraps around when cast to byte.
         return new Color32((byte)r, (byte)g, (byte)b, (byte)a);
     }
@@ -185,11 +185,11 @@ public class CarSpecifications : Photon.MonoBehaviour {
     /// <summary>
     /// An index outside the range deactivates every carcass.
     /// </summary>
-    public void SetProtectiveCarcass(int IndexProtectiveCarcass)
+    public void SetProtectiveCarcass(int index)
     {
         for (int i = 0; i < protectiveCarcass.Length; i++)
         {
-            if (i == IndexProtectiveCarcass)
+            if (i == index)
                 protectiveCarcass[i].SetActive(true);
             else
                 protectiveCarcass[i].SetActive(false);
@@ -250,11 +250,11 @@ public class CarSpecifications : Photon.MonoBehaviour {
         SetDiskTire(_diskName, _tireName);
  
         // Scales every wheel model, not only the front-left one that WheelsSize reads.
-        foreach (RCC_WheelCollider m_wheelCollider in this.rCC_CarControllerV3.allWheelColliders)
+        foreach (RCC_WheelCollider wheel in this.rCC_CarControllerV3.allWheelColliders)
         {
-            if (m_wheelCollider != null)
+            if (wheel != null)
             {
-                m_wheelCollider.wheelModel.localScale = _whSize;
+                wheel.wheelModel.localScale = _whSize;
             }
         }
 
