@@ -62,9 +62,9 @@ public class HelpMenu : MonoBehaviour {
 		// they last had.
 		if (AdsManager.instance)
 		{
-			foreach(GameObject a in adsHelpBtn)
+			foreach(GameObject button in adsHelpBtn)
 			{
-				a.SetActive(AdsManager.instance.adsReady);
+				button.SetActive(AdsManager.instance.adsReady);
 			}
 		}
 	}

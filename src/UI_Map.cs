@@ -94,12 +94,12 @@ public class UI_Map : MonoBehaviour {
         if (!this || !transform || userWaypoint_target != null)
             return;
 
-        GameObject parent = new GameObject();
-        parent.transform.parent = transform.root;
+        GameObject waypoint = new GameObject();
+        waypoint.transform.parent = transform.root;
 
 
 
-        userWaypoint_target = parent.AddComponent<MapTarget>();
+        userWaypoint_target = waypoint.AddComponent<MapTarget>();
         userWaypoint_target.iconType = 8;
         // Built here by code, so isCanInit is turned off.
         userWaypoint_target.isCanInit = false;
