@@ -149,7 +149,7 @@ public class DetachablePart : Photon.MonoBehaviour
 
         // The int overload of Random.Range excludes the top value, so the index is always within 0
         // to Length-1. joints must hold at least one entry.
-        PartJoint tempJoint = joints[Mathf.RoundToInt(UnityEngine.Random.Range(0, joints.Length))];
+        PartJoint tempJoint = joints[UnityEngine.Random.Range(0, joints.Length)];
         initialAnchor = tempJoint.hingeAnchor;
         displacedAnchor = initialAnchor;
 
@@ -279,7 +279,7 @@ public class DetachablePart : Photon.MonoBehaviour
 
             if (currentHealth <= 0)
             {
-                detachablePartDestroyd();
+                detachablePartDestroyed();
             }
             else if ((currentHealth * 100 / maxHealth) < 90 && !detached && destroyedGameObject)
             {
@@ -303,7 +303,7 @@ public class DetachablePart : Photon.MonoBehaviour
     /// Spawns a loose 20 kg copy of the damaged model, or of the base model if there is none. It
     /// gets a box collider and is removed after 5 s, and the part itself is hidden.
     /// </summary>
-    void detachablePartDestroyd()
+    void detachablePartDestroyed()
     {
         GameObject go;
         Rigidbody rb2 = null;
@@ -391,7 +391,6 @@ public class DetachablePart : Photon.MonoBehaviour
     public void Repair(bool isSave = true)
     {
         baseGameObject.SetActive(true);
-        currentHealth = 0;
         currentHealth = maxHealth;
         gameObject.SetActive(true);
         Destroy(duplicateGO);
@@ -531,7 +530,7 @@ public class DetachablePart : Photon.MonoBehaviour
             }
             else
             {
-                detachablePartDestroyd();
+                detachablePartDestroyed();
             }
         }
     }

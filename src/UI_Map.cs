@@ -94,12 +94,12 @@ public class UI_Map : MonoBehaviour {
         if (!this || !transform || userWaypoint_target != null)
             return;
 
-        GameObject parent = new GameObject();
-        parent.transform.parent = transform.root;
+        GameObject waypoint = new GameObject();
+        waypoint.transform.parent = transform.root;
 
 
 
-        userWaypoint_target = parent.AddComponent<MapTarget>();
+        userWaypoint_target = waypoint.AddComponent<MapTarget>();
         userWaypoint_target.iconType = 8;
         // Built here by code, so isCanInit is turned off.
         userWaypoint_target.isCanInit = false;
@@ -139,7 +139,7 @@ public class UI_Map : MonoBehaviour {
     public UI_Map_Icon addTargetToMap(MapTarget mapTarget)
     {
 
-        GameObject g = (GameObject)Instantiate(mapIconPrefab);
+        GameObject g = Instantiate(mapIconPrefab);
         gos.Add(g);
         g.transform.parent = map;
 
@@ -203,76 +203,76 @@ public class UI_Map : MonoBehaviour {
                icon.iconType == 4 ||
                icon.iconType == 5 ||
                icon.iconType == 6 ||
-               icon.iconType == 10 ||
+               icon.iconType == IconTypes.QuestStroika ||
                icon.iconType == 12 ||
                icon.iconType == 14 ||
                icon.iconType == 15
                )
         {
 
-            bl_HudInfo i = new bl_HudInfo();
-            i.iconType = icon.iconType;
+            bl_HudInfo hudInfo = new bl_HudInfo();
+            hudInfo.iconType = icon.iconType;
 
             switch (icon.iconType)
             {
                 case 0:
-                    i.m_Icon = icon_player;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_игрок");
+                    hudInfo.m_Icon = icon_player;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_игрок");
                     break;
                 case 1:
-                    i.m_Icon = icon_AnotherPlayer;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_другойИгрок");
+                    hudInfo.m_Icon = icon_AnotherPlayer;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_другойИгрок");
                     break;
                 case 8:
-                    i.m_Icon = icon_Metka;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_метка");
+                    hudInfo.m_Icon = icon_Metka;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_метка");
                     break;
                 case 4:
-                    i.m_Icon = icon_Gas;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_заправить");
+                    hudInfo.m_Icon = icon_Gas;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_заправить");
                     break;
                 case 5:
-                    i.m_Icon = icon_Truck;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_буксировать");
+                    hudInfo.m_Icon = icon_Truck;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_буксировать");
                     break;
                 case 6:
-                    i.m_Icon = icon_Repair;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_починить");
+                    hudInfo.m_Icon = icon_Repair;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_починить");
                     break;
-                case 10:
-                    i.m_Icon = icon_cargo;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_найтиГруз");
+                case IconTypes.QuestStroika:
+                    hudInfo.m_Icon = icon_cargo;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_найтиГруз");
                     break;
                 case 12:
-                    i.m_Icon = icon_taxi;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_довезти");
+                    hudInfo.m_Icon = icon_taxi;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_довезти");
                     break;
                 case 14:
-                    i.m_Icon = icon_cargo;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_доставитьГруз");
+                    hudInfo.m_Icon = icon_cargo;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_доставитьГруз");
                     break;
                 case 15:
-                    i.m_Icon = icon_STO;
-                    i.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_СТО");
+                    hudInfo.m_Icon = icon_STO;
+                    hudInfo.m_Text = SmartLocalization.Localisation.instanceLocalisation.GetText("м_СТО");
                     break;
 
 
             }
-            i.m_Target = mapTarget.transform;
+            hudInfo.m_Target = mapTarget.transform;
             bl_HudInfo.m_Arrow newArrow = new bl_HudInfo.m_Arrow();
             newArrow.ArrowIcon = icon_Arrow;
             newArrow.ShowArrow = true;
-            i.Arrow = newArrow;
+            hudInfo.Arrow = newArrow;
 
             // Player and workshop markers are created hidden.
             if (icon.iconType == 0 ||
                 icon.iconType == 1 || icon.iconType == 15)
             {
-                i.Hide = true;
+                hudInfo.Hide = true;
             }
 
                 
-            hud.Huds.Add(i);
+            hud.Huds.Add(hudInfo);
         }
 
         checkIcons();
@@ -315,14 +315,14 @@ public class UI_Map : MonoBehaviour {
     {
         if (sprite.rect.width != sprite.texture.width)
         {
-            Texture2D newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
+            Texture2D newTexture = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
             Color[] newColors = sprite.texture.GetPixels((int)sprite.textureRect.x,
                                                          (int)sprite.textureRect.y,
                                                          (int)sprite.textureRect.width,
                                                          (int)sprite.textureRect.height);
-            newText.SetPixels(newColors);
-            newText.Apply();
-            return newText;
+            newTexture.SetPixels(newColors);
+            newTexture.Apply();
+            return newTexture;
         }
         else
             return sprite.texture;
@@ -399,9 +399,9 @@ public class UI_Map : MonoBehaviour {
 
             if (list_Icon[i].playerID == playfabID)
             {
-                UI_Map_Icon mapTarget = list_Icon[i];
+                UI_Map_Icon icon = list_Icon[i];
                 list_Icon.Remove(list_Icon[i]);
-                Destroy(mapTarget.gameObject);
+                Destroy(icon.gameObject);
             }
         }
     }
@@ -718,15 +718,15 @@ public class UI_Map : MonoBehaviour {
     /// Changes the icon type of the map icon whose target is tr, and updates that target's HUD
     /// marker to match.
     /// </summary>
-    public void callHelp(Transform tr, int t, bool isHide = false)
+    public void callHelp(Transform tr, int iconType, bool isHide = false)
     {
 
         for (int i = 0; i < list_Icon.Count; i++)
         {
             if (list_Icon[i] != null && list_Icon[i].target != null && list_Icon[i].target.transform != null && list_Icon[i].target.transform == tr)
             {
-                list_Icon[i].iconType = t;
-                list_Icon[i].icon.sprite = icons[t];
+                list_Icon[i].iconType = iconType;
+                list_Icon[i].icon.sprite = icons[iconType];
 
                 // for local player help icon - set local help icon
                 if (tr.GetComponent<HelpManager>())
