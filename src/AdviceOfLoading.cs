@@ -12,7 +12,7 @@ public class AdviceOfLoading : MonoBehaviour
     public bool isCanHide;
     public bool isCanAnim;
 
-    bool GetAdvice;
+    bool hasAdvice;
     float timer = 10f;
 
     void OnEnable()
@@ -26,7 +26,7 @@ public class AdviceOfLoading : MonoBehaviour
     }
         
     void Update() {
-        if (!GetAdvice) {
+        if (!hasAdvice) {
             NewAdvice();
         }
         // Changes the tip every 15 seconds. timer starts at 10, so the first change comes after
@@ -59,7 +59,7 @@ public class AdviceOfLoading : MonoBehaviour
         // Keeps trying from Update until localisation is available.
         if (Localisation.instanceLocalisation)
         {
-            GetAdvice = true;
+            hasAdvice = true;
           // Random.Range with ints excludes 11, so the keys run from adviceLoading1 to
           // adviceLoading10.
           tx_advice.text = Localisation.instanceLocalisation.GetText("adviceLoading" + Random.Range(1, 11));

@@ -6,14 +6,14 @@ public class DeactivateGO : MonoBehaviour {
 
     private void Start()
     {
-        StartCoroutine(Destroy());
+        StartCoroutine(DeactivateAfterDelay());
     }
     
     /// <summary>
     /// Waits TimeDeactivate seconds, hides the object, then removes only this component so it
     /// cannot run again.
     /// </summary>
-    public IEnumerator Destroy()
+    public IEnumerator DeactivateAfterDelay()
     {
         yield return new WaitForSeconds(TimeDeactivate);
         gameObject.SetActive(false);

@@ -29,9 +29,9 @@ public class GameManager : MonoBehaviour {
 			if (_instance == null) {
 				
 				if (!_instance) {
-					GameObject parent = new GameObject();
-					parent.name = "GameManager";
-					_instance = parent.AddComponent<GameManager>();
+					GameObject managerObject = new GameObject();
+					managerObject.name = "GameManager";
+					_instance = managerObject.AddComponent<GameManager>();
 				}
 				
 				DontDestroyOnLoad(_instance.gameObject);

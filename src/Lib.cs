@@ -15,13 +15,13 @@ public class Lib
     /// </summary>
     public static string SecondsTimestamp(int seconds, char separator)
     {
-        int sec = 0;
-        int min = seconds;
-        for (; min >= 60; min -= 60)
+        int minutes = 0;
+        int rest = seconds;
+        for (; rest >= 60; rest -= 60)
         {
-            sec++;
+            minutes++;
         }
-        return (sec < 10 ? "0" : string.Empty) + sec.ToString() + separator + (min < 10 ? "0" : string.Empty) + min.ToString();
+        return (minutes < 10 ? "0" : string.Empty) + minutes.ToString() + separator + (rest < 10 ? "0" : string.Empty) + rest.ToString();
     }
 
     /// <summary>

@@ -13,17 +13,17 @@ public class Optimizer : MonoBehaviour {
     /// frame.
     /// </summary>
     void Update () {
-        float f = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
+        float distance = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
 
-        if (f > distanceRenderOff)
+        if (distance > distanceRenderOff)
         {
             if (!disableRenderCar)
             {
                 disableRenderCar = true;
                 // Children are searched again when switching back on, so renderers added while
                 // hidden are turned on too.
-                Renderer[] rend = GetComponentsInChildren<Renderer>();
-                foreach (var item in rend)
+                Renderer[] renderers = GetComponentsInChildren<Renderer>();
+                foreach (var item in renderers)
                 {
                     item.enabled = false;
                 }
@@ -41,7 +41,7 @@ public class Optimizer : MonoBehaviour {
             }
         }
 
-        if(f > distancePhysicsOff)
+        if(distance > distancePhysicsOff)
         {
             if(!disablePhysicsCar)
             {

@@ -3,17 +3,17 @@ using UnityEngine;
 public class PauseHUD : MonoBehaviour {
     public void OpenPause ()
     {
-        // The UI_Controller window must be named exactly "Pause"; with no match g stays null.
-        UI_Controller pause = FindObjectOfType<UI_Controller>();
-        GameObject g = null;
-        foreach (var item in pause.windows)
+        // The UI_Controller window must be named exactly "Pause"; with no match pauseWindow stays null.
+        UI_Controller controller = FindObjectOfType<UI_Controller>();
+        GameObject pauseWindow = null;
+        foreach (var item in controller.windows)
         {
             if (item.name == "Pause")
             {
-                g = item;
+                pauseWindow = item;
             }
         }
 
-        g.SetActive(true);
+        pauseWindow.SetActive(true);
     }
 }

@@ -118,7 +118,7 @@ public class UI_Tutorial : MonoBehaviour {
     /// <summary>
     /// Camera target made in step 10 as a child of the car and moved in step 11.
     /// </summary>
-    GameObject go;
+    GameObject cameraTarget;
     public void nextStep() {
         step++;
         switch (step) {
@@ -187,20 +187,20 @@ public class UI_Tutorial : MonoBehaviour {
                 RCC_Camera.instance.transform.rotation = Quaternion.Euler(new Vector3(14f, 113f, 0f));
                 // The camera follows this child point below the car so the damage is in view. Step
                 // 11 moves it, then hands the camera back to the car.
-                go = new GameObject();
-                go.transform.parent = myCar.transform;
-                go.transform.localPosition = new Vector3(0f, -1.2f, 0f);
-                RCC_Camera.instance.playerCar = go.transform;
+                cameraTarget = new GameObject();
+                cameraTarget.transform.parent = myCar.transform;
+                cameraTarget.transform.localPosition = new Vector3(0f, -1.2f, 0f);
+                RCC_Camera.instance.playerCar = cameraTarget.transform;
                 controlBtns.SetActive(false);
                 break;
             case 11:
                 closeWindows();
                 repairCar();
                 controlBtns.SetActive(false);
-                if (go != null) {
-                    go.transform.localPosition = new Vector3(0.5f, -0.5f, 1f);
+                if (cameraTarget != null) {
+                    cameraTarget.transform.localPosition = new Vector3(0.5f, -0.5f, 1f);
                 } else {
-                    Debug.LogError("go is null");
+                    Debug.LogError("cameraTarget is null");
                 }
                 RCC_Camera.instance.height = 2f;
                 // Moves on to step 12 by itself after 0.1 s, without player input.
