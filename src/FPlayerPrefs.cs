@@ -53,7 +53,7 @@ public class FPlayerPrefs
     public static string[] IntKeys {
         get {
             string dataFromString = PlayerPrefs.GetString(KEY_INT);
-            string[] parsedData = dataFromString.Split('|');
+            string[] parsedData = dataFromString.Split(SEPARATOR);
             return parsedData;
         }
     }
@@ -61,7 +61,7 @@ public class FPlayerPrefs
     public static string[] FloatKeys {
         get {
             string dataFromString = PlayerPrefs.GetString(KEY_FLOAT);
-            string[] parsedData = dataFromString.Split('|');
+            string[] parsedData = dataFromString.Split(SEPARATOR);
             return parsedData;
         }
     }
@@ -69,7 +69,7 @@ public class FPlayerPrefs
     public static string[] StringKeys {
         get {
             string dataFromString = PlayerPrefs.GetString(KEY_STRING);
-            string[] parsedData = dataFromString.Split('|');
+            string[] parsedData = dataFromString.Split(SEPARATOR);
             return parsedData;
         }
     }
@@ -77,7 +77,7 @@ public class FPlayerPrefs
     public static string[] Vector3Keys {
         get {
             string dataFromString = PlayerPrefs.GetString(KEY_VECTOR3);
-            string[] parsedData = dataFromString.Split('|');
+            string[] parsedData = dataFromString.Split(SEPARATOR);
             return parsedData;
         }
     }
@@ -239,40 +239,40 @@ public class FPlayerPrefs
         {
             return;
         }
-        foreach (string key in parsedArr)
+        foreach (string entry in parsedArr)
         {
             // Entries with no '=' are skipped; the value is all that follows the first '='.
-            string[] unionKeyData = key.Split(new char[] { '=' }, 2);
-            if (unionKeyData.Length != 2)
+            string[] keyAndValue = entry.Split(new char[] { '=' }, 2);
+            if (keyAndValue.Length != 2)
             {
                 continue;
             }
             switch (type)
             {
                 case DataType.Int:
-                    int defaultInt;
-                    if (int.TryParse(unionKeyData[1], out defaultInt))
+                    int intValue;
+                    if (int.TryParse(keyAndValue[1], out intValue))
                     {
                         // Going through SetInt and the other setters re-registers each key in its
                         // list, as well as storing the value.
-                        SetInt(unionKeyData[0], defaultInt);
+                        SetInt(keyAndValue[0], intValue);
                     }
                     break;
                 case DataType.Float:
-                    float defaultFloat;
-                    if (float.TryParse(unionKeyData[1], out defaultFloat))
+                    float floatValue;
+                    if (float.TryParse(keyAndValue[1], out floatValue))
                     {
-                        SetFloat(unionKeyData[0], defaultFloat);
+                        SetFloat(keyAndValue[0], floatValue);
                     }
                     break;
                 case DataType.String:
-                    SetString(unionKeyData[0], unionKeyData[1].StartsWith("=") ? Uri.UnescapeDataString(unionKeyData[1].Substring(1)) : unionKeyData[1]);
+                    SetString(keyAndValue[0], keyAndValue[1].StartsWith("=") ? Uri.UnescapeDataString(keyAndValue[1].Substring(1)) : keyAndValue[1]);
                     break;
                 case DataType.Vector3:
-                    Vector3 defaultVector = Vector3.zero;
-                    if (Lib.getVector3(unionKeyData[1], out defaultVector))
+                    Vector3 vectorValue = Vector3.zero;
+                    if (Lib.getVector3(keyAndValue[1], out vectorValue))
                     {
-                        SetVector3(unionKeyData[0], defaultVector);
+                        SetVector3(keyAndValue[0], vectorValue);
                     }
                     break;
             }
@@ -283,7 +283,7 @@ public class FPlayerPrefs
     {
         string dataString = string.Empty;
         string dataFromString = PlayerPrefs.GetString(key);
-        string[] parsedData = dataFromString.Split('|');
+        string[] parsedData = dataFromString.Split(SEPARATOR);
         foreach (string parsed in parsedData)
         {
             // Empty entries come from the split of an empty or freshly cleared list.
@@ -291,20 +291,20 @@ public class FPlayerPrefs
             {
                 continue;
             }
-            string defValue = string.Empty;
+            string value = string.Empty;
             switch (type)
             {
                 case DataType.Int:
-                    defValue = GetInt(parsed).ToString();
+                    value = GetInt(parsed).ToString();
                     break;
                 case DataType.Float:
-                    defValue = GetFloat(parsed).ToString();
+                    value = GetFloat(parsed).ToString();
                     break;
                 case DataType.String:
-                    defValue = "=" + Uri.EscapeDataString(GetString(parsed));
+                    value = "=" + Uri.EscapeDataString(GetString(parsed));
                     break;
                 case DataType.Vector3:
-                    defValue = GetVector3(parsed).ToString("R");
+                    value = GetVector3(parsed).ToString("R");
                     break;
             }
 
@@ -313,7 +313,7 @@ public class FPlayerPrefs
             {
                 dataString += SEPARATOR;
             }
-            dataString += parsed + '=' + defValue;
+            dataString += parsed + '=' + value;
         }
 		return dataString;
     }
@@ -364,22 +364,22 @@ public class FPlayerPrefs
     /// </summary>
     private static void writeToString(string key, string data, bool searchRetries = true)
     {
-        string defData = PlayerPrefs.GetString(key);
-        if (defData.Length == 0)
+        string storedList = PlayerPrefs.GetString(key);
+        if (storedList.Length == 0)
         {
             PlayerPrefs.SetString(key, data);
         }
         else
         {
-            if (searchRetries && (Array.IndexOf(defData.Split(SEPARATOR), data) != -1)) return;
-            PlayerPrefs.SetString(key, defData + SEPARATOR + data);
+            if (searchRetries && (Array.IndexOf(storedList.Split(SEPARATOR), data) != -1)) return;
+            PlayerPrefs.SetString(key, storedList + SEPARATOR + data);
         }
     }
 
     private static void removeFromString(string key, string data)
     {
-        string defData = PlayerPrefs.GetString(key);
-        List<string> parts = new List<string>(defData.Split(SEPARATOR));
+        string storedList = PlayerPrefs.GetString(key);
+        List<string> parts = new List<string>(storedList.Split(SEPARATOR));
         // If the key is not in the list, nothing is written back to PlayerPrefs.
         if (!parts.Remove(data))
         {
