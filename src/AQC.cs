@@ -250,7 +250,7 @@ public class AQC : MonoBehaviour {
 
             // Fog eases toward 10 units short of the level's camera distance, closing about
             // deltaTime of the gap each frame.
-            RenderSettings.fogEndDistance = Mathf.Lerp(RenderSettings.fogEndDistance, ql[currenQualityLevel].CamDist - 10, Time.deltaTime / 1);
+            RenderSettings.fogEndDistance = Mathf.Lerp(RenderSettings.fogEndDistance, ql[currenQualityLevel].CamDist - 10, Time.deltaTime);
         }
     }
 }

@@ -10,7 +10,7 @@ public class Coroutiner {
 		
 		GameObject routiner = new GameObject("Coroutiner");
 		
-		CoroutinerInstance coroutinerInstance = routiner.AddComponent(typeof(CoroutinerInstance)) as CoroutinerInstance;
+		CoroutinerInstance coroutinerInstance = routiner.AddComponent<CoroutinerInstance>();
 		
 		return coroutinerInstance.ProcessWork(iterationResult);
 	

@@ -193,13 +193,11 @@ public class SoundData : MonoBehaviour
 
     public AudioClip getCurrentClip(SoundType soundType)
     {
-        AudioClip clip = getSoundCurrent(soundType).audioClip;
-        return clip;
+        return getSoundCurrent(soundType).audioClip;
     }
     public AudioClip getClip(string idSound, SoundType soundType)
     {
-        AudioClip clip = getSound(idSound, soundType).audioClip;
-        return clip;
+        return getSound(idSound, soundType).audioClip;
     }
 
     /// <summary>

@@ -607,14 +607,9 @@ public class UI_Controller : MonoBehaviour
 
     public void openWindow(string windowName)
     {
-        bool isGoogle = true;
-
-        if(isGoogle)
+        if (GoogleAnalyticsV3.instance)
         {
-            if (GoogleAnalyticsV3.instance)
-            {
-                GoogleAnalyticsV3.instance.LogScreen(windowName);
-            }
+            GoogleAnalyticsV3.instance.LogScreen(windowName);
         }
 
         if(windowName == "SelectMode")

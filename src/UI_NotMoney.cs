@@ -111,10 +111,10 @@ public class UI_NotMoney : MonoBehaviour {
     public void click_Buy ()
     {
         if (currVC == "SC") {
-            IAPManager.instance.OnPurchaseClicked("BUCKS_pack3");
+            IAPManager.instance.OnPurchaseClicked(IAPManager.ID_BUCKSPACK_3);
         }
         if (currVC == "GC") {
-            IAPManager.instance.OnPurchaseClicked("gold_pack3");
+            IAPManager.instance.OnPurchaseClicked(IAPManager.ID_GOLDPACK_3);
         }
         gameObject.SetActive(false);
     }

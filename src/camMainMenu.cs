@@ -98,7 +98,7 @@ void Update()
 	   // 25 degrees per pixel per second: a 10 px drag over 0.02 s turns 5 degrees.
 	   point2.transform.Rotate(new Vector3(0,direction.x*25*Time.deltaTime,0));
 	   // Dragging up lowers the camera; the clamp after this block keeps height within 1 to 3.2.
-	   if(height>0.3f && direction.y > 0 || height < 4f && direction.y < 0) height+=-direction.y*Time.deltaTime*1;
+	   if(height>0.3f && direction.y > 0 || height < 4f && direction.y < 0) height+=-direction.y*Time.deltaTime;
 	  }
 	  else
 	  {
