@@ -86,13 +86,13 @@ public class AdsManager : MonoBehaviour
             countUAdsReward += 1;
             countRewardAds += 1;
 
-            var options = new ShowOptions { resultCallback = HandleShowResultUnityAdsM };
+            var options = new ShowOptions { resultCallback = HandleShowResultUnityAds };
 
             Advertisement.Show("rewardedVideo", options);
         }
     }
 
-    void HandleShowResultUnityAdsM(ShowResult result)
+    void HandleShowResultUnityAds(ShowResult result)
     {
         switch (result)
         {

@@ -9,14 +9,14 @@ public class AdviceManager : MonoBehaviour
         instance = this;
         
         // Every target needs an AdviceTarget; it is added here if missing.
-        foreach (Advice i in advices)
+        foreach (Advice entry in advices)
         {
-            if (i.target.GetComponent<AdviceTarget>() == null)
+            if (entry.target.GetComponent<AdviceTarget>() == null)
             {
                 // The added target gets this hint and its count, which it checks on each enable.
-                AdviceTarget target = i.target.AddComponent<AdviceTarget>();
-                target.needActivate = i.countEnable;
-                target.adv = i.advice;
+                AdviceTarget target = entry.target.AddComponent<AdviceTarget>();
+                target.needActivate = entry.countEnable;
+                target.adv = entry.advice;
             }
         }
     }
@@ -26,17 +26,17 @@ public class AdviceManager : MonoBehaviour
         Debug.LogError("РАБОТАЕТ " + gameObject.name + " "+ _target.name);
         // Uses the same PlayerPrefs key as AdviceTarget, so both share one counter per object
         // name.
-        int _step = PlayerPrefs.GetInt("advice"+ _target.gameObject.name, 0);
-        _step += 1;
-        PlayerPrefs.SetInt("advice" + _target.gameObject.name, _step);
-        foreach (Advice i in advices)
+        int count = PlayerPrefs.GetInt("advice"+ _target.gameObject.name, 0);
+        count += 1;
+        PlayerPrefs.SetInt("advice" + _target.gameObject.name, count);
+        foreach (Advice entry in advices)
         {
             // Shows only on the exact count, so later activations do not repeat it.
-            if (i.target == _target && _step == i.countEnable)
+            if (entry.target == _target && count == entry.countEnable)
             {
-                i.advice.SetActive(true);
+                entry.advice.SetActive(true);
                 // The hint object is destroyed after ten seconds.
-                Destroy(i.advice.gameObject,10f);
+                Destroy(entry.advice.gameObject,10f);
             }
         }
         PlayerPrefs.Save();
@@ -44,14 +44,14 @@ public class AdviceManager : MonoBehaviour
     public void TargetActivateOff(GameObject _target)
     {
        
-        int _step = PlayerPrefs.GetInt("advice" + _target.gameObject.name, 0);
-        foreach (Advice i in advices)
+        int count = PlayerPrefs.GetInt("advice" + _target.gameObject.name, 0);
+        foreach (Advice entry in advices)
         {
-            if (i.target == _target && _step == i.countEnable)
+            if (entry.target == _target && count == entry.countEnable)
             {
-                if (i.advice)
+                if (entry.advice)
                 {
-                    i.advice.SetActive(false);
+                    entry.advice.SetActive(false);
                 }
             }
         }

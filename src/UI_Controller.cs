@@ -448,7 +448,7 @@ public class UI_Controller : MonoBehaviour
         isSpawn = true;
 
         Debug.Log("spawn()");
-        bool isScene = SceneManager.GetActiveScene().name == "football" || SceneManager.GetActiveScene().name == "derbi";
+        bool isArena = SceneManager.GetActiveScene().name == "football" || SceneManager.GetActiveScene().name == "derbi";
 
         string prefab = PlayerData.getCurrentCar().carCharacter[0];
         if (prefab == "UAZ")
@@ -495,7 +495,7 @@ public class UI_Controller : MonoBehaviour
 
         // In football and derbi the car is created at a random point between 1000 and 11000 on
         // each axis, e.g. (3500, 8200, 1200), and is not handed control or the camera here.
-        if (isScene)
+        if (isArena)
         {
             pos = new Vector3(1000 + AccountManager.GetRandom(10000f), 1000 + AccountManager.GetRandom(10000f), 1000 + AccountManager.GetRandom(10000f));
         }
@@ -506,7 +506,7 @@ public class UI_Controller : MonoBehaviour
         // normal scenes.
         car.GetComponent<Rigidbody>().isKinematic = true;
 
-        if (!isScene)
+        if (!isArena)
         {
             car.GetComponent<RCC_CarControllerV3>().canControl = true;
             if (car.GetComponent<PhotonView>().isMine)

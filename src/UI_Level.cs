@@ -74,8 +74,8 @@ public class UI_Level : MonoBehaviour {
                         itemListGO.Add(item);
                         item.transform.SetParent(itemParent);
                         item.transform.localScale = Vector3.one;
-                        UI_Level_Item item_ = item.GetComponent<UI_Level_Item>();
-                        item_.setup(this, UI_Map.instance.list_MapTarget[i], UI_Map.instance.list_MapTarget[i].icon.icon.sprite, quest.title, quest.id, isCategory, UI_Map.instance.list_MapTarget[i].iconType);
+                        UI_Level_Item levelItem = item.GetComponent<UI_Level_Item>();
+                        levelItem.setup(this, UI_Map.instance.list_MapTarget[i], UI_Map.instance.list_MapTarget[i].icon.icon.sprite, quest.title, quest.id, isCategory, UI_Map.instance.list_MapTarget[i].iconType);
                     }
                 }
             }

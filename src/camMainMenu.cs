@@ -135,7 +135,7 @@ void Update()
 
 void LateUpdate()
 {
- # region sex 
+ #region Follow
  if(!playerCar)return;
  var wantedRotationAngle = playerCar.eulerAngles.y;
  var wantedHeight = playerCar.position.y + height;

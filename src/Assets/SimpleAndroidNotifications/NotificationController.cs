@@ -133,14 +133,14 @@ namespace Assets.SimpleAndroidNotifications
         #region Garage
 
         /// <summary>
-        /// _timer is the delay in seconds before the car-ready notice appears.
+        /// delaySeconds is the delay in seconds before the car-ready notice appears.
         /// </summary>
-        public void SendcarReady(int _timer)
+        public void SendcarReady(int delaySeconds)
         {
             string notificationTitle = Localisation.instanceLocalisation.GetText("т_машинаГотова");
             string notificationMessage = Localisation.instanceLocalisation.GetText("т_машинаГотоваЗаправилиПочинили");
 
-            NotificationManager.SendWithAppIcon(TimeSpan.FromSeconds(_timer), notificationTitle, notificationMessage, new Color(0, 0.6f, 1), NotificationIcon.WoS, false);
+            NotificationManager.SendWithAppIcon(TimeSpan.FromSeconds(delaySeconds), notificationTitle, notificationMessage, new Color(0, 0.6f, 1), NotificationIcon.WoS, false);
         }
 
         #endregion
