@@ -26,9 +26,9 @@ public class AdviceManager : MonoBehaviour
         Debug.LogError("РАБОТАЕТ " + gameObject.name + " "+ _target.name);
         // Uses the same PlayerPrefs key as AdviceTarget, so both share one counter per object
         // name.
-        int count = PlayerPrefs.GetInt("advice"+ _target.gameObject.name, 0);
+        int count = PlayerPrefs.GetInt("advice"+ _target.name, 0);
         count += 1;
-        PlayerPrefs.SetInt("advice" + _target.gameObject.name, count);
+        PlayerPrefs.SetInt("advice" + _target.name, count);
         foreach (Advice entry in advices)
         {
             // Shows only on the exact count, so later activations do not repeat it.
@@ -36,7 +36,7 @@ public class AdviceManager : MonoBehaviour
             {
                 entry.advice.SetActive(true);
                 // The hint object is destroyed after ten seconds.
-                Destroy(entry.advice.gameObject,10f);
+                Destroy(entry.advice,10f);
             }
         }
         PlayerPrefs.Save();
@@ -44,7 +44,7 @@ public class AdviceManager : MonoBehaviour
     public void TargetActivateOff(GameObject _target)
     {
        
-        int count = PlayerPrefs.GetInt("advice" + _target.gameObject.name, 0);
+        int count = PlayerPrefs.GetInt("advice" + _target.name, 0);
         foreach (Advice entry in advices)
         {
             if (entry.target == _target && count == entry.countEnable)

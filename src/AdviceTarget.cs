@@ -12,7 +12,7 @@ public class AdviceTarget : MonoBehaviour
         PlayerPrefs.SetInt("advice" + gameObject.name, count);
         if (count == needActivate)
         {
-            if (adv) { adv.SetActive(true); Destroy(adv.gameObject,10f); }
+            if (adv) { adv.SetActive(true); Destroy(adv,10f); }
         }
         PlayerPrefs.Save();
     }

@@ -302,7 +302,7 @@ public class UI_Tutorial : MonoBehaviour {
         // releases it.
         myCar.GetComponent<Rigidbody>().isKinematic = false;
         for (int i = 0; i < windows.Count; i++) {
-            windows[i].gameObject.SetActive(false);
+            windows[i].SetActive(false);
         }
     }
 
@@ -310,13 +310,13 @@ public class UI_Tutorial : MonoBehaviour {
         RCC_Camera.instance.height = 1f;
         myCar.GetComponent<Rigidbody>().isKinematic = true;
         for (int i = 0; i < windows.Count; i++) {
-            windows[i].gameObject.SetActive(id == i);
+            windows[i].SetActive(id == i);
         }
     }
 
     void openPoints(int id) {
         for (int i = 0; i < points.Count; i++) {
-            points[i].gameObject.SetActive(id == i);
+            points[i].SetActive(id == i);
         }
     }
 
