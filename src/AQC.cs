@@ -114,14 +114,14 @@ public class AQC : MonoBehaviour {
 
     void DecreaseQuality()
     {
-        SetLowQuality();               
+        LowerQualityLevel();               
         ResetQualityDowngradeTimer();
     }
 
     /// <summary>
     /// Never goes below level 0; at level 0 nothing is reapplied.
     /// </summary>
-    void SetLowQuality()
+    void LowerQualityLevel()
     {
 
         if (!isMin)
@@ -163,13 +163,13 @@ public class AQC : MonoBehaviour {
         }
         
         // Resolution is a percentage of the starting screen size: 70 on 1920x1080 gives 1344x756.
-        int rez = ql[q].Resolution  ;
+        int resolution = ql[q].Resolution  ;
         QualitySettings.lodBias = ql[q].LOD;               
-        Screen.SetResolution((int)(0.01f * rez * w),  (int)(0.01f * rez * h), true);
+        Screen.SetResolution((int)(0.01f * resolution * w),  (int)(0.01f * resolution * h), true);
                              
-        Terrain[] myTerrain = FindObjectsOfType<Terrain>();
+        Terrain[] terrains = FindObjectsOfType<Terrain>();
 
-        foreach (Terrain item in myTerrain)
+        foreach (Terrain item in terrains)
         {
             // Base map distance is half the tree distance, e.g. 100 gives 50 (integer division).
             item.treeDistance = ql[q].CamDist ;
@@ -180,11 +180,11 @@ public class AQC : MonoBehaviour {
         PlayerPrefs.SetString("Texture", 1 + "");
 
         // Resolution above 60 is stored as "1", below 60 as "0", exactly 60 as "2".
-        if (rez > 60)
+        if (resolution > 60)
         {
             PlayerPrefs.SetString("Resolution", 1 + "");
         }
-        else if (rez < 60)
+        else if (resolution < 60)
         {
             PlayerPrefs.SetString("Resolution", 0 + "");
         }

@@ -457,11 +457,11 @@ public class UI_Controller : MonoBehaviour
         }
 
         PlayerData.numPosInGame = PlayerData.getAvailableNum();
-        ChooserMat[] carOnScene = FindObjectsOfType<ChooserMat>();
+        ChooserMat[] carsOnScene = FindObjectsOfType<ChooserMat>();
         
         Vector3 pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(0).position;
         Quaternion rot = Quaternion.identity;
-        bool isGood = true;
+        bool isFree = true;
         float minDis = 10;
         // Takes the first spawn child with no ChooserMat object closer than minDis (10 units). If
         // every point is blocked, pos and rot are left at the last child.
@@ -472,22 +472,22 @@ public class UI_Controller : MonoBehaviour
 
 
 
-            // With no cars on the scene this loop never runs and isGood stays true, so the first
+            // With no cars on the scene this loop never runs and isFree stays true, so the first
             // spawn child is used.
-            for (int j = 0; j < carOnScene.Length; j++)
+            for (int j = 0; j < carsOnScene.Length; j++)
             {
-                if (Vector3.Distance(pos, carOnScene[j].transform.position) < minDis)
+                if (Vector3.Distance(pos, carsOnScene[j].transform.position) < minDis)
                 {
-                    isGood = false;
+                    isFree = false;
                     break;
                 }
                 else
                 {
-                    isGood = true;
+                    isFree = true;
                 }
             }
 
-            if (isGood)
+            if (isFree)
             {
                 break;
             }

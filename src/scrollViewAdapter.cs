@@ -16,8 +16,8 @@ public class scrollViewAdapter : MonoBehaviour
     /// </summary>
     public itemScroll CreateItem()
     {
-        GameObject g = Instantiate(prefab.gameObject);
-        g.transform.SetParent(conternt, false);
-        return g.GetComponent<itemScroll>();
+        GameObject item = Instantiate(prefab.gameObject);
+        item.transform.SetParent(conternt, false);
+        return item.GetComponent<itemScroll>();
     }
 }
