@@ -318,27 +318,27 @@ public static class PlayerData
     /// one, and when all are taken it returns -1.
     /// </summary>
     public static int getAvailableNum() {
-        int availNum = -1;
-        int[] availableNum = { 0, 1, 2, 3, 4, 5 };
+        int number = -1;
+        int[] freeNumbers = { 0, 1, 2, 3, 4, 5 };
         ChooserMat[] all = MonoBehaviour.FindObjectsOfType<ChooserMat>();
         for (int i = 0; i < all.Length; i++) {
             if (all[i].numberCar != -1) {
-                for (int j = 0; j < availableNum.Length; j++) {
-                    if (availableNum[j] == all[i].numberCar) {
-                        availableNum[j] = -1;
+                for (int j = 0; j < freeNumbers.Length; j++) {
+                    if (freeNumbers[j] == all[i].numberCar) {
+                        freeNumbers[j] = -1;
                     }
                 }
             }
         }
-        for (int k = 0; k < availableNum.Length; k++) {
-            if (availableNum[k] != -1) {
-                availNum = availableNum[k];
+        for (int k = 0; k < freeNumbers.Length; k++) {
+            if (freeNumbers[k] != -1) {
+                number = freeNumbers[k];
             }
         }
-        if (availNum == -1) {
-            availNum = availableNum[0];
+        if (number == -1) {
+            number = freeNumbers[0];
         }
-        return availNum;
+        return number;
     }
 
 
