@@ -448,7 +448,7 @@ public class UI_Controller : MonoBehaviour
         isSpawn = true;
 
         Debug.Log("spawn()");
-        bool isScene = SceneManager.GetActiveScene().name == "football" || SceneManager.GetActiveScene().name == "derbi";
+        bool isArena = SceneManager.GetActiveScene().name == "football" || SceneManager.GetActiveScene().name == "derbi";
 
         string prefab = PlayerData.getCurrentCar().carCharacter[0];
         if (prefab == "UAZ")
@@ -457,11 +457,11 @@ public class UI_Controller : MonoBehaviour
         }
 
         PlayerData.numPosInGame = PlayerData.getAvailableNum();
-        ChooserMat[] carOnScene = FindObjectsOfType<ChooserMat>();
+        ChooserMat[] carsOnScene = FindObjectsOfType<ChooserMat>();
         
         Vector3 pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(0).position;
         Quaternion rot = Quaternion.identity;
-        bool isGood = true;
+        bool isFree = true;
         float minDis = 10;
         // Takes the first spawn child with no ChooserMat object closer than minDis (10 units). If
         // every point is blocked, pos and rot are left at the last child.
@@ -472,22 +472,22 @@ public class UI_Controller : MonoBehaviour
 
 
 
-            // With no cars on the scene this loop never runs and isGood stays true, so the first
+            // With no cars on the scene this loop never runs and isFree stays true, so the first
             // spawn child is used.
-            for (int j = 0; j < carOnScene.Length; j++)
+            for (int j = 0; j < carsOnScene.Length; j++)
             {
-                if (Vector3.Distance(pos, carOnScene[j].transform.position) < minDis)
+                if (Vector3.Distance(pos, carsOnScene[j].transform.position) < minDis)
                 {
-                    isGood = false;
+                    isFree = false;
                     break;
                 }
                 else
                 {
-                    isGood = true;
+                    isFree = true;
                 }
             }
 
-            if (isGood)
+            if (isFree)
             {
                 break;
             }
@@ -495,7 +495,7 @@ public class UI_Controller : MonoBehaviour
 
         // In football and derbi the car is created at a random point between 1000 and 11000 on
         // each axis, e.g. (3500, 8200, 1200), and is not handed control or the camera here.
-        if (isScene)
+        if (isArena)
         {
             pos = new Vector3(1000 + AccountManager.GetRandom(10000f), 1000 + AccountManager.GetRandom(10000f), 1000 + AccountManager.GetRandom(10000f));
         }
@@ -506,7 +506,7 @@ public class UI_Controller : MonoBehaviour
         // normal scenes.
         car.GetComponent<Rigidbody>().isKinematic = true;
 
-        if (!isScene)
+        if (!isArena)
         {
             car.GetComponent<RCC_CarControllerV3>().canControl = true;
             if (car.GetComponent<PhotonView>().isMine)
@@ -607,14 +607,9 @@ public class UI_Controller : MonoBehaviour
 
     public void openWindow(string windowName)
     {
-        bool isGoogle = true;
-
-        if(isGoogle)
+        if (GoogleAnalyticsV3.instance)
         {
-            if (GoogleAnalyticsV3.instance)
-            {
-                GoogleAnalyticsV3.instance.LogScreen(windowName);
-            }
+            GoogleAnalyticsV3.instance.LogScreen(windowName);
         }
 
         if(windowName == "SelectMode")
