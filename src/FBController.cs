@@ -285,11 +285,11 @@ public class FBController : MonoBehaviour {
 
 	void AddFriend(List<string> ids) {
 		
-		var AddFriendsWithPlayFabIDRequest = new GetPlayFabIDsFromFacebookIDsRequest {
+		var request = new GetPlayFabIDsFromFacebookIDsRequest {
 			FacebookIDs = ids
 		};
 		
-		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (AddFriendsWithPlayFabIDRequest, AddRes, OnAddFailure, null);
+		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (request, AddRes, OnAddFailure, null);
 		
 	}
 	/// <summary>

@@ -128,24 +128,24 @@ private void InviteMobileCallback(AppInviteResult r)
     void GetFriendsListInGame()
     {
         // Graph API answers "me/friends" with the friends who also use the app (FQL is gone).
-        string ss = "/me/friends";
-        FB.API(ss,
+        string query = "/me/friends";
+        FB.API(query,
          HttpMethod.GET, GetListOfPlayer);
     }
 
     void GetListOfPlayer(IGraphResult result)
     {
         // A missing "data" entry throws.
-        var blockedFriends = result.ResultDictionary["data"] as List<object>;
+        var friends = result.ResultDictionary["data"] as List<object>;
         List<string> ids = new List<string>();
         // count is rebuilt from this result, one per id, and the same value is later removed by
         // LogOut.
         count = 0;
 
-        for (int i = 0; i < blockedFriends.Count; i++)
+        for (int i = 0; i < friends.Count; i++)
         {
             count += 1;
-            ids.Add(((Dictionary<string, object>)blockedFriends[i])["id"].ToString());
+            ids.Add(((Dictionary<string, object>)friends[i])["id"].ToString());
         }
 
         FindObjectOfType<PlayFabLoginTestVK>().coutnFriends += count;

@@ -246,28 +246,28 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 	public void CheckInternet()
 	{
 		// Проверяем можно ли подключиться в интернету через операторскую сеть
-		bool allowCarrierDataNetwork = false;
+		bool isReachable = false;
 		// Mobile data and Wi-Fi both count as reachable; only NotReachable fails.
 		switch (Application.internetReachability)
 		{
 		// Только операторская сеть
 		case NetworkReachability.ReachableViaCarrierDataNetwork:
-			allowCarrierDataNetwork = true;
+			isReachable = true;
 			break;
 
 		// Только Wi-Fi
 		case NetworkReachability.ReachableViaLocalAreaNetwork:
-			allowCarrierDataNetwork = true;
+			isReachable = true;
 			break;
 
 		// Нет доступа к сети
 		default:
-			allowCarrierDataNetwork = false;
+			isReachable = false;
 			break;
 		}
 
 		// Если мы не можем подключиться к сети
-		if (!allowCarrierDataNetwork)
+		if (!isReachable)
 		{
 			InternetIsNotAvailable();
 
