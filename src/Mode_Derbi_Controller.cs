@@ -36,7 +36,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     private byte eventCode_RepairPlayer = 87;
     public float timeRespawn = 5;
     public Transform mySpawnPoint;
-    private bool isWaitForGetCasheInfo;
+    private bool isWaitForGetCacheInfo;
 
     private bool isAfterContinue;
 
@@ -46,7 +46,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            isWaitForGetCasheInfo = true;
+            isWaitForGetCacheInfo = true;
 
             GetComponent<VehicleDamage>().Repair(string.Empty);
             Invoke("start_continue", 3);
@@ -124,7 +124,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
         PhotonNetwork.OnEventCall += OnEventHandler;
 
-        isWaitForGetCasheInfo = false;
+        isWaitForGetCacheInfo = false;
         isAfterContinue = true;
 
         if (gameState == 3)
@@ -411,7 +411,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
     void Update()
     {
-        if (instance == null && !isWaitForGetCasheInfo)
+        if (instance == null && !isWaitForGetCacheInfo)
         {
             if (PhotonNetwork.connected && photonView && photonView.isMine)
             {

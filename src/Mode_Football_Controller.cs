@@ -38,7 +38,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            isWaitForGetCasheInfo = true;
+            isWaitForGetCacheInfo = true;
             GetComponent<VehicleDamage>().Repair(string.Empty); // авто ремонт при начале матча.
             return;
         }
@@ -131,7 +131,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         PhotonNetwork.OnEventCall += this.OnEventHandler;
 
-        isWaitForGetCasheInfo = false;
+        isWaitForGetCacheInfo = false;
         isAfterContinue = true;
 
         if(gameState == 3)
@@ -390,10 +390,10 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public Transform mySpawnPoint;
 
-    bool isWaitForGetCasheInfo;
+    bool isWaitForGetCacheInfo;
     void Update()
     {
-        if (instance == null && !isWaitForGetCasheInfo)
+        if (instance == null && !isWaitForGetCacheInfo)
         {
             if (PhotonNetwork.connected
             && photonView && photonView.isMine)

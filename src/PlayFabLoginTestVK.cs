@@ -147,9 +147,9 @@ public class PlayFabLoginTestVK : MonoBehaviour
     {
         var clientJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         var currentActivityObject = clientJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-        var contentResolverOject = currentActivityObject.Call<AndroidJavaObject>("getContentResolver");
+        var contentResolverObject = currentActivityObject.Call<AndroidJavaObject>("getContentResolver");
         var clientSecureSystemJavaClass = new AndroidJavaClass("android.provider.Settings$Secure");
-        DeviceId = clientSecureSystemJavaClass.CallStatic<string>("getString", new object[] { contentResolverOject, "android_id" });
+        DeviceId = clientSecureSystemJavaClass.CallStatic<string>("getString", new object[] { contentResolverObject, "android_id" });
     }
   
     /// <summary>

@@ -22,7 +22,7 @@ public class UI_Chat : MonoBehaviour
     private bool isClickOnPlayer;
     private string clickOnPlayerID;
 
-    private float timerlickInfo;
+    private float timerClickInfo;
     private bool isTimerClickInfo;
 
     private List<GameObject> msgsGO = new List<GameObject>();
@@ -52,8 +52,8 @@ public class UI_Chat : MonoBehaviour
     void Update()
     {
         if(isTimerClickInfo) {
-            if(timerlickInfo > 0) {
-                timerlickInfo -= Time.deltaTime;
+            if(timerClickInfo > 0) {
+                timerClickInfo -= Time.deltaTime;
             } else {
                 isTimerClickInfo = false;
                 AccountManager_UI.instance.viewAlert(Localisation.instanceLocalisation.GetText("т_этотИгрокВышел"));
@@ -176,7 +176,7 @@ public class UI_Chat : MonoBehaviour
             return;
         }
 
-        timerlickInfo = 15f;
+        timerClickInfo = 15f;
         isTimerClickInfo = true;
         isClickOnPlayer = true;
         clickOnPlayerID = playfabID;
@@ -211,9 +211,9 @@ public class UI_Chat : MonoBehaviour
         }
 
         if (eventCode == eventCode_getPlayerInfo) {
-            string playerFabId = content as string;
+            string playfabID = content as string;
 
-            if (PlayerData.PlayFabId == playerFabId) {
+            if (PlayerData.PlayFabId == playfabID) {
                 string[] state = new string[] { PlayerData.PlayFabId, PlayerData.stat_Wins.ToString(), PlayerData.stat_Defeats.ToString(), (PlayerData.stat_Time / 60).ToString(), PlayerData.stat_PlayersFuel.ToString() };
                 PhotonNetwork.RaiseEvent(eventCode_setPlayerInfo, state, true, getEventOptions());
             }
@@ -222,7 +222,7 @@ public class UI_Chat : MonoBehaviour
         if (eventCode == eventCode_setPlayerInfo) {
             string[] cont = content as string[];
             setPlayerInfo(cont);
-            timerlickInfo = 0f;
+            timerClickInfo = 0f;
             isTimerClickInfo = false;
         }
     }

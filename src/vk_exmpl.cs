@@ -95,7 +95,7 @@ public class vk_exmpl : MonoBehaviour {
         GetFriendsListInGame();
     }
     /// <summary>
-    /// Links the VK id under "vk". AddFriednsPlayfab looks friends up under the same service name,
+    /// Links the VK id under "vk". AddFriendsPlayfab looks friends up under the same service name,
     /// so the two must match.
     /// </summary>
     void SetPlayFab(string id)
@@ -117,7 +117,7 @@ public class vk_exmpl : MonoBehaviour {
     /// This makes one lookup per friend. Only friends who linked a VK id get a pair back and are
     /// added as PlayFab friends.
     /// </summary>
-    void AddFriednsPlayfab(string id)
+    void AddFriendsPlayfab(string id)
     {
         GenericServiceId genericId = new GenericServiceId();
         genericId.ServiceName = "vk";
@@ -125,10 +125,10 @@ public class vk_exmpl : MonoBehaviour {
         List<GenericServiceId> list = new List<GenericServiceId>();
         list.Add(genericId);
 
-        GetPlayFabIDsFromGenericIDsRequest requesr = new GetPlayFabIDsFromGenericIDsRequest();
-        requesr.GenericIDs = list;
+        GetPlayFabIDsFromGenericIDsRequest request = new GetPlayFabIDsFromGenericIDsRequest();
+        request.GenericIDs = list;
 
-        PlayFabClientAPI.GetPlayFabIDsFromGenericIDs(requesr, GetPlayFabIDsResult, OnAddFailure);
+        PlayFabClientAPI.GetPlayFabIDsFromGenericIDs(request, GetPlayFabIDsResult, OnAddFailure);
     }
     public void GetPlayFabIDsResult(GetPlayFabIDsFromGenericIDsResult r)
     {
@@ -181,11 +181,11 @@ public class vk_exmpl : MonoBehaviour {
         // This matches GetInviteFriendsList except for type=request. Both return at most 5000
         // friends.
         request.url = "apps.getFriendsList?&extended=1&count=5000&type=request&fields=photo_200";
-        request.CallBackFunction = CoutnFriendsInGame;
+        request.CallBackFunction = CountFriendsInGame;
         VkApi.VkApiInstance.Call(request);
   }
 
-    private void CoutnFriendsInGame(VKRequest arg1)
+    private void CountFriendsInGame(VKRequest arg1)
     {
         // count holds only this response's total, which is added to the shared counter. For
         // example, 2 friends add 2, and LogOut later removes the same 2.
@@ -210,7 +210,7 @@ public class vk_exmpl : MonoBehaviour {
         // Each friend gets a separate PlayFab lookup, so 5 friends make 5 requests.
         for(int i = 0; i<listF.Count; i++)
         {
-            AddFriednsPlayfab(string.Empty + listF[i].id);
+            AddFriendsPlayfab(string.Empty + listF[i].id);
          
         }
         FindObjectOfType<PlayFabLoginTestVK>().coutnFriends += count;
