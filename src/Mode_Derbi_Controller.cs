@@ -174,8 +174,8 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 updateTimer();
                 break;
             case 81:
-                string[] sReceiveContent = content as string[];
-                addPlayer(sReceiveContent[0], sReceiveContent[1], sReceiveContent[2], sReceiveContent[3]);
+                string[] info = content as string[];
+                addPlayer(info[0], info[1], info[2], info[3]);
                                 
                 if (gameState < 3)
                 {
@@ -201,50 +201,50 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 setState((int)content);
                 break;
             case 84:
-                string[] sReceiveContent_2 = content as string[];
-                endGame(sReceiveContent_2[0]);
+                string[] data = content as string[];
+                endGame(data[0]);
                 gameState = 5;
                 break;
             case 85:
 
-                string[] sReceiveContent_3 = content as string[];
+                string[] hitPlayerInfo = content as string[];
 
-                Debug.LogError("hitPlayerGet " + sReceiveContent_3[0] + ", " + sReceiveContent_3[1] + ", " + sReceiveContent_3[2] + ", " + sReceiveContent_3[3]);
+                Debug.LogError("hitPlayerGet " + hitPlayerInfo[0] + ", " + hitPlayerInfo[1] + ", " + hitPlayerInfo[2] + ", " + hitPlayerInfo[3]);
 
-                if (PlayerData.PlayFabId == sReceiveContent_3[1] && GetComponent<VehicleDamage>() && cars != null && cars.Length > 1)
+                if (PlayerData.PlayFabId == hitPlayerInfo[1] && GetComponent<VehicleDamage>() && cars != null && cars.Length > 1)
                 {
                     for (int i = 0; i < cars.Length; i++)
                     {
-                        if (cars[i].playfabID == sReceiveContent_3[2])
+                        if (cars[i].playfabID == hitPlayerInfo[2])
                         {
-                            GetComponent<VehicleDamage>().fromPlayer = sReceiveContent_3[0];
-                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(sReceiveContent_3[3], CultureInfo.InvariantCulture), cars[i].transform.position);
+                            GetComponent<VehicleDamage>().fromPlayer = hitPlayerInfo[0];
+                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(hitPlayerInfo[3], CultureInfo.InvariantCulture), cars[i].transform.position);
                         }
                     }
                 }
 
                 break;
             case 86:
-                string[] sReceiveContent_4 = content as string[];
+                string[] deadInfo = content as string[];
 
                 cars = FindObjectsOfType<CarInnerCharacteristics>();
 
-                Debug.LogError("bang: " + sReceiveContent_4[0] + ", " + sReceiveContent_4[1]);
+                Debug.LogError("bang: " + deadInfo[0] + ", " + deadInfo[1]);
 
                 if (cars != null && cars.Length >= 1)
                 {
                     for (int i = 0; i < cars.Length; i++)
                     {
-                        if (cars[i].playfabID == sReceiveContent_4[0])
+                        if (cars[i].playfabID == deadInfo[0])
                         {
                             cars[i].GetComponent<VehicleDamage>().viewBang(true);
                         }
-                        if (cars[i].playfabID == sReceiveContent_4[1])
+                        if (cars[i].playfabID == deadInfo[1])
                         {
                             getPlayer(cars[i].playfabID).score++;
                             UI_Derbi_Stat.instance.updatePlayersStatUI();
                         }
-                        if (PlayerData.PlayFabId == sReceiveContent_4[0])
+                        if (PlayerData.PlayFabId == deadInfo[0])
                         {
                             Invoke("resetPositionAfterDead", timeRespawn);
                         }
@@ -254,15 +254,15 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 break;
             case 87:
 
-                string sReceiveContent_5 = content as string;
+                string repairedID = content as string;
 
-                Debug.LogError("repair: " + sReceiveContent_5);
+                Debug.LogError("repair: " + repairedID);
 
                 cars = FindObjectsOfType<CarInnerCharacteristics>();
 
                 for (int i = 0; i < cars.Length; i++)
                 {
-                    if (cars[i].playfabID == sReceiveContent_5)
+                    if (cars[i].playfabID == repairedID)
                     {
                         Debug.LogError("repair OK!");
                         cars[i].GetComponent<VehicleDamage>().viewBang(false);

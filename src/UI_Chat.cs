@@ -79,14 +79,14 @@ public class UI_Chat : MonoBehaviour
 
         for (int i = 0; i < players_other.Length; i++) {
             CarInnerCharacteristics carInnerChars = players_other[i].GetComponent<CarInnerCharacteristics>();
-            UI_PlayerInfo state = new UI_PlayerInfo();
-            state.playfabID = carInnerChars.playfabID;
-            state.playerName = carInnerChars.username;
-            state.playerAvatar = carInnerChars.idAvatar;
-            state.playerLevel = carInnerChars.playerLevel.ToString();
+            UI_PlayerInfo info = new UI_PlayerInfo();
+            info.playfabID = carInnerChars.playfabID;
+            info.playerName = carInnerChars.username;
+            info.playerAvatar = carInnerChars.idAvatar;
+            info.playerLevel = carInnerChars.playerLevel.ToString();
 
-            playersInfo.Add(state);
-            playersInfo_archive.Add(state);
+            playersInfo.Add(info);
+            playersInfo_archive.Add(info);
         }
 
         for (int j = 0; j < playersMenu.Length; j++) {
@@ -214,8 +214,8 @@ public class UI_Chat : MonoBehaviour
             string playfabID = content as string;
 
             if (PlayerData.PlayFabId == playfabID) {
-                string[] state = new string[] { PlayerData.PlayFabId, PlayerData.stat_Wins.ToString(), PlayerData.stat_Defeats.ToString(), (PlayerData.stat_Time / 60).ToString(), PlayerData.stat_PlayersFuel.ToString() };
-                PhotonNetwork.RaiseEvent(eventCode_setPlayerInfo, state, true, getEventOptions());
+                string[] stats = new string[] { PlayerData.PlayFabId, PlayerData.stat_Wins.ToString(), PlayerData.stat_Defeats.ToString(), (PlayerData.stat_Time / 60).ToString(), PlayerData.stat_PlayersFuel.ToString() };
+                PhotonNetwork.RaiseEvent(eventCode_setPlayerInfo, stats, true, getEventOptions());
             }
         }
 
@@ -247,8 +247,8 @@ public class UI_Chat : MonoBehaviour
             return;
         }
 
-        string[] state = new string[] { PlayerData.PlayFabId, labelForSend.text };
-        PhotonNetwork.RaiseEvent(eventCode_ChatMsg, state, true, getEventOptions());
+        string[] msg = new string[] { PlayerData.PlayFabId, labelForSend.text };
+        PhotonNetwork.RaiseEvent(eventCode_ChatMsg, msg, true, getEventOptions());
 
         labelForSend.GetComponent<InputField>().text = string.Empty;
         labelForSend.GetComponent<InputField>().textComponent.text = string.Empty;
