@@ -67,8 +67,8 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 	{
 
 		// получения Android ID 
-		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
 		AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 		AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
@@ -188,10 +188,10 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 
 	}
 
-	private void OnPlayFabError(PlayFabError obj)
+	private void OnPlayFabError(PlayFabError error)
 	{
 		FailLoginPlayfab.SetActive(true);
-		Debug.Log(obj.GenerateErrorReport());
+		Debug.Log(error.GenerateErrorReport());
 	}
 
 

@@ -103,9 +103,9 @@ public class PlayFabLoginTestVK : MonoBehaviour
 
     }
 
-    void OnPlayFabError(PlayFabError obj)
+    void OnPlayFabError(PlayFabError error)
     {
-        Debug.Log(obj.GenerateErrorReport());
+        Debug.Log(error.GenerateErrorReport());
     }
 
     public void LoginGPG()

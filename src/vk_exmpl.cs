@@ -61,11 +61,11 @@ public class vk_exmpl : MonoBehaviour {
         isLogged = false;
         friends.Clear();
         // This destroys every itemScroll in the scene, not only rows of this list.
-        itemScroll[] ss = FindObjectsOfType<itemScroll>();
+        itemScroll[] rows = FindObjectsOfType<itemScroll>();
 
-        for (int i = 0; i < ss.Length; i++)
+        for (int i = 0; i < rows.Length; i++)
         {
-            Destroy(ss[i].gameObject);
+            Destroy(rows[i].gameObject);
         }
     }
 
@@ -185,32 +185,32 @@ public class vk_exmpl : MonoBehaviour {
         VkApi.VkApiInstance.Call(request);
   }
 
-    private void CountFriendsInGame(VKRequest arg1)
+    private void CountFriendsInGame(VKRequest vkRequest)
     {
         // count holds only this response's total, which is added to the shared counter. For
         // example, 2 friends add 2, and LogOut later removes the same 2.
         count = 0;
-        if (arg1.error != null)
+        if (vkRequest.error != null)
         {
-            FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+            FindObjectOfType<GlobalErrorHandler>().Notification.Notify(vkRequest);
             return;
         }
-        var dict = Json.Deserialize(arg1.response) as Dictionary<string, object>;
+        var dict = Json.Deserialize(vkRequest.response) as Dictionary<string, object>;
         Dictionary<string, object> res = (Dictionary<string, object>)dict["response"];
         var lst = (List<object>)res["items"];
 
 
-        List<VKUser> listF = new List<VKUser>();
+        List<VKUser> friendsInGame = new List<VKUser>();
         foreach (var a in lst)
         {
             count++;
-            listF.Add(VKUser.Deserialize(a));
+            friendsInGame.Add(VKUser.Deserialize(a));
         }
           
         // Each friend gets a separate PlayFab lookup, so 5 friends make 5 requests.
-        for(int i = 0; i<listF.Count; i++)
+        for(int i = 0; i<friendsInGame.Count; i++)
         {
-            AddFriendsPlayfab(string.Empty + listF[i].id);
+            AddFriendsPlayfab(string.Empty + friendsInGame[i].id);
          
         }
         FindObjectOfType<PlayFabLoginTestVK>().coutnFriends += count;
@@ -227,14 +227,14 @@ public class vk_exmpl : MonoBehaviour {
   /// <summary>
   /// Only LogOut clears friends. This loop makes a row for every entry currently in the list.
   /// </summary>
-  void CreateFriendsList(VKRequest arg1)
+  void CreateFriendsList(VKRequest vkRequest)
   {
-        if (arg1.error!=null)
+        if (vkRequest.error!=null)
         {
-            FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+            FindObjectOfType<GlobalErrorHandler>().Notification.Notify(vkRequest);
             return;
         }
-        var dict = Json.Deserialize(arg1.response) as Dictionary<string, object>;
+        var dict = Json.Deserialize(vkRequest.response) as Dictionary<string, object>;
         Dictionary<string, object> res = (Dictionary<string, object>)dict["response"];
         var lst = (List<object>)res["items"];
 
