@@ -26,14 +26,14 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     private RaiseEventOptions eventOptions_cache_global;
     private RaiseEventOptions eventOptions_all;
     private RaiseEventOptions eventOptions_other;
-    private byte eventCode_timeTicker = 80;
-    private byte eventCode_addPlayer = 81;
-    private byte eventCode_removePlayer = 82;
-    private byte eventCode_setState = 83;
-    private byte eventCode_endGame = 84;
-    private byte eventCode_HitPlayer = 85;
-    private byte eventCode_DeadPlayer = 86;
-    private byte eventCode_RepairPlayer = 87;
+    private const byte eventCode_timeTicker = 80;
+    private const byte eventCode_addPlayer = 81;
+    private const byte eventCode_removePlayer = 82;
+    private const byte eventCode_setState = 83;
+    private const byte eventCode_endGame = 84;
+    private const byte eventCode_HitPlayer = 85;
+    private const byte eventCode_DeadPlayer = 86;
+    private const byte eventCode_RepairPlayer = 87;
     public float timeRespawn = 5;
     public Transform mySpawnPoint;
     private bool isWaitForGetCacheInfo;
@@ -169,11 +169,11 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
         switch (eventCode)
         {
-            case 80:
+            case eventCode_timeTicker:
                 timer = (int)content;
                 updateTimer();
                 break;
-            case 81:
+            case eventCode_addPlayer:
                 string[] info = content as string[];
                 addPlayer(info[0], info[1], info[2], info[3]);
                                 
@@ -189,7 +189,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 }
 
                 break;
-            case 82:
+            case eventCode_removePlayer:
                 removePlayer((string)content);
                 // Only a game in play ends; in the lobby removePlayer goes back to waiting.
                 if (!isTest_ForAlone && players.Count <= 1 && gameState == 3)
@@ -197,15 +197,15 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                     endGame();
                 }
                 break;
-            case 83:
+            case eventCode_setState:
                 setState((int)content);
                 break;
-            case 84:
+            case eventCode_endGame:
                 string[] data = content as string[];
                 endGame(data[0]);
                 gameState = 5;
                 break;
-            case 85:
+            case eventCode_HitPlayer:
 
                 string[] hitPlayerInfo = content as string[];
 
@@ -224,7 +224,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 }
 
                 break;
-            case 86:
+            case eventCode_DeadPlayer:
                 string[] deadInfo = content as string[];
 
                 cars = FindObjectsOfType<CarInnerCharacteristics>();
@@ -252,7 +252,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 }
 
                 break;
-            case 87:
+            case eventCode_RepairPlayer:
 
                 string repairedID = content as string;
 

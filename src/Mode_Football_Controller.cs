@@ -28,7 +28,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     public Transform ballSpawn;
     public GameObject ball;
 
-    byte eventCode_timeTicker = 70, eventCode_addPlayer = 71, eventCode_removePlayer = 72, eventCode_setState = 73, eventCode_goal = 74, eventCode_endTime = 75, eventCode_endGame = 76, eventCode_AutoGoal = 77, eventCode_HitBall = 78, eventCode_HitPlayer = 79;
+    const byte eventCode_timeTicker = 70, eventCode_addPlayer = 71, eventCode_removePlayer = 72, eventCode_setState = 73, eventCode_goal = 74, eventCode_endTime = 75, eventCode_endGame = 76, eventCode_AutoGoal = 77, eventCode_HitBall = 78, eventCode_HitPlayer = 79;
 
     public int gameState;
 
@@ -167,12 +167,12 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         if (instance == null) { return; }
         switch (eventCode)
         {
-            case 70: // time ticker
+            case eventCode_timeTicker: // time ticker
                 timer = (int)content;
                 updateTimer();
                 break;
 
-            case 71: // player connect
+            case eventCode_addPlayer: // player connect
                 string[] info = content as string[];
                 addPlayer(info[0], info[1], info[2], info[3], info[4]);
 
@@ -189,7 +189,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 }
 
                 break;
-            case 72: // player disconnect
+            case eventCode_removePlayer: // player disconnect
                 removePlayer((string)content);
                 int countTeam1 = 0;
                 int countTeam2 = 0;
@@ -215,26 +215,26 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     ball.GetComponent<Rigidbody>().isKinematic = false;
                 }
                 break;
-            case 73: // game state change
+            case eventCode_setState: // game state change
                 setState((int)content);
                 break;
-            case 74: // goal
+            case eventCode_goal: // goal
                 addGoal((string)content);
                 UI_FootBall.instance.playSound("goal");
                 break;
-            case 77: // autogoal
+            case eventCode_AutoGoal: // autogoal
                 addAutoGoal((string)content);
                 UI_FootBall.instance.playSound("goal");
                 break;
-            case 75: // time end
+            case eventCode_endTime: // time end
                 endTime((int)content);
                 break;
-            case 76: // game end
+            case eventCode_endGame: // game end
                 string[] data = content as string[];
                 endGame(int.Parse(data[0]), data[1]);
                 gameState = 5;
                 break;
-            case 78: // Ball Hit
+            case eventCode_HitBall: // Ball Hit
                 string[] hitInfo = content as string[];
                 if (PhotonNetwork.isMasterClient)
                 {
@@ -242,7 +242,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 }
                 break;
 
-            case 79: // Player Hit
+            case eventCode_HitPlayer: // Player Hit
                 string[] hitPlayerInfo = content as string[];
 
                 if(PlayerData.PlayFabId == hitPlayerInfo[0])
