@@ -235,7 +235,7 @@ public class FBController : MonoBehaviour {
 	
 	public static Coroutine StartCoroutine(IEnumerator iterationResult){
 		GameObject routiner = new GameObject("Coroutiner");
-		CoroutinerInstance coroutinerInstance = routiner.AddComponent(typeof(CoroutinerInstance)) as CoroutinerInstance;
+		CoroutinerInstance coroutinerInstance = routiner.AddComponent<CoroutinerInstance>();
 		return coroutinerInstance.ProcessWork(iterationResult);
 	}
 

@@ -92,7 +92,7 @@ private void InviteMobileCallback(AppInviteResult r)
             // Print current access token's granted permissions
             foreach (string perm in aToken.Permissions)
             {
-                Debug.Log(perm+"");
+                Debug.Log(perm);
             }
 
             string accessToken = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;

@@ -500,7 +500,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         player.playerTeam = int.Parse(team);
         player.playerTeam_Pos = int.Parse(team_pos);
 
-        player.isReady = (gameState == 3) ? false : true;
+        player.isReady = gameState != 3;
 
         if (getPlayer(playfabID) == null)
         {

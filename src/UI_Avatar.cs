@@ -91,7 +91,7 @@ public class UI_Avatar : MonoBehaviour {
             // Avatars in state 0 are left out of the list.
             if (state > 0)
             {
-                GameObject go = (GameObject)Instantiate(avatarPrefab);
+                GameObject go = Instantiate(avatarPrefab);
                 listItemsGO.Add(go);
                 go.transform.SetParent(avatarParent);
                 go.transform.localScale = Vector3.one;

@@ -107,7 +107,7 @@ public class UI_Chat : MonoBehaviour
 
     private UI_PlayerInfo addMe()
     {
-        UI_PlayerInfo info = new UI_PlayerInfo {
+        return new UI_PlayerInfo {
             playfabID = PlayerData.PlayFabId,
             playerName = PlayerData.username,
             playerAvatar = PlayerData.avatar,
@@ -117,8 +117,6 @@ public class UI_Chat : MonoBehaviour
             playerTime = PlayerData.stat_Time.ToString(),
             playerFuel = PlayerData.stat_PlayersFuel.ToString()
         };
-
-        return info;
     }
 
     public void updateMsgs(string[] cont)
@@ -281,14 +279,12 @@ public class UI_Chat : MonoBehaviour
 
     private RaiseEventOptions getEventOptions()
     {
-        var Options = new RaiseEventOptions()
+        return new RaiseEventOptions()
         {
             CachingOption = EventCaching.DoNotCache,
             Receivers = ReceiverGroup.All,
             TargetActors = null,
             InterestGroup = 0
         };
-
-        return Options;
     }
 }
