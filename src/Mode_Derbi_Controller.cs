@@ -586,12 +586,12 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     public Quest_Player_Data getBestPlayer()
     {
         Quest_Player_Data result = null;
-        int kill = -1;
+        int bestScore = -1;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].score > kill)
+            if (players[i].score > bestScore)
             {
-                kill = players[i].score;
+                bestScore = players[i].score;
                 result = players[i];
 
             }

@@ -552,7 +552,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     private int[] getAvailableTeamAndPos()
     {
-        int[] returner = new int[2];
+        int[] result = new int[2];
         int countTeam1 = 0, countTeam2 = 0;
         for (int i = 0; i < players.Count; i++)
         {
@@ -564,19 +564,19 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         if (countTeam1 < countTeam2 || countTeam1 == countTeam2)
         {
-            returner[0] = 1;
+            result[0] = 1;
         }
         else
         {
-            returner[0] = 2;
+            result[0] = 2;
         }
 
         // The lowest place in the team that no player holds: after a leave the team's count can
         // name a taken one.
-        while (players.Exists(p => p.playerTeam == returner[0] && p.playerTeam_Pos == returner[1]))
-            returner[1]++;
+        while (players.Exists(p => p.playerTeam == result[0] && p.playerTeam_Pos == result[1]))
+            result[1]++;
 
-        return returner;
+        return result;
     }
 
 
@@ -605,32 +605,32 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public Quest_Player_Data getPlayer(string playfabID)
     {
-        Quest_Player_Data returner = null;
+        Quest_Player_Data result = null;
 
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i].playdabID == playfabID)
             {
-                returner = players[i];
+                result = players[i];
             }
         }
 
-        return returner;
+        return result;
     }
 
     public Quest_Player_Data getBestPlayer()
     {
-        Quest_Player_Data returner = null;
-        int lastScore = -1;
+        Quest_Player_Data result = null;
+        int bestScore = -1;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].score > lastScore)
+            if (players[i].score > bestScore)
             {
-                returner = players[i];
-                lastScore = players[i].score;
+                result = players[i];
+                bestScore = players[i].score;
             }
         }
-        return returner;
+        return result;
     }
 
     public int getWinner() // number of winner team 
@@ -768,10 +768,10 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     private void endGame(int teamWin, string bestPlayer_ID)
     {
         GoogleAnalyticsV3.instance.LogEvent("garage", "mode", "football_end", 1);
-        int score = myPlayer.score;
-        if(score == 0)
+        int point = myPlayer.score;
+        if(point == 0)
         {
-            score = 1;
+            point = 1;
         }
 
         CancelInvoke("resetPositionAfterGoal");
@@ -780,7 +780,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         Debug.LogError("endGame teamWin: " + getWinner()+" bestPlayer_username: " + bestPlayer_ID);
 
         UI_Controller.instance.openWindow("FootballMode");
-        UI_FootBall.instance.viewEndGame(teamWin, getPlayer(bestPlayer_ID), score*money_def);
+        UI_FootBall.instance.viewEndGame(teamWin, getPlayer(bestPlayer_ID), point*money_def);
 
         GetComponent<RCC_CarControllerV3>().enabled = false;
         GetComponent<Rigidbody>().isKinematic = true;
