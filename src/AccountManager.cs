@@ -79,7 +79,7 @@ public class AccountManager : MonoBehaviour
         Debug.LogError(error.GenerateErrorReport());
         if (AccountManager_UI.instance)
         {
-            AccountManager_UI.instance.loginError2(error.ErrorMessage);
+            AccountManager_UI.instance.loginError(error.ErrorMessage);
         }
     }
 

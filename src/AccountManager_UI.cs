@@ -62,7 +62,7 @@ public class AccountManager_UI : MonoBehaviour
         Invoke("closeAll", 2);
     }
 
-    public void loginError2(string err) {
+    public void loginError(string err) {
         UI_Controller.instance.openDialog("Message", err);
 
         // The message closes itself after two seconds, so the login can be tried again.

@@ -146,7 +146,7 @@ public class FBController : MonoBehaviour {
 				AccessToken = FacebookAccessToken,
 				ForceLink = true
 			};
-			PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
+			PlayFabClientAPI.LinkFacebookAccount(request, LinkFacebookResult, OnAddFailure, null);
 
 			GetPlayerInfo ();
 			GetFriendsListInGame ();
@@ -245,7 +245,7 @@ public class FBController : MonoBehaviour {
 		isLogged = FB.IsLoggedIn;
 	}
 
-	void Res (LinkFacebookAccountResult r)
+	void LinkFacebookResult (LinkFacebookAccountResult r)
 	{
 
 	}
@@ -289,13 +289,13 @@ public class FBController : MonoBehaviour {
 			FacebookIDs = ids
 		};
 		
-		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (request, AddRes, OnAddFailure, null);
+		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (request, GetPlayFabIDsResult, OnAddFailure, null);
 		
 	}
 	/// <summary>
 	/// Sends one add-friend request per matched player; failures are ignored.
 	/// </summary>
-	void AddRes (GetPlayFabIDsFromFacebookIDsResult e) {
+	void GetPlayFabIDsResult (GetPlayFabIDsFromFacebookIDsResult e) {
 
 
 		foreach (FacebookPlayFabIdPair friend in e.Data) {

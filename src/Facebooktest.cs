@@ -99,7 +99,7 @@ private void InviteMobileCallback(AppInviteResult r)
             // With ForceLink set to true, PlayFab moves the link even if another player account
             // already holds this Facebook ID.
             var request = new LinkFacebookAccountRequest { AccessToken = accessToken, ForceLink = true };
-            PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
+            PlayFabClientAPI.LinkFacebookAccount(request, LinkFacebookResult, OnAddFailure, null);
             GetFriendsListInGame();
         }
         else
@@ -117,7 +117,7 @@ private void InviteMobileCallback(AppInviteResult r)
         btnInvite.SetActive(FB.IsLoggedIn);
     }
 
-    private void Res(LinkFacebookAccountResult r)
+    private void LinkFacebookResult(LinkFacebookAccountResult r)
     {
     }
 
@@ -155,10 +155,10 @@ private void InviteMobileCallback(AppInviteResult r)
     void AddFriend(List<string> ids)
     {
         var request = new GetPlayFabIDsFromFacebookIDsRequest { FacebookIDs = ids };
-        PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs(request, AddRes, OnAddFailure, null);
+        PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs(request, GetPlayFabIDsResult, OnAddFailure, null);
     }
 
-    void AddRes(GetPlayFabIDsFromFacebookIDsResult r)
+    void GetPlayFabIDsResult(GetPlayFabIDsFromFacebookIDsResult r)
     {
         // Sends one AddFriend request per returned pair without waiting for earlier ones to
         // finish.

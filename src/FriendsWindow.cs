@@ -61,9 +61,9 @@ public class FriendsWindow : MonoBehaviour
         }
     }
 
-    public void addToFriend(string nameFriend)
+    public void addToFriend(string playfabID)
     {
-        AccountManager.instance.addFriend(nameFriend);
+        AccountManager.instance.addFriend(playfabID);
     }
 
     public void connectToFriend(string room_)

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class OneSignalStart : MonoBehaviour {
-    private static OneSignal.NotificationOpened aai;
+    private static OneSignal.NotificationOpened notificationOpened;
 
     void Start()
     {

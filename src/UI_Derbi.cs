@@ -86,8 +86,8 @@ public class UI_Derbi : MonoBehaviour {
 
     public void viewAD()
     {
-        ads.AdsFinished -= GetMoreReward2;
-        ads.AdsFinished += GetMoreReward2;
+        ads.AdsFinished -= GetMoreReward;
+        ads.AdsFinished += GetMoreReward;
         ads.ShowRewardedAd();
         if (GoogleAnalyticsV3.instance)
         {
@@ -95,7 +95,7 @@ public class UI_Derbi : MonoBehaviour {
         }
     }
 
-    void GetMoreReward2()
+    void GetMoreReward()
     {
         money_def_GO.SetActive(false);
         btnAD.gameObject.SetActive(false);
@@ -104,7 +104,7 @@ public class UI_Derbi : MonoBehaviour {
         money_added.text = string.Empty + moneyForAdd * 2;
         AccountManager.instance.addVC(moneyForAdd, "SC");
 
-        ads.AdsFinished -= GetMoreReward2;
+        ads.AdsFinished -= GetMoreReward;
     }
 
     public void playSound(string nameSound)

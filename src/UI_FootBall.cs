@@ -181,8 +181,8 @@ public class UI_FootBall : MonoBehaviour {
 	/// The handler is added once however often the button is pressed before the ad finishes.
 	/// </summary>
 	public void viewAD(){
-		ads.AdsFinished -= GetMoreReward2;
-		ads.AdsFinished += GetMoreReward2;
+		ads.AdsFinished -= GetMoreReward;
+		ads.AdsFinished += GetMoreReward;
 		ads.ShowRewardedAd();
 
 		if (GoogleAnalyticsV3.instance)
@@ -192,14 +192,14 @@ public class UI_FootBall : MonoBehaviour {
 	/// <summary>
 	/// Pays moneyForAdd a second time, so the shown total is double the base: 50 base shows 100.
 	/// </summary>
-	private void GetMoreReward2(){
+	private void GetMoreReward(){
 		money_def_GO.SetActive(false);
 		btnAD.gameObject.SetActive(false);
 		money_added_GO.SetActive(true);
 		money_added.text = string.Empty + moneyForAdd * 2;
 		AccountManager.instance.addVC(moneyForAdd, "SC");
 		// Unsubscribing keeps a later ad elsewhere from paying this bonus.
-		ads.AdsFinished -= GetMoreReward2;
+		ads.AdsFinished -= GetMoreReward;
 	}
 
 	/// <summary>
