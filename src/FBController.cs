@@ -139,11 +139,11 @@ public class FBController : MonoBehaviour {
 				AccountManager.instance.addVC(30, "GC");
 			}
 
-			string FacebookAccessToken = AccessToken.CurrentAccessToken.TokenString;
+			string accessToken = AccessToken.CurrentAccessToken.TokenString;
 			// ForceLink moves the Facebook account here even if it is already linked to another
 			// game account.
 			var request = new LinkFacebookAccountRequest {
-				AccessToken = FacebookAccessToken,
+				AccessToken = accessToken,
 				ForceLink = true
 			};
 			PlayFabClientAPI.LinkFacebookAccount(request, LinkFacebookResult, OnAddFailure, null);
@@ -264,20 +264,20 @@ public class FBController : MonoBehaviour {
 	}
 
 
-	void GetListOfPlayer (IGraphResult a) {
+	void GetListOfPlayer (IGraphResult result) {
 
 		// Counts entries under "data" and sends their ids for lookup; countFriendFB is set after the
 		// request is sent.
-		List<object> result = a.ResultDictionary["data"] as List<object>;
-		List<string> Ids = new List<string>();
+		List<object> friends = result.ResultDictionary["data"] as List<object>;
+		List<string> ids = new List<string>();
 		count = 0;
 		
-		for(int i = 0; i< result.Count; i++){
+		for(int i = 0; i< friends.Count; i++){
 			count++;
-			Ids.Add(((Dictionary<string, object>)result[i])["id"].ToString());
+			ids.Add(((Dictionary<string, object>)friends[i])["id"].ToString());
 		}
 
-		AddFriend(Ids);
+		AddFriend(ids);
 		countFriendFB = count;
 		
 		
@@ -295,17 +295,17 @@ public class FBController : MonoBehaviour {
 	/// <summary>
 	/// Sends one add-friend request per matched player; failures are ignored.
 	/// </summary>
-	void GetPlayFabIDsResult (GetPlayFabIDsFromFacebookIDsResult e) {
+	void GetPlayFabIDsResult (GetPlayFabIDsFromFacebookIDsResult result) {
 
 
-		foreach (FacebookPlayFabIdPair friend in e.Data) {
+		foreach (FacebookPlayFabIdPair friend in result.Data) {
 
-			var AddRequest = new AddFriendRequest {
+			var request = new AddFriendRequest {
 				FriendPlayFabId = friend.PlayFabId
 			};
 
 
-			PlayFabClientAPI.AddFriend(AddRequest, AddFriendResul, OnAddFailure, null);
+			PlayFabClientAPI.AddFriend(request, AddFriendResul, OnAddFailure, null);
 
 		}
 

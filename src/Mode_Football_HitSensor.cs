@@ -57,13 +57,13 @@ public class Mode_Football_HitSensor : MonoBehaviour
         }
     }
 
-    void OnTriggerStay(Collider collision)
+    void OnTriggerStay(Collider other)
     {
         if (photonView.isMine)
         {
             if (!isTimeHit)
             {
-                if (collision.gameObject.name.StartsWith("Ball", System.StringComparison.Ordinal) && Mode_Football_Controller.instance != null)
+                if (other.gameObject.name.StartsWith("Ball", System.StringComparison.Ordinal) && Mode_Football_Controller.instance != null)
                 {
                     // Only a ball hit starts the pause; other colliders in the sensor do not.
                     isTimeHit = true;
