@@ -34,13 +34,6 @@ public class PlayFabLoginTestVK : MonoBehaviour
     
 	void Start () {
 
-        var infoRequestParams = new GetPlayerCombinedInfoRequestParams();
-
-        infoRequestParams.GetUserAccountInfo = true;
-        infoRequestParams.GetUserData = true;
-        infoRequestParams.GetUserInventory = true;
-        infoRequestParams.GetUserVirtualCurrency = true;
-
         PlayFabClientAPI.LoginWithPlayFab(new LoginWithPlayFabRequest
         {
 
