@@ -50,8 +50,8 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            hitSensorGO_Load = Resources.Load("Other/HitSensor") as GameObject;
-            hitSensorGO = Instantiate(hitSensorGO_Load);
+            hitSensorPrefab = Resources.Load("Other/HitSensor") as GameObject;
+            hitSensorGO = Instantiate(hitSensorPrefab);
             hitSensorGO.transform.parent = transform;
             hitSensorGO.transform.localPosition = Vector3.zero;
             hitSensorGO.GetComponent<Mode_Football_HitSensor>().controller = this; // контролер с всеми данны
@@ -648,14 +648,14 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public void sendGoal(int team, string playfabID)
     {
-        byte eventCodeObj = eventCode_AutoGoal;
+        byte eventCode = eventCode_AutoGoal;
 
         if (team != getPlayer(playfabID).playerTeam)
         {
-            eventCodeObj = eventCode_goal;
+            eventCode = eventCode_goal;
         }
 
-        PhotonNetwork.RaiseEvent(eventCodeObj, playfabID, true, eventOptions_cache);
+        PhotonNetwork.RaiseEvent(eventCode, playfabID, true, eventOptions_cache);
     }
 
     public void addGoal(string playerID)
@@ -795,7 +795,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     public bool isTest_ForAlone = false;
 
 
-    GameObject hitSensorGO_Load, hitSensorGO ;
+    GameObject hitSensorPrefab, hitSensorGO ;
 
     bool isAfterContinue = false;
 
