@@ -139,14 +139,14 @@ public class FBController : MonoBehaviour {
 				AccountManager.instance.addVC(30, "GC");
 			}
 
-			string FacebookAccessToken = AccessToken.CurrentAccessToken.TokenString;
+			string accessToken = AccessToken.CurrentAccessToken.TokenString;
 			// ForceLink moves the Facebook account here even if it is already linked to another
 			// game account.
 			var request = new LinkFacebookAccountRequest {
-				AccessToken = FacebookAccessToken,
+				AccessToken = accessToken,
 				ForceLink = true
 			};
-			PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
+			PlayFabClientAPI.LinkFacebookAccount(request, LinkFacebookResult, OnAddFailure, null);
 
 			GetPlayerInfo ();
 			GetFriendsListInGame ();
@@ -235,7 +235,7 @@ public class FBController : MonoBehaviour {
 	
 	public static Coroutine StartCoroutine(IEnumerator iterationResult){
 		GameObject routiner = new GameObject("Coroutiner");
-		CoroutinerInstance coroutinerInstance = routiner.AddComponent(typeof(CoroutinerInstance)) as CoroutinerInstance;
+		CoroutinerInstance coroutinerInstance = routiner.AddComponent<CoroutinerInstance>();
 		return coroutinerInstance.ProcessWork(iterationResult);
 	}
 
@@ -245,7 +245,7 @@ public class FBController : MonoBehaviour {
 		isLogged = FB.IsLoggedIn;
 	}
 
-	void Res (LinkFacebookAccountResult r)
+	void LinkFacebookResult (LinkFacebookAccountResult r)
 	{
 
 	}
@@ -264,20 +264,20 @@ public class FBController : MonoBehaviour {
 	}
 
 
-	void GetListOfPlayer (IGraphResult a) {
+	void GetListOfPlayer (IGraphResult result) {
 
 		// Counts entries under "data" and sends their ids for lookup; countFriendFB is set after the
 		// request is sent.
-		List<object> result = a.ResultDictionary["data"] as List<object>;
-		List<string> Ids = new List<string>();
+		List<object> friends = result.ResultDictionary["data"] as List<object>;
+		List<string> ids = new List<string>();
 		count = 0;
 		
-		for(int i = 0; i< result.Count; i++){
+		for(int i = 0; i< friends.Count; i++){
 			count++;
-			Ids.Add(((Dictionary<string, object>)result[i])["id"].ToString());
+			ids.Add(((Dictionary<string, object>)friends[i])["id"].ToString());
 		}
 
-		AddFriend(Ids);
+		AddFriend(ids);
 		countFriendFB = count;
 		
 		
@@ -285,27 +285,27 @@ public class FBController : MonoBehaviour {
 
 	void AddFriend(List<string> ids) {
 		
-		var AddFriendsWithPlayFabIDRequest = new GetPlayFabIDsFromFacebookIDsRequest {
+		var request = new GetPlayFabIDsFromFacebookIDsRequest {
 			FacebookIDs = ids
 		};
 		
-		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (AddFriendsWithPlayFabIDRequest, AddRes, OnAddFailure, null);
+		PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs (request, GetPlayFabIDsResult, OnAddFailure, null);
 		
 	}
 	/// <summary>
 	/// Sends one add-friend request per matched player; failures are ignored.
 	/// </summary>
-	void AddRes (GetPlayFabIDsFromFacebookIDsResult e) {
+	void GetPlayFabIDsResult (GetPlayFabIDsFromFacebookIDsResult result) {
 
 
-		foreach (FacebookPlayFabIdPair friend in e.Data) {
+		foreach (FacebookPlayFabIdPair friend in result.Data) {
 
-			var AddRequest = new AddFriendRequest {
+			var request = new AddFriendRequest {
 				FriendPlayFabId = friend.PlayFabId
 			};
 
 
-			PlayFabClientAPI.AddFriend(AddRequest, AddFriendResul, OnAddFailure, null);
+			PlayFabClientAPI.AddFriend(request, AddFriendResul, OnAddFailure, null);
 
 		}
 

@@ -92,14 +92,14 @@ private void InviteMobileCallback(AppInviteResult r)
             // Print current access token's granted permissions
             foreach (string perm in aToken.Permissions)
             {
-                Debug.Log(perm+"");
+                Debug.Log(perm);
             }
 
             string accessToken = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
             // With ForceLink set to true, PlayFab moves the link even if another player account
             // already holds this Facebook ID.
             var request = new LinkFacebookAccountRequest { AccessToken = accessToken, ForceLink = true };
-            PlayFabClientAPI.LinkFacebookAccount(request, Res, OnAddFailure, null);
+            PlayFabClientAPI.LinkFacebookAccount(request, LinkFacebookResult, OnAddFailure, null);
             GetFriendsListInGame();
         }
         else
@@ -117,7 +117,7 @@ private void InviteMobileCallback(AppInviteResult r)
         btnInvite.SetActive(FB.IsLoggedIn);
     }
 
-    private void Res(LinkFacebookAccountResult r)
+    private void LinkFacebookResult(LinkFacebookAccountResult r)
     {
     }
 
@@ -128,24 +128,24 @@ private void InviteMobileCallback(AppInviteResult r)
     void GetFriendsListInGame()
     {
         // Graph API answers "me/friends" with the friends who also use the app (FQL is gone).
-        string ss = "/me/friends";
-        FB.API(ss,
+        string query = "/me/friends";
+        FB.API(query,
          HttpMethod.GET, GetListOfPlayer);
     }
 
     void GetListOfPlayer(IGraphResult result)
     {
         // A missing "data" entry throws.
-        var blockedFriends = result.ResultDictionary["data"] as List<object>;
+        var friends = result.ResultDictionary["data"] as List<object>;
         List<string> ids = new List<string>();
         // count is rebuilt from this result, one per id, and the same value is later removed by
         // LogOut.
         count = 0;
 
-        for (int i = 0; i < blockedFriends.Count; i++)
+        for (int i = 0; i < friends.Count; i++)
         {
             count += 1;
-            ids.Add(((Dictionary<string, object>)blockedFriends[i])["id"].ToString());
+            ids.Add(((Dictionary<string, object>)friends[i])["id"].ToString());
         }
 
         FindObjectOfType<PlayFabLoginTestVK>().coutnFriends += count;
@@ -155,10 +155,10 @@ private void InviteMobileCallback(AppInviteResult r)
     void AddFriend(List<string> ids)
     {
         var request = new GetPlayFabIDsFromFacebookIDsRequest { FacebookIDs = ids };
-        PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs(request, AddRes, OnAddFailure, null);
+        PlayFabClientAPI.GetPlayFabIDsFromFacebookIDs(request, GetPlayFabIDsResult, OnAddFailure, null);
     }
 
-    void AddRes(GetPlayFabIDsFromFacebookIDsResult r)
+    void GetPlayFabIDsResult(GetPlayFabIDsFromFacebookIDsResult r)
     {
         // Sends one AddFriend request per returned pair without waiting for earlier ones to
         // finish.

@@ -67,8 +67,8 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 	{
 
 		// получения Android ID 
-		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
 		AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 		AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
@@ -188,10 +188,10 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 
 	}
 
-	private void OnPlayFabError(PlayFabError obj)
+	private void OnPlayFabError(PlayFabError error)
 	{
 		FailLoginPlayfab.SetActive(true);
-		Debug.Log(obj.GenerateErrorReport());
+		Debug.Log(error.GenerateErrorReport());
 	}
 
 
@@ -246,28 +246,28 @@ public class LoginPlayFabGPSCustom : MonoBehaviour
 	public void CheckInternet()
 	{
 		// Проверяем можно ли подключиться в интернету через операторскую сеть
-		bool allowCarrierDataNetwork = false;
+		bool isReachable = false;
 		// Mobile data and Wi-Fi both count as reachable; only NotReachable fails.
 		switch (Application.internetReachability)
 		{
 		// Только операторская сеть
 		case NetworkReachability.ReachableViaCarrierDataNetwork:
-			allowCarrierDataNetwork = true;
+			isReachable = true;
 			break;
 
 		// Только Wi-Fi
 		case NetworkReachability.ReachableViaLocalAreaNetwork:
-			allowCarrierDataNetwork = true;
+			isReachable = true;
 			break;
 
 		// Нет доступа к сети
 		default:
-			allowCarrierDataNetwork = false;
+			isReachable = false;
 			break;
 		}
 
 		// Если мы не можем подключиться к сети
-		if (!allowCarrierDataNetwork)
+		if (!isReachable)
 		{
 			InternetIsNotAvailable();
 

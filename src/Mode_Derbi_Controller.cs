@@ -26,17 +26,17 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     private RaiseEventOptions eventOptions_cache_global;
     private RaiseEventOptions eventOptions_all;
     private RaiseEventOptions eventOptions_other;
-    private byte eventCode_timeTicker = 80;
-    private byte eventCode_addPlayer = 81;
-    private byte eventCode_removePlayer = 82;
-    private byte eventCode_setState = 83;
-    private byte eventCode_endGame = 84;
-    private byte eventCode_HitPlayer = 85;
-    private byte eventCode_DeadPlayer = 86;
-    private byte eventCode_RepairPlayer = 87;
+    private const byte eventCode_timeTicker = 80;
+    private const byte eventCode_addPlayer = 81;
+    private const byte eventCode_removePlayer = 82;
+    private const byte eventCode_setState = 83;
+    private const byte eventCode_endGame = 84;
+    private const byte eventCode_HitPlayer = 85;
+    private const byte eventCode_DeadPlayer = 86;
+    private const byte eventCode_RepairPlayer = 87;
     public float timeRespawn = 5;
     public Transform mySpawnPoint;
-    private bool isWaitForGetCasheInfo;
+    private bool isWaitForGetCacheInfo;
 
     private bool isAfterContinue;
 
@@ -46,7 +46,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            isWaitForGetCasheInfo = true;
+            isWaitForGetCacheInfo = true;
 
             GetComponent<VehicleDamage>().Repair(string.Empty);
             Invoke("start_continue", 3);
@@ -124,7 +124,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
         PhotonNetwork.OnEventCall += OnEventHandler;
 
-        isWaitForGetCasheInfo = false;
+        isWaitForGetCacheInfo = false;
         isAfterContinue = true;
 
         if (gameState == 3)
@@ -169,13 +169,13 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
         switch (eventCode)
         {
-            case 80:
+            case eventCode_timeTicker:
                 timer = (int)content;
                 updateTimer();
                 break;
-            case 81:
-                string[] sReceiveContent = content as string[];
-                addPlayer(sReceiveContent[0], sReceiveContent[1], sReceiveContent[2], sReceiveContent[3]);
+            case eventCode_addPlayer:
+                string[] info = content as string[];
+                addPlayer(info[0], info[1], info[2], info[3]);
                                 
                 if (gameState < 3)
                 {
@@ -189,7 +189,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 }
 
                 break;
-            case 82:
+            case eventCode_removePlayer:
                 removePlayer((string)content);
                 // Only a game in play ends; in the lobby removePlayer goes back to waiting.
                 if (!isTest_ForAlone && players.Count <= 1 && gameState == 3)
@@ -197,54 +197,54 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                     endGame();
                 }
                 break;
-            case 83:
+            case eventCode_setState:
                 setState((int)content);
                 break;
-            case 84:
-                string[] sReceiveContent_2 = content as string[];
-                endGame(sReceiveContent_2[0]);
+            case eventCode_endGame:
+                string[] data = content as string[];
+                endGame(data[0]);
                 gameState = 5;
                 break;
-            case 85:
+            case eventCode_HitPlayer:
 
-                string[] sReceiveContent_3 = content as string[];
+                string[] hitPlayerInfo = content as string[];
 
-                Debug.LogError("hitPlayerGet " + sReceiveContent_3[0] + ", " + sReceiveContent_3[1] + ", " + sReceiveContent_3[2] + ", " + sReceiveContent_3[3]);
+                Debug.LogError("hitPlayerGet " + hitPlayerInfo[0] + ", " + hitPlayerInfo[1] + ", " + hitPlayerInfo[2] + ", " + hitPlayerInfo[3]);
 
-                if (PlayerData.PlayFabId == sReceiveContent_3[1] && GetComponent<VehicleDamage>() && cars != null && cars.Length > 1)
+                if (PlayerData.PlayFabId == hitPlayerInfo[1] && GetComponent<VehicleDamage>() && cars != null && cars.Length > 1)
                 {
                     for (int i = 0; i < cars.Length; i++)
                     {
-                        if (cars[i].playfabID == sReceiveContent_3[2])
+                        if (cars[i].playfabID == hitPlayerInfo[2])
                         {
-                            GetComponent<VehicleDamage>().fromPlayer = sReceiveContent_3[0];
-                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(sReceiveContent_3[3], CultureInfo.InvariantCulture), cars[i].transform.position);
+                            GetComponent<VehicleDamage>().fromPlayer = hitPlayerInfo[0];
+                            GetComponent<VehicleDamage>().hitPlayer(float.Parse(hitPlayerInfo[3], CultureInfo.InvariantCulture), cars[i].transform.position);
                         }
                     }
                 }
 
                 break;
-            case 86:
-                string[] sReceiveContent_4 = content as string[];
+            case eventCode_DeadPlayer:
+                string[] deadInfo = content as string[];
 
                 cars = FindObjectsOfType<CarInnerCharacteristics>();
 
-                Debug.LogError("bang: " + sReceiveContent_4[0] + ", " + sReceiveContent_4[1]);
+                Debug.LogError("bang: " + deadInfo[0] + ", " + deadInfo[1]);
 
                 if (cars != null && cars.Length >= 1)
                 {
                     for (int i = 0; i < cars.Length; i++)
                     {
-                        if (cars[i].playfabID == sReceiveContent_4[0])
+                        if (cars[i].playfabID == deadInfo[0])
                         {
                             cars[i].GetComponent<VehicleDamage>().viewBang(true);
                         }
-                        if (cars[i].playfabID == sReceiveContent_4[1])
+                        if (cars[i].playfabID == deadInfo[1])
                         {
                             getPlayer(cars[i].playfabID).score++;
                             UI_Derbi_Stat.instance.updatePlayersStatUI();
                         }
-                        if (PlayerData.PlayFabId == sReceiveContent_4[0])
+                        if (PlayerData.PlayFabId == deadInfo[0])
                         {
                             Invoke("resetPositionAfterDead", timeRespawn);
                         }
@@ -252,17 +252,17 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 }
 
                 break;
-            case 87:
+            case eventCode_RepairPlayer:
 
-                string sReceiveContent_5 = content as string;
+                string repairedID = content as string;
 
-                Debug.LogError("repair: " + sReceiveContent_5);
+                Debug.LogError("repair: " + repairedID);
 
                 cars = FindObjectsOfType<CarInnerCharacteristics>();
 
                 for (int i = 0; i < cars.Length; i++)
                 {
-                    if (cars[i].playfabID == sReceiveContent_5)
+                    if (cars[i].playfabID == repairedID)
                     {
                         Debug.LogError("repair OK!");
                         cars[i].GetComponent<VehicleDamage>().viewBang(false);
@@ -411,7 +411,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
     void Update()
     {
-        if (instance == null && !isWaitForGetCasheInfo)
+        if (instance == null && !isWaitForGetCacheInfo)
         {
             if (PhotonNetwork.connected && photonView && photonView.isMine)
             {
@@ -586,12 +586,12 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     public Quest_Player_Data getBestPlayer()
     {
         Quest_Player_Data result = null;
-        int kill = -1;
+        int bestScore = -1;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].score > kill)
+            if (players[i].score > bestScore)
             {
-                kill = players[i].score;
+                bestScore = players[i].score;
                 result = players[i];
 
             }

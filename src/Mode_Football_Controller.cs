@@ -28,7 +28,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     public Transform ballSpawn;
     public GameObject ball;
 
-    byte eventCode_timeTicker = 70, eventCode_addPlayer = 71, eventCode_removePlayer = 72, eventCode_setState = 73, eventCode_goal = 74, eventCode_endTime = 75, eventCode_endGame = 76, eventCode_AutoGoal = 77, eventCode_HitBall = 78, eventCode_HitPlayer = 79;
+    const byte eventCode_timeTicker = 70, eventCode_addPlayer = 71, eventCode_removePlayer = 72, eventCode_setState = 73, eventCode_goal = 74, eventCode_endTime = 75, eventCode_endGame = 76, eventCode_AutoGoal = 77, eventCode_HitBall = 78, eventCode_HitPlayer = 79;
 
     public int gameState;
 
@@ -38,7 +38,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            isWaitForGetCasheInfo = true;
+            isWaitForGetCacheInfo = true;
             GetComponent<VehicleDamage>().Repair(string.Empty); // авто ремонт при начале матча.
             return;
         }
@@ -50,8 +50,8 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         if (!PhotonNetwork.isMasterClient)
         {
-            hitSensorGO_Load = Resources.Load("Other/HitSensor") as GameObject;
-            hitSensorGO = Instantiate(hitSensorGO_Load);
+            hitSensorPrefab = Resources.Load("Other/HitSensor") as GameObject;
+            hitSensorGO = Instantiate(hitSensorPrefab);
             hitSensorGO.transform.parent = transform;
             hitSensorGO.transform.localPosition = Vector3.zero;
             hitSensorGO.GetComponent<Mode_Football_HitSensor>().controller = this; // контролер с всеми данны
@@ -131,7 +131,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         PhotonNetwork.OnEventCall += this.OnEventHandler;
 
-        isWaitForGetCasheInfo = false;
+        isWaitForGetCacheInfo = false;
         isAfterContinue = true;
 
         if(gameState == 3)
@@ -167,12 +167,12 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         if (instance == null) { return; }
         switch (eventCode)
         {
-            case 70: // time ticker
+            case eventCode_timeTicker: // time ticker
                 timer = (int)content;
                 updateTimer();
                 break;
 
-            case 71: // player connect
+            case eventCode_addPlayer: // player connect
                 string[] info = content as string[];
                 addPlayer(info[0], info[1], info[2], info[3], info[4]);
 
@@ -189,7 +189,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 }
 
                 break;
-            case 72: // player disconnect
+            case eventCode_removePlayer: // player disconnect
                 removePlayer((string)content);
                 int countTeam1 = 0;
                 int countTeam2 = 0;
@@ -215,26 +215,26 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                     ball.GetComponent<Rigidbody>().isKinematic = false;
                 }
                 break;
-            case 73: // game state change
+            case eventCode_setState: // game state change
                 setState((int)content);
                 break;
-            case 74: // goal
+            case eventCode_goal: // goal
                 addGoal((string)content);
                 UI_FootBall.instance.playSound("goal");
                 break;
-            case 77: // autogoal
+            case eventCode_AutoGoal: // autogoal
                 addAutoGoal((string)content);
                 UI_FootBall.instance.playSound("goal");
                 break;
-            case 75: // time end
+            case eventCode_endTime: // time end
                 endTime((int)content);
                 break;
-            case 76: // game end
+            case eventCode_endGame: // game end
                 string[] data = content as string[];
                 endGame(int.Parse(data[0]), data[1]);
                 gameState = 5;
                 break;
-            case 78: // Ball Hit
+            case eventCode_HitBall: // Ball Hit
                 string[] hitInfo = content as string[];
                 if (PhotonNetwork.isMasterClient)
                 {
@@ -242,7 +242,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 }
                 break;
 
-            case 79: // Player Hit
+            case eventCode_HitPlayer: // Player Hit
                 string[] hitPlayerInfo = content as string[];
 
                 if(PlayerData.PlayFabId == hitPlayerInfo[0])
@@ -390,10 +390,10 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public Transform mySpawnPoint;
 
-    bool isWaitForGetCasheInfo;
+    bool isWaitForGetCacheInfo;
     void Update()
     {
-        if (instance == null && !isWaitForGetCasheInfo)
+        if (instance == null && !isWaitForGetCacheInfo)
         {
             if (PhotonNetwork.connected
             && photonView && photonView.isMine)
@@ -500,7 +500,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         player.playerTeam = int.Parse(team);
         player.playerTeam_Pos = int.Parse(team_pos);
 
-        player.isReady = (gameState == 3) ? false : true;
+        player.isReady = gameState != 3;
 
         if (getPlayer(playfabID) == null)
         {
@@ -552,7 +552,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     private int[] getAvailableTeamAndPos()
     {
-        int[] returner = new int[2];
+        int[] result = new int[2];
         int countTeam1 = 0, countTeam2 = 0;
         for (int i = 0; i < players.Count; i++)
         {
@@ -564,19 +564,19 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         if (countTeam1 < countTeam2 || countTeam1 == countTeam2)
         {
-            returner[0] = 1;
+            result[0] = 1;
         }
         else
         {
-            returner[0] = 2;
+            result[0] = 2;
         }
 
         // The lowest place in the team that no player holds: after a leave the team's count can
         // name a taken one.
-        while (players.Exists(p => p.playerTeam == returner[0] && p.playerTeam_Pos == returner[1]))
-            returner[1]++;
+        while (players.Exists(p => p.playerTeam == result[0] && p.playerTeam_Pos == result[1]))
+            result[1]++;
 
-        return returner;
+        return result;
     }
 
 
@@ -605,32 +605,32 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public Quest_Player_Data getPlayer(string playfabID)
     {
-        Quest_Player_Data returner = null;
+        Quest_Player_Data result = null;
 
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i].playdabID == playfabID)
             {
-                returner = players[i];
+                result = players[i];
             }
         }
 
-        return returner;
+        return result;
     }
 
     public Quest_Player_Data getBestPlayer()
     {
-        Quest_Player_Data returner = null;
-        int lastScore = -1;
+        Quest_Player_Data result = null;
+        int bestScore = -1;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].score > lastScore)
+            if (players[i].score > bestScore)
             {
-                returner = players[i];
-                lastScore = players[i].score;
+                result = players[i];
+                bestScore = players[i].score;
             }
         }
-        return returner;
+        return result;
     }
 
     public int getWinner() // number of winner team 
@@ -648,14 +648,14 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
     public void sendGoal(int team, string playfabID)
     {
-        byte eventCodeObj = eventCode_AutoGoal;
+        byte eventCode = eventCode_AutoGoal;
 
         if (team != getPlayer(playfabID).playerTeam)
         {
-            eventCodeObj = eventCode_goal;
+            eventCode = eventCode_goal;
         }
 
-        PhotonNetwork.RaiseEvent(eventCodeObj, playfabID, true, eventOptions_cache);
+        PhotonNetwork.RaiseEvent(eventCode, playfabID, true, eventOptions_cache);
     }
 
     public void addGoal(string playerID)
@@ -768,10 +768,10 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     private void endGame(int teamWin, string bestPlayer_ID)
     {
         GoogleAnalyticsV3.instance.LogEvent("garage", "mode", "football_end", 1);
-        int score = myPlayer.score;
-        if(score == 0)
+        int point = myPlayer.score;
+        if(point == 0)
         {
-            score = 1;
+            point = 1;
         }
 
         CancelInvoke("resetPositionAfterGoal");
@@ -780,7 +780,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         Debug.LogError("endGame teamWin: " + getWinner()+" bestPlayer_username: " + bestPlayer_ID);
 
         UI_Controller.instance.openWindow("FootballMode");
-        UI_FootBall.instance.viewEndGame(teamWin, getPlayer(bestPlayer_ID), score*money_def);
+        UI_FootBall.instance.viewEndGame(teamWin, getPlayer(bestPlayer_ID), point*money_def);
 
         GetComponent<RCC_CarControllerV3>().enabled = false;
         GetComponent<Rigidbody>().isKinematic = true;
@@ -795,7 +795,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     public bool isTest_ForAlone = false;
 
 
-    GameObject hitSensorGO_Load, hitSensorGO ;
+    GameObject hitSensorPrefab, hitSensorGO ;
 
     bool isAfterContinue = false;
 

@@ -34,13 +34,6 @@ public class PlayFabLoginTestVK : MonoBehaviour
     
 	void Start () {
 
-        var infoRequestParams = new GetPlayerCombinedInfoRequestParams();
-
-        infoRequestParams.GetUserAccountInfo = true;
-        infoRequestParams.GetUserData = true;
-        infoRequestParams.GetUserInventory = true;
-        infoRequestParams.GetUserVirtualCurrency = true;
-
         PlayFabClientAPI.LoginWithPlayFab(new LoginWithPlayFabRequest
         {
 
@@ -103,9 +96,9 @@ public class PlayFabLoginTestVK : MonoBehaviour
 
     }
 
-    void OnPlayFabError(PlayFabError obj)
+    void OnPlayFabError(PlayFabError error)
     {
-        Debug.Log(obj.GenerateErrorReport());
+        Debug.Log(error.GenerateErrorReport());
     }
 
     public void LoginGPG()
@@ -147,9 +140,9 @@ public class PlayFabLoginTestVK : MonoBehaviour
     {
         var clientJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         var currentActivityObject = clientJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-        var contentResolverOject = currentActivityObject.Call<AndroidJavaObject>("getContentResolver");
+        var contentResolverObject = currentActivityObject.Call<AndroidJavaObject>("getContentResolver");
         var clientSecureSystemJavaClass = new AndroidJavaClass("android.provider.Settings$Secure");
-        DeviceId = clientSecureSystemJavaClass.CallStatic<string>("getString", new object[] { contentResolverOject, "android_id" });
+        DeviceId = clientSecureSystemJavaClass.CallStatic<string>("getString", new object[] { contentResolverObject, "android_id" });
     }
   
     /// <summary>

@@ -22,7 +22,7 @@ public class UI_Chat : MonoBehaviour
     private bool isClickOnPlayer;
     private string clickOnPlayerID;
 
-    private float timerlickInfo;
+    private float timerClickInfo;
     private bool isTimerClickInfo;
 
     private List<GameObject> msgsGO = new List<GameObject>();
@@ -52,8 +52,8 @@ public class UI_Chat : MonoBehaviour
     void Update()
     {
         if(isTimerClickInfo) {
-            if(timerlickInfo > 0) {
-                timerlickInfo -= Time.deltaTime;
+            if(timerClickInfo > 0) {
+                timerClickInfo -= Time.deltaTime;
             } else {
                 isTimerClickInfo = false;
                 AccountManager_UI.instance.viewAlert(Localisation.instanceLocalisation.GetText("т_этотИгрокВышел"));
@@ -79,14 +79,14 @@ public class UI_Chat : MonoBehaviour
 
         for (int i = 0; i < players_other.Length; i++) {
             CarInnerCharacteristics carInnerChars = players_other[i].GetComponent<CarInnerCharacteristics>();
-            UI_PlayerInfo state = new UI_PlayerInfo();
-            state.playfabID = carInnerChars.playfabID;
-            state.playerName = carInnerChars.username;
-            state.playerAvatar = carInnerChars.idAvatar;
-            state.playerLevel = carInnerChars.playerLevel.ToString();
+            UI_PlayerInfo info = new UI_PlayerInfo();
+            info.playfabID = carInnerChars.playfabID;
+            info.playerName = carInnerChars.username;
+            info.playerAvatar = carInnerChars.idAvatar;
+            info.playerLevel = carInnerChars.playerLevel.ToString();
 
-            playersInfo.Add(state);
-            playersInfo_archive.Add(state);
+            playersInfo.Add(info);
+            playersInfo_archive.Add(info);
         }
 
         for (int j = 0; j < playersMenu.Length; j++) {
@@ -107,7 +107,7 @@ public class UI_Chat : MonoBehaviour
 
     private UI_PlayerInfo addMe()
     {
-        UI_PlayerInfo info = new UI_PlayerInfo {
+        return new UI_PlayerInfo {
             playfabID = PlayerData.PlayFabId,
             playerName = PlayerData.username,
             playerAvatar = PlayerData.avatar,
@@ -117,8 +117,6 @@ public class UI_Chat : MonoBehaviour
             playerTime = PlayerData.stat_Time.ToString(),
             playerFuel = PlayerData.stat_PlayersFuel.ToString()
         };
-
-        return info;
     }
 
     public void updateMsgs(string[] cont)
@@ -176,7 +174,7 @@ public class UI_Chat : MonoBehaviour
             return;
         }
 
-        timerlickInfo = 15f;
+        timerClickInfo = 15f;
         isTimerClickInfo = true;
         isClickOnPlayer = true;
         clickOnPlayerID = playfabID;
@@ -211,18 +209,18 @@ public class UI_Chat : MonoBehaviour
         }
 
         if (eventCode == eventCode_getPlayerInfo) {
-            string playerFabId = content as string;
+            string playfabID = content as string;
 
-            if (PlayerData.PlayFabId == playerFabId) {
-                string[] state = new string[] { PlayerData.PlayFabId, PlayerData.stat_Wins.ToString(), PlayerData.stat_Defeats.ToString(), (PlayerData.stat_Time / 60).ToString(), PlayerData.stat_PlayersFuel.ToString() };
-                PhotonNetwork.RaiseEvent(eventCode_setPlayerInfo, state, true, getEventOptions());
+            if (PlayerData.PlayFabId == playfabID) {
+                string[] stats = new string[] { PlayerData.PlayFabId, PlayerData.stat_Wins.ToString(), PlayerData.stat_Defeats.ToString(), (PlayerData.stat_Time / 60).ToString(), PlayerData.stat_PlayersFuel.ToString() };
+                PhotonNetwork.RaiseEvent(eventCode_setPlayerInfo, stats, true, getEventOptions());
             }
         }
 
         if (eventCode == eventCode_setPlayerInfo) {
             string[] cont = content as string[];
             setPlayerInfo(cont);
-            timerlickInfo = 0f;
+            timerClickInfo = 0f;
             isTimerClickInfo = false;
         }
     }
@@ -247,8 +245,8 @@ public class UI_Chat : MonoBehaviour
             return;
         }
 
-        string[] state = new string[] { PlayerData.PlayFabId, labelForSend.text };
-        PhotonNetwork.RaiseEvent(eventCode_ChatMsg, state, true, getEventOptions());
+        string[] msg = new string[] { PlayerData.PlayFabId, labelForSend.text };
+        PhotonNetwork.RaiseEvent(eventCode_ChatMsg, msg, true, getEventOptions());
 
         labelForSend.GetComponent<InputField>().text = string.Empty;
         labelForSend.GetComponent<InputField>().textComponent.text = string.Empty;
@@ -281,14 +279,12 @@ public class UI_Chat : MonoBehaviour
 
     private RaiseEventOptions getEventOptions()
     {
-        var Options = new RaiseEventOptions()
+        return new RaiseEventOptions()
         {
             CachingOption = EventCaching.DoNotCache,
             Receivers = ReceiverGroup.All,
             TargetActors = null,
             InterestGroup = 0
         };
-
-        return Options;
     }
 }
