@@ -32,8 +32,8 @@ public class Quest_Window : MonoBehaviour
     public List<Quest_Player_Data> players = new List<Quest_Player_Data>();
     public List<Quest_Player_Data> players_StuntRace = new List<Quest_Player_Data>();
     public List<Quest_Player_Data> players_BG = new List<Quest_Player_Data>();
-    public List<System.Collections.Generic.KeyValuePair<byte, string>> questBG_buffer = new System.Collections.Generic.List<KeyValuePair<byte, string>>();
-    public List<System.Collections.Generic.KeyValuePair<byte, string>> questTaxi_buffer = new System.Collections.Generic.List<KeyValuePair<byte, string>>();
+    public List<KeyValuePair<byte, string>> questBG_buffer = new List<KeyValuePair<byte, string>>();
+    public List<KeyValuePair<byte, string>> questTaxi_buffer = new List<KeyValuePair<byte, string>>();
     //
     //Football vars
     public List<Quest_Player_Data> football_players = new List<Quest_Player_Data>();
@@ -143,9 +143,9 @@ public class Quest_Window : MonoBehaviour
                         break;
                     }
                     Debug.Log("Quest_Window content addPlayer cont.Length: " + cont.Length);
-                    Debug.Log("Quest_Window content addPlayer cont[0]: " + cont[0].ToString());
-                    Debug.Log("Quest_Window content addPlayer cont[1]: " + cont[1].ToString());
-                    addPlayer(cont[0].ToString(), cont[1].ToString());
+                    Debug.Log("Quest_Window content addPlayer cont[0]: " + cont[0]);
+                    Debug.Log("Quest_Window content addPlayer cont[1]: " + cont[1]);
+                    addPlayer(cont[0], cont[1]);
                     break;
                 }
             case 8:
@@ -207,9 +207,9 @@ public class Quest_Window : MonoBehaviour
                         break;
                     }
                     Debug.LogError("Quest_Window content addPlayer cont4.Length: " + cont.Length);
-                    Debug.LogError("Quest_Window content addPlayer cont4[0]: " + cont[0].ToString());
-                    Debug.LogError("Quest_Window content addPlayer cont4[1]: " + cont[1].ToString());
-                    addPlayer_StuntRace(cont[0].ToString(), cont[1].ToString());
+                    Debug.LogError("Quest_Window content addPlayer cont4[0]: " + cont[0]);
+                    Debug.LogError("Quest_Window content addPlayer cont4[1]: " + cont[1]);
+                    addPlayer_StuntRace(cont[0], cont[1]);
                     break;
                 }
             case 67:
@@ -581,18 +581,18 @@ public class Quest_Window : MonoBehaviour
         player.username = username;
         Debug.Log("Quest_Window addPlayer: " + playfabID + " OK!");
         Debug.Log("Quest_Window players == null: " + (players == null));
-        // Despite the name, true means the id was not found and the player may be added; matching
+        // isNew stays true while the id is not found, so the player may be added; matching
         // is by id only.
-        bool isContains = true;
+        bool isNew = true;
 
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i].playdabID == playfabID) {
-                isContains = false;
+                isNew = false;
             }
         }
 
-        if (isContains) {
+        if (isNew) {
             players.Add(player);
         }
     }
@@ -604,17 +604,17 @@ public class Quest_Window : MonoBehaviour
         player.username = username;
         Debug.LogError("Quest_Window addPlayer_StuntRace: " + playfabID + " OK!");
         Debug.LogError("Quest_Window players_StuntRace == null: " + (players_StuntRace == null));
-        bool isContains = true;
+        bool isNew = true;
 
         for (int i = 0; i < players_StuntRace.Count; i++)
         {
             if (players_StuntRace[i].playdabID == playfabID)
             {
-                isContains = false;
+                isNew = false;
             }
         }
 
-        if (isContains)
+        if (isNew)
         {
             players_StuntRace.Add(player);
         }
@@ -801,23 +801,23 @@ public class Quest_Window : MonoBehaviour
                         float moneytemp = quest.money;
                         if (place == 2)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.7f);
+                            moneytemp = quest.money * 0.7f;
                         }
                         if (place == 3)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.5f);
+                            moneytemp = quest.money * 0.5f;
                         }
                         if (place == 4)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.4f);
+                            moneytemp = quest.money * 0.4f;
                         }
                         if (place == 5)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.3f);
+                            moneytemp = quest.money * 0.3f;
                         }
                         if (place == 6)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.2f);
+                            moneytemp = quest.money * 0.2f;
                         }
                         int money_ = Mathf.RoundToInt(moneytemp);
                         reward_curr = money_;
@@ -826,23 +826,23 @@ public class Quest_Window : MonoBehaviour
                         float exptemp = quest.exp;
                         if (place == 2)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.7f);
+                            exptemp = quest.exp * 0.7f;
                         }
                         if (place == 3)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.5f);
+                            exptemp = quest.exp * 0.5f;
                         }
                         if (place == 4)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.4f);
+                            exptemp = quest.exp * 0.4f;
                         }
                         if (place == 5)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.3f);
+                            exptemp = quest.exp * 0.3f;
                         }
                         if (place == 6)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.2f);
+                            exptemp = quest.exp * 0.2f;
                         }
                         int exp_ = Mathf.RoundToInt(exptemp);
                         if (isAfterAD) exp_ *= 2;
