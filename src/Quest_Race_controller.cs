@@ -170,7 +170,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			addPlayer(playerData[0].ToString(), playerData[1].ToString());
+			addPlayer(playerData[0], playerData[1]);
 			break;
 		case 8:
 			removePlayer(content.ToString());
@@ -181,7 +181,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			finishPlayer(finishData[0].ToString(), int.Parse(finishData[1].ToString()), int.Parse(finishData[2].ToString()));
+			finishPlayer(finishData[0], int.Parse(finishData[1]), int.Parse(finishData[2]));
 			break;
 		case 10:
 			string[] updateScore = content as string[];
@@ -189,7 +189,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			updatePlayer(updateScore[0].ToString(), int.Parse(updateScore[1].ToString()), int.Parse(updateScore[2].ToString()));
+			updatePlayer(updateScore[0], int.Parse(updateScore[1]), int.Parse(updateScore[2]));
 			break;
 		}
 	}
@@ -432,17 +432,17 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 				players[i].score++;
             }
         }
-        int playerID = 0;
+        int place = 0;
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
 			if (players[i].playdabID == PlayerData.PlayFabId)
             {
-				playerID = (i + 1);
+				place = i + 1;
 				playerScore = players[i].score;
 			}
 		}
-		string[] updateScore = new string[]{PlayerData.PlayFabId, playerID.ToString(), playerScore.ToString()};
+		string[] updateScore = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
 		PhotonNetwork.RaiseEvent(this.eventCode_updatePlayer, updateScore, true, eventOptions_all);
 	}
 
@@ -459,20 +459,20 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
             return;
         }
 
-        int playerID = 0;
+        int place = 0;
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
             if (players[i].playdabID == PlayerData.PlayFabId)
             {
-                playerID = (i + 1);
+                place = i + 1;
 				playerScore = players[i].score;
 			}
 		}
 
-        Quest_Player.instance.complete(true, 0, playerID);
+        Quest_Player.instance.complete(true, 0, place);
 
-		string[] finishPlayer = new string[]{PlayerData.PlayFabId, playerID.ToString(), playerScore.ToString()};
+		string[] finishPlayer = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
 		PhotonNetwork.RaiseEvent(this.eventCode_finishPlayer, finishPlayer, true, eventOptions_cache);
 	}
 

@@ -125,16 +125,16 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
                 toFinish(int.Parse(content.ToString()));
                 break;
             case 65:
-                int[] array2 = content as int[];
-                if (array2 == null || array2.Length < 2)
+                int[] trackData = content as int[];
+                if (trackData == null || trackData.Length < 2)
                     break;
-                changeTrack(array2[0], array2[1]);
+                changeTrack(trackData[0], trackData[1]);
                 break;
             case 66:
-                string[] players = content as string[];
-                if (players == null || players.Length < 2 || players[0] == null || players[1] == null)
+                string[] playerData = content as string[];
+                if (playerData == null || playerData.Length < 2 || playerData[0] == null || playerData[1] == null)
                     break;
-                addPlayer(players[0].ToString(), players[1].ToString());
+                addPlayer(playerData[0], playerData[1]);
                 break;
             case 67:
                 if (content == null)
@@ -146,14 +146,14 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
                 int finishPlace, finishScore;
                 if (finish == null || finish.Length < 3 || finish[0] == null || !int.TryParse(finish[1], out finishPlace) || !int.TryParse(finish[2], out finishScore))
                     break;
-                finishPlayer(finish[0].ToString(), finishPlace, finishScore);
+                finishPlayer(finish[0], finishPlace, finishScore);
                 break;
             case 69:
                 string[] update = content as string[];
                 int updatePlace, updateScore;
                 if (update == null || update.Length < 3 || update[0] == null || !int.TryParse(update[1], out updatePlace) || !int.TryParse(update[2], out updateScore))
                     break;
-                updatePlayer(update[0].ToString(), updatePlace, updateScore);
+                updatePlayer(update[0], updatePlace, updateScore);
                 break;
             default:
                 break;
@@ -545,18 +545,18 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         gameObject.AddComponent<Quest_StuntRace_Respawn>();
 
-        int i_ = 0;
+        int myPos = 0;
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i].playdabID == PlayerData.PlayFabId)
             {
-                i_ = i;
+                myPos = i;
             }
         }
         GetComponent<Rigidbody>().isKinematic = true;
         GetComponent<RCC_CarControllerV3>().canControl = false;
-        transform.position = raceTrigger.tracks[track].spawnPoints[i_].position;
-        transform.rotation = raceTrigger.tracks[track].spawnPoints[i_].rotation;
+        transform.position = raceTrigger.tracks[track].spawnPoints[myPos].position;
+        transform.rotation = raceTrigger.tracks[track].spawnPoints[myPos].rotation;
     }
 
     void spawnAfterFinish()
@@ -571,23 +571,23 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         Vector3 pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(0).position;
         Quaternion quat = Quaternion.identity;
-        bool b = true;
+        bool isFree = true;
 
         for (int i = 0; i < RCC_PhotonDemo.instance.spawnPoint.childCount; i++)
         {
             pos = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).position;
             quat = RCC_PhotonDemo.instance.spawnPoint.GetChild(i).rotation;
 
-            b = true;
-            for (int j = 0; j < chooserMats.Length && b; j++)
+            isFree = true;
+            for (int j = 0; j < chooserMats.Length && isFree; j++)
             {
                 if (Vector3.Distance(pos, chooserMats[j].transform.position) < 10f)
-                    b = false;
+                    isFree = false;
                 else
-                    b = true;
+                    isFree = true;
             }
 
-            if (b)
+            if (isFree)
                 break;
         }
 
@@ -625,8 +625,8 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             track = 0;
 
 
-        int[] track_ = new int[] { track, track_prev };
-        PhotonNetwork.RaiseEvent(eventCode_changeTrack, track_, true, eventOptions_cache);
+        int[] trackData = new int[] { track, track_prev };
+        PhotonNetwork.RaiseEvent(eventCode_changeTrack, trackData, true, eventOptions_cache);
     }
 
     public void changeTrack(int track_, int track_prev_)
