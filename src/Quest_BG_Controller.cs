@@ -142,7 +142,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         // закрытие ящика с предметом (Loot)
         if (eventCode == eventCode_completeCase)
         {
-            completeCase((string)content.ToString());
+            completeCase(content.ToString());
         }
 
         // Начало охоты
@@ -389,7 +389,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if(bl_HudManager.instance.Huds[i].iconType == 10)
+            if(bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);
@@ -429,7 +429,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if (bl_HudManager.instance.Huds[i].iconType == 10)
+            if (bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);
@@ -667,7 +667,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if(bl_HudManager.instance.Huds[i].iconType == 10)
+            if(bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);

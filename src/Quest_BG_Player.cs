@@ -106,22 +106,18 @@ public class Quest_BG_Player : Photon.MonoBehaviour
                 }
                 break;
             case 3:
-                int stat_Checkpoint_ = Mathf.RoundToInt(stat_Checkpoint);
-                myPlayerData.score = stat_Checkpoint_;
+                myPlayerData.score = stat_Checkpoint;
                 break;
             case 4:
-                int stat_Damage_ = Mathf.RoundToInt(stat_Damage);
-                myPlayerData.score = stat_Damage_;
+                myPlayerData.score = stat_Damage;
                 break;
             case 5:
-                int stat_Case_ = Mathf.RoundToInt(stat_Case);
-                myPlayerData.score = stat_Case_;
+                myPlayerData.score = stat_Case;
                 break;
             case 6:
                 if(!isHunter)
                 {
-                    int stat_Checkpoint_Hunt_ = Mathf.RoundToInt(stat_Checkpoint_Hunt);
-                    myPlayerData.score = stat_Checkpoint_Hunt_;
+                    myPlayerData.score = stat_Checkpoint_Hunt;
                 }
                 break;
         }
