@@ -29,7 +29,7 @@ public class Quest_Gruz_Controller : Photon.MonoBehaviour {
 
 	private string sceneName;
 
-	private bool isv;
+	private bool isViewKuzov;
 
 	public int numItem;
 
@@ -84,7 +84,7 @@ public class Quest_Gruz_Controller : Photon.MonoBehaviour {
 			if (countGruz > 0) {
 				// Pays for the share of cargo not yet counted as lost. With reward_max 400,
 				// countGruzMax 8 and countGruz 2, reward is 400 * 6 / 8 = 300.
-				reward = Mathf.RoundToInt(float.Parse(reward_max.ToString ()) * (countGruzMax-countGruz)/countGruzMax);
+				reward = Mathf.RoundToInt(reward_max * (countGruzMax-countGruz)/countGruzMax);
 			}
 			if (local_Timer > 0) {
 				local_Timer -= Time.deltaTime;
@@ -165,7 +165,7 @@ public class Quest_Gruz_Controller : Photon.MonoBehaviour {
 	[PunRPC]
 	void viewKuzov (bool isView, string numGruz) {
 		Debug.LogError ("gruz viewKuzov "+isView+" "+numGruz+" levelTrailer: "+levelTrailer);
-		isv = isView;
+		isViewKuzov = isView;
 		// Hiding uses the numItem and levelTrailer kept from the last show, before any
 		// recalculation.
 		if (!isView) {
@@ -215,7 +215,6 @@ public class Quest_Gruz_Controller : Photon.MonoBehaviour {
 		if (countGruz >= countGruzMax) {
 			Debug.Log ("calcGruz DONE");
 			countGruz = countGruzMax;
-			string localLevel = local_Quest.id;
 			UI_Controller.instance.openWindow ("Quest_Main");
 			endQuest (local_Quest.id, true, false, false);
 		}

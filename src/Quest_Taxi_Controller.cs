@@ -99,7 +99,7 @@ public class Quest_Taxi_Controller : Photon.MonoBehaviour
 			{
 				local_Timer -= Time.deltaTime;
 				//
-				if(local_Quest != null) local_Reward = Mathf.RoundToInt(float.Parse(local_Quest.money.ToString()) * (local_Timer/local_Timer_Default));
+				if(local_Quest != null) local_Reward = Mathf.RoundToInt(local_Quest.money * (local_Timer/local_Timer_Default));
 			}
 			else
 			{
