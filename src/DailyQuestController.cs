@@ -183,10 +183,10 @@ public class DailyQuestController : MonoBehaviour
 
         addID = getRandom(dailyQuests_All.Count + 2);
 
-        bool click = false;
+        bool isFree = false;
         do {
-            click = isHasRepeat();
-        } while (click == false);
+            isFree = isAddIDFree();
+        } while (isFree == false);
 
         if (dailyQuests_Curr.Count < 5) {
             dailyQuests_All[addID].state = 1;
@@ -248,7 +248,7 @@ public class DailyQuestController : MonoBehaviour
         return state;
     }
 
-    private bool isHasRepeat()
+    private bool isAddIDFree()
     {
         if (addID > dailyQuests_All.Count - 1) {
             addID = 0;
