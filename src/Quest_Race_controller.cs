@@ -206,13 +206,13 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			if(sceneName == "football" && Mode_Football_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine && !isAddFootball)
 			{
 				isAddFootball = true;
-				gameObject.AddComponent(typeof(Mode_Football_Controller));
+				gameObject.AddComponent<Mode_Football_Controller>();
 			}
 			
 			if(sceneName == "derbi" && Mode_Derbi_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine && !isAddDerbi)
 			{
 				isAddDerbi = true;
-				gameObject.AddComponent(typeof(Mode_Derbi_Controller));
+				gameObject.AddComponent<Mode_Derbi_Controller>();
 			}
 			
 			return;
@@ -225,12 +225,12 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		if(Quest_StuntRace_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine)
 		{
-			Quest_StuntRace_Controller.instance = gameObject.AddComponent(typeof(Quest_StuntRace_Controller)) as Quest_StuntRace_Controller;
+			Quest_StuntRace_Controller.instance = gameObject.AddComponent<Quest_StuntRace_Controller>();
 		}
 
 		if(Quest_HardArea_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine)
 		{
-			Quest_HardArea_Controller.instance = gameObject.AddComponent(typeof(Quest_HardArea_Controller)) as Quest_HardArea_Controller;
+			Quest_HardArea_Controller.instance = gameObject.AddComponent<Quest_HardArea_Controller>();
 		}
 
 		if (PhotonNetwork.isMasterClient && photonView && photonView.isMine)
@@ -548,10 +548,10 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
             }
         }
 
-		if(myPos < raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints.Count)
+		if(myPos < raceTrigger.tracks[track].spawnPoints.Count)
 		{
-			transform.position = raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints[myPos].position;
-			transform.rotation = raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints[myPos].rotation;
+			transform.position = raceTrigger.tracks[track].spawnPoints[myPos].position;
+			transform.rotation = raceTrigger.tracks[track].spawnPoints[myPos].rotation;
 		}
 
 		

@@ -37,7 +37,7 @@ public class Quest_StuntRace_Track : MonoBehaviour
 
         for (int i = 0; i < waypoints[0].transform.childCount; i++)
         {
-            spawnPoints.Add(waypoints[0].transform.GetChild(i).transform);
+            spawnPoints.Add(waypoints[0].transform.GetChild(i));
         }
 
         for (int i = 0; i < waypoints.Count; i++)
