@@ -30,8 +30,8 @@ public class Quest_Player : Photon.MonoBehaviour
 
     public void subscribe(string id)
     {
-        // A race or stunt race can be joined only while its controller is in state 0.
-        if ((id.Substring(0, 4) == "Race" && Quest_Race_controller.instance.state != 0) || (id.Substring(0, 4) == "Stun" && Quest_StuntRace_Controller.instance.state != 0))
+        // A race or stunt race can be joined only while its controller is in state none.
+        if ((id.Substring(0, 4) == "Race" && Quest_Race_controller.instance.state != Quest_Race_controller.RaceState.none) || (id.Substring(0, 4) == "Stun" && Quest_StuntRace_Controller.instance.state != Quest_StuntRace_Controller.StuntRaceState.none))
         {
             return;
         }
@@ -85,7 +85,7 @@ public class Quest_Player : Photon.MonoBehaviour
     /// </summary>
     public void subscribePhone(string id)
     {
-        if ((id.Substring(0, 4) == "Race" && Quest_Race_controller.instance.state != 0) || (id.Substring(0, 4) == "Stun" && Quest_StuntRace_Controller.instance.state != 0))
+        if ((id.Substring(0, 4) == "Race" && Quest_Race_controller.instance.state != Quest_Race_controller.RaceState.none) || (id.Substring(0, 4) == "Stun" && Quest_StuntRace_Controller.instance.state != Quest_StuntRace_Controller.StuntRaceState.none))
         {
             return;
         }

@@ -24,7 +24,7 @@ public class Quest_Race_Start : MonoBehaviour {
 		}
 		//while player stays ina  trigger c state = 0
 		// показать область старта гонки
-		if(!myMesh.enabled && Quest_Race_controller.instance.state == 0)
+		if(!myMesh.enabled && Quest_Race_controller.instance.state == Quest_Race_controller.RaceState.none)
 		{
 			myMesh.enabled = true;
 			
@@ -34,7 +34,7 @@ public class Quest_Race_Start : MonoBehaviour {
 		}
 
 		// скрыть область старта гонки
-		if (myMesh.enabled && Quest_Race_controller.instance.state != 0 || Quest_Player.instance.quest_main != null)
+		if (myMesh.enabled && Quest_Race_controller.instance.state != Quest_Race_controller.RaceState.none || Quest_Player.instance.quest_main != null)
 		{
 			myMesh.enabled = false;
 
@@ -51,11 +51,11 @@ public class Quest_Race_Start : MonoBehaviour {
 		{
 			isPlayerInTrigger = false;
 			
-			if(!UI_Controller.instance.btnQuest.activeSelf && Quest_Race_controller.instance.state == 0)
+			if(!UI_Controller.instance.btnQuest.activeSelf && Quest_Race_controller.instance.state == Quest_Race_controller.RaceState.none)
 			{
                 UI_Controller.instance.viewbtnQuest(true, idQuest);
             }
-			if(UI_Controller.instance.btnQuest.activeSelf && Quest_Race_controller.instance.state != 0)
+			if(UI_Controller.instance.btnQuest.activeSelf && Quest_Race_controller.instance.state != Quest_Race_controller.RaceState.none)
 			{
 				UI_Controller.instance.viewbtnQuest(false, idQuest);
 			}
@@ -88,7 +88,7 @@ public class Quest_Race_Start : MonoBehaviour {
 			if(Quest_Player.instance && Quest_Race_controller.instance && player && player.GetComponent<PhotonView>() 
 			   && Quest_Player.instance.quest_main == null
 			   && player.GetComponent<PhotonView>()
-			   && player.GetComponent<PhotonView>().isMine && Quest_Race_controller.instance.state == 0)
+			   && player.GetComponent<PhotonView>().isMine && Quest_Race_controller.instance.state == Quest_Race_controller.RaceState.none)
 			{
 				isPlayerInTrigger = true;
 				

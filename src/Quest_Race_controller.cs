@@ -253,7 +253,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 				{
 					time = 0;
 					
-					if(state == 0)
+					if(state == RaceState.none)
 					{
 						if(players.Count > 1)
 						{

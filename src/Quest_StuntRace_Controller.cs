@@ -196,7 +196,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
                 {
                     time = 0;
 
-                    if (state == 0)
+                    if (state == StuntRaceState.none)
                     {
                         if (players.Count > 0)
                             nextState(); // готовим гонку

@@ -33,12 +33,12 @@ public class Quest_StuntRace_Start : MonoBehaviour
         {
             isPlayerInTrigger = false;
 
-            if (!UI_Controller.instance.btnQuest.activeSelf && Quest_StuntRace_Controller.instance.state == 0)
+            if (!UI_Controller.instance.btnQuest.activeSelf && Quest_StuntRace_Controller.instance.state == Quest_StuntRace_Controller.StuntRaceState.none)
             {
                 UI_Controller.instance.viewbtnQuest(true, idQuest);
             }
 
-            if (UI_Controller.instance.btnQuest.activeSelf && Quest_StuntRace_Controller.instance.state != 0)
+            if (UI_Controller.instance.btnQuest.activeSelf && Quest_StuntRace_Controller.instance.state != Quest_StuntRace_Controller.StuntRaceState.none)
             {
                 UI_Controller.instance.viewbtnQuest(false, idQuest);
             }
@@ -64,7 +64,7 @@ public class Quest_StuntRace_Start : MonoBehaviour
 
     public bool toEnter(GameObject player)
     {
-        if (!UI_Level.instance.isClick && Quest_Player.instance && Quest_Race_controller.instance && Quest_Player.instance.quest_main == null && player && player.GetComponent<PhotonView>() && player.GetComponent<PhotonView>().isMine && Quest_Race_controller.instance.state == 0)
+        if (!UI_Level.instance.isClick && Quest_Player.instance && Quest_Race_controller.instance && Quest_Player.instance.quest_main == null && player && player.GetComponent<PhotonView>() && player.GetComponent<PhotonView>().isMine && Quest_Race_controller.instance.state == Quest_Race_controller.RaceState.none)
         {
             isPlayerInTrigger = true;
             return true;
