@@ -685,51 +685,51 @@ public class Quest_Window : MonoBehaviour
         place_curr = place;
         titleDop = titleDop_;
 
-        int m = quest.money; //награда за квест
-        int e = quest.exp;
+        int rewardMoney = quest.money; //награда за квест
+        int rewardExp = quest.exp;
         //
         if (id_curr.Substring(0, 4) == "Gruz" && toState == "toReward")
         {
-            m = Quest_Gruz_Controller.instance.reward;
+            rewardMoney = Quest_Gruz_Controller.instance.reward;
         }
         if (id_curr.Substring(0, 4) == "Taxi" && toState == "toReward" && !isFail)
         {
-            m = Quest_Taxi_Controller.instance.local_Reward; //оплачен проезд, а не полная цена
+            rewardMoney = Quest_Taxi_Controller.instance.local_Reward; //оплачен проезд, а не полная цена
         }
         if (id_curr.Substring(0, 4) == "Gruz" && toState == "toSubscribe")
         {
-            m = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда
+            rewardMoney = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда
         }
 
         // Kept before doubling or halving: after the double ad GetMoreReward pays it once more,
         // after the fail ad half of it; e.g. a base of 100 pays 100 or 50 extra.
-        reward_curr = m;//даже если умножились то все равно нужна награда без удвоения для обратной смены денег если выбрали бонус с рекламы
+        reward_curr = rewardMoney;//даже если умножились то все равно нужна награда без удвоения для обратной смены денег если выбрали бонус с рекламы
 
         if (isAfterAD)
         {//умножим
-            m *= 2;
-            e *= 2;
+            rewardMoney *= 2;
+            rewardExp *= 2;
         }
 
         if (isAfterAD_forFail)
         {//уменьшим
             // Integer division rounds down: a failed quest worth 101 money shows 50 after the fail
             // ad.
-            m /= 2;
-            e /= 2;
+            rewardMoney /= 2;
+            rewardExp /= 2;
         }
 
         // A failure shows zero reward unless the fail ad was watched, in which case the halved
         // amounts above stand.
         if (isFail && !isAfterAD_forFail) {
-            m = 0;
-            e = 0;
+            rewardMoney = 0;
+            rewardExp = 0;
         }
 
         title.text = quest.title + titleDop;
         desc.text = quest.desc;
-        money.text = "+" + m;
-        exp.text = "+" + e + " EXP";
+        money.text = "+" + rewardMoney;
+        exp.text = "+" + rewardExp + " EXP";
 
         if (id.Substring(0, 4) == "Race" || id.Substring(0, 4) == "Stun")
         {
