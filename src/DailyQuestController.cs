@@ -54,7 +54,7 @@ public class DailyQuestController : MonoBehaviour
                 timerForUpdate = 0f;
 
                 timeSpan_Left = timer_End.Subtract(DailyRewards.instance.now);
-                timer = Mathf.RoundToInt(float.Parse(DailyRewards.instance.now.Subtract(timer_Start).TotalSeconds.ToString()));
+                timer = Mathf.RoundToInt((float)DailyRewards.instance.now.Subtract(timer_Start).TotalSeconds);
 
                 if (timeSpan_Left.TotalSeconds <= 0) {
                     resetQuest(true, true);
@@ -105,7 +105,7 @@ public class DailyQuestController : MonoBehaviour
 
         Debug.Log("timer_Start: "+ timer_Start.ToLongDateString() + " and " + timer_Start.ToLongTimeString());
         Debug.Log("timer_End: " + timer_End.ToLongDateString() + " and " + timer_End.ToLongTimeString());
-        timer = Mathf.RoundToInt(float.Parse(DailyRewards.instance.now.Subtract(timer_Start).TotalSeconds.ToString()));
+        timer = Mathf.RoundToInt((float)DailyRewards.instance.now.Subtract(timer_Start).TotalSeconds);
         isCanUpdateTimer = true;
 
         if (timer > timeForAdd) {
@@ -231,9 +231,9 @@ public class DailyQuestController : MonoBehaviour
 
     private void updateData(bool isResetTimer = false)
     {
-        Dictionary<string, string> state = new Dictionary<string, string>();
-        state.Add("DailyQuest", ">" + timer_Start.Year + "/" + timer_Start.Month + "/" + timer_Start.Day + "/" + timer_Start.Hour + "/" + timer_Start.Minute + "/" + timer_Start.Second + "/" + getIdAndStatesForDB() + "<");
-        AccountManager.instance.updateData(state);
+        Dictionary<string, string> data = new Dictionary<string, string>();
+        data.Add("DailyQuest", ">" + timer_Start.Year + "/" + timer_Start.Month + "/" + timer_Start.Day + "/" + timer_Start.Hour + "/" + timer_Start.Minute + "/" + timer_Start.Second + "/" + getIdAndStatesForDB() + "<");
+        AccountManager.instance.updateData(data);
         UI_DailyQuest.instance.updateItems();
     }
 
@@ -277,12 +277,12 @@ public class DailyQuestController : MonoBehaviour
 
     private int[] getIDsCurr()
     {
-        int[] state = new int[5];
+        int[] ids = new int[5];
         for (int i = 0; i < dailyQuests_Curr.Count; i++) {
-            state[i] = dailyQuests_Curr[i].id;
+            ids[i] = dailyQuests_Curr[i].id;
         }
 
-        return state;
+        return ids;
     }
 
     private int getRandom(int range)
