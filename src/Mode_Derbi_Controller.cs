@@ -70,7 +70,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
             for (int i = 0; i < Quest_Window.instance.derbi_players.Count; i++)
             {
                 Quest_Player_Data player = new Quest_Player_Data();
-                player.playdabID = Quest_Window.instance.derbi_players[i].playdabID;
+                player.playfabID = Quest_Window.instance.derbi_players[i].playfabID;
                 player.username = Quest_Window.instance.derbi_players[i].username;
                 player.avatar = Quest_Window.instance.derbi_players[i].avatar;
                 player.score = Quest_Window.instance.derbi_players[i].score;
@@ -86,7 +86,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
         {
             for (int i = 0; i < players.Count; i++)
             {
-                if (players[i].playdabID == PlayerData.PlayFabId)
+                if (players[i].playfabID == PlayerData.PlayFabId)
                 {
                     myPlayer = players[i];
                 }
@@ -181,7 +181,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
                 {
                     for (int i = 0; i < players.Count; i++)
                     {
-                        if (players[i].playdabID == PlayerData.PlayFabId)
+                        if (players[i].playfabID == PlayerData.PlayFabId)
                         {
                             myPlayer = players[i];
                         }
@@ -321,7 +321,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
 
                 for (int i = 0; i < players.Count; i++)
                 {
-                    if (players[i].playdabID == PlayerData.PlayFabId)
+                    if (players[i].playfabID == PlayerData.PlayFabId)
                     {
                         myPlayer = players[i];
                     }
@@ -391,7 +391,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     {
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 mySpawnPoint = RCC_PhotonDemo.instance.spawnPoint.GetChild(players[i].playerTeam_Pos);
                 if (gameState == 3)
@@ -465,7 +465,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
         if (bestPlayer == null)
             return;
         Debug.LogError("bestPlayer: " + bestPlayer.username);
-        string[] sendContent = new string[] { bestPlayer.playdabID };
+        string[] sendContent = new string[] { bestPlayer.playfabID };
         PhotonNetwork.RaiseEvent(eventCode_endGame, sendContent, false, eventOptions_cache);
     }
 
@@ -484,7 +484,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     public void addPlayer(string playfabID, string username, string avatar, string team_pos)
     {
         Quest_Player_Data player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
         player.playerTeam_Pos = int.Parse(team_pos);
@@ -493,7 +493,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
         {
             Debug.LogError("addPlayer " + playfabID + ", " + username + ", " + team_pos);
             players.Add(player);
-            if (player.playdabID == PlayerData.PlayFabId)
+            if (player.playfabID == PlayerData.PlayFabId)
             {
                 mySpawnPoint = RCC_PhotonDemo.instance.spawnPoint.GetChild(player.playerTeam_Pos);
                 if (mySpawnPoint && transform)
@@ -518,7 +518,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
     {
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players.Remove(players[i]);
             }
@@ -575,7 +575,7 @@ public class Mode_Derbi_Controller : Photon.MonoBehaviour {
         Quest_Player_Data result = null;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 result = players[i];
             }

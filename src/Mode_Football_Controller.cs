@@ -67,7 +67,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
             for(int i = 0; i < Quest_Window.instance.football_players.Count; i++)
             {
                 Quest_Player_Data player = new Quest_Player_Data();
-                player.playdabID = Quest_Window.instance.football_players[i].playdabID;
+                player.playfabID = Quest_Window.instance.football_players[i].playfabID;
                 player.username = Quest_Window.instance.football_players[i].username;
                 player.avatar = Quest_Window.instance.football_players[i].avatar;
                 player.score = Quest_Window.instance.football_players[i].score;
@@ -94,7 +94,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
         {
             for (int i = 0; i < players.Count; i++)
             {
-                if(players[i].playdabID == PlayerData.PlayFabId)
+                if(players[i].playfabID == PlayerData.PlayFabId)
                 {
                     players[i].isReady = true;
                     myPlayer = players[i];
@@ -180,7 +180,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
                 {
                     for (int i = 0; i < players.Count; i++)
                     {
-                        if (players[i].playdabID == PlayerData.PlayFabId)
+                        if (players[i].playfabID == PlayerData.PlayFabId)
                         {
                             players[i].isReady = true;
                             myPlayer = players[i];
@@ -307,7 +307,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
             case 3:
                 for (int i = 0; i < players.Count; i++)
                 {
-                    if (players[i].playdabID == PlayerData.PlayFabId)
+                    if (players[i].playfabID == PlayerData.PlayFabId)
                     {
                         players[i].isReady = true;
                         myPlayer = players[i];
@@ -369,7 +369,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         for (int i = 0; i < players.Count; i++)
         {
-            if(players[i].playdabID == PlayerData.PlayFabId)
+            if(players[i].playfabID == PlayerData.PlayFabId)
             {
                 mySpawnPoint = RCC_PhotonDemo.instance.spawnPoint.GetChild((3 * (players[i].playerTeam - 1)) + players[i].playerTeam_Pos);
 
@@ -473,7 +473,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
             return;
 
         Debug.LogError("teamWin: " + getWinner() + " bestPlayer: "+ bestPlayer.username);
-        string[] param = new string[2] { getWinner().ToString(), bestPlayer.playdabID };
+        string[] param = new string[2] { getWinner().ToString(), bestPlayer.playfabID };
         PhotonNetwork.RaiseEvent(eventCode_endGame, param, false, eventOptions_cache);
     }
 
@@ -493,7 +493,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     public void addPlayer(string playfabID, string username, string avatar, string team, string team_pos)
     {
         Quest_Player_Data player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
 
@@ -507,7 +507,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
             Debug.LogError("addPlayer " + playfabID+", "+username+", "+team+", "+team_pos);
             players.Add(player);
 
-            if (player.playdabID == PlayerData.PlayFabId)
+            if (player.playfabID == PlayerData.PlayFabId)
             {
                 mySpawnPoint = RCC_PhotonDemo.instance.spawnPoint.GetChild((3 * (player.playerTeam - 1)) + player.playerTeam_Pos);
 
@@ -534,7 +534,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
     {
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players.Remove(players[i]);
             }
@@ -609,7 +609,7 @@ public class Mode_Football_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 returner = players[i];
             }

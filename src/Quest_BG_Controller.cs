@@ -231,7 +231,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
                         for(int i = 0; i < players.Count; i++)
                         {
-                            if(players[i].playdabID == animal_playfabID)
+                            if(players[i].playfabID == animal_playfabID)
                             {
                                 players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(false);
                             }
@@ -371,7 +371,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = 1;
             }
@@ -520,7 +520,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
             for (int i = 0; i < players.Count; i++)
             {
-                if (players[i].playdabID == animal_playfabID)
+                if (players[i].playfabID == animal_playfabID)
                 {
                     players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(true);
                 }
@@ -600,7 +600,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         Debug.Log("finishQuestHunt: " + idQuest + " winner: " + playfabID);
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = 10000;
             }
@@ -631,7 +631,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         players.Reverse();
         for (int i = 0; i < players.Count; i++)
         {
-            if (PlayerData.PlayFabId == players[i].playdabID)
+            if (PlayerData.PlayFabId == players[i].playfabID)
             {
                 if (i < 3 && players[i].score > 0)
                 {
@@ -732,7 +732,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 tr = players[i].go.transform;
             }
@@ -740,8 +740,8 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            bool isHunt = players[i].playdabID != playfabID;
-            Debug.Log("устанавливаем этому: " + players[i].playdabID + ", это охотник? " + isHunt);
+            bool isHunt = players[i].playfabID != playfabID;
+            Debug.Log("устанавливаем этому: " + players[i].playfabID + ", это охотник? " + isHunt);
             Debug.Log("устанавливаем " + players[i].go.name + " зверя для счета дистанции: " + tr.name);
 
             players[i].go.GetComponent<Quest_BG_Player>().setupHunt(isHunt, tr);
@@ -755,7 +755,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == animal_playfabID)
+            if (players[i].playfabID == animal_playfabID)
             {
                 players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(false);
             }
@@ -778,14 +778,14 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
                 {
                     playerData.score = 0;
                 }
-                playerData.playdabID = players[i].GetComponent<MapTarget>().playerID;
+                playerData.playfabID = players[i].GetComponent<MapTarget>().playerID;
                 playerData.username = players[i].GetComponent<MapTarget>().playerName;
                 playerData.go = players[i];
 
                 bool isNew = true;
                 for (int k = 0; k < this.players.Count; k++)
                 {
-                    if (playerData.playdabID == this.players[k].playdabID)
+                    if (playerData.playfabID == this.players[k].playfabID)
                     {
                         isNew = false;
                     }
@@ -811,14 +811,14 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
                 {
                     playerData.score = 0;
                 }
-                playerData.playdabID = playerAvatars[i].GetComponent<MapTarget>().playerID;
+                playerData.playfabID = playerAvatars[i].GetComponent<MapTarget>().playerID;
                 playerData.username = playerAvatars[i].GetComponent<MapTarget>().playerName;
                 playerData.go = playerAvatars[i];
 
                 bool isNew = true;
                 for (int k = 0; k < this.players.Count; k++)
                 {
-                    if (playerData.playdabID == this.players[k].playdabID)
+                    if (playerData.playfabID == this.players[k].playfabID)
                     {
                         isNew = false;
                     }

@@ -4,7 +4,7 @@ using PlayFab;
 using UnityEngine.SceneManagement;
 
 public class Quest_Player_Data: System.IComparable {
-    public string playdabID;
+    public string playfabID;
     public string username;
     public string avatar;
     public int score;
@@ -79,7 +79,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
             for (int i = 0; i < Quest_Window.instance.players.Count; i++)
             {
                 Quest_Player_Data p = new Quest_Player_Data();
-                p.playdabID = Quest_Window.instance.players[i].playdabID;
+                p.playfabID = Quest_Window.instance.players[i].playfabID;
                 p.username = Quest_Window.instance.players[i].username;
                 p.score = Quest_Window.instance.players[i].score;
                 p.isEnd = Quest_Window.instance.players[i].isEnd;
@@ -357,7 +357,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		}
 
         Quest_Player_Data p = new Quest_Player_Data();
-        p.playdabID = playfabID;
+        p.playfabID = playfabID;
         p.username = username;
         Debug.Log("addPlayer: "+ playfabID + " OK!");
         Debug.Log("players == null: " + (players == null));
@@ -366,7 +366,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		for(int i = 0; i < players.Count; i++)
 		{
-			if(players[i].playdabID == playfabID)
+			if(players[i].playfabID == playfabID)
             {
 				isCanAdd = false;
             }
@@ -390,7 +390,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
 				Debug.Log("removePlayer: "+ playfabID + " OK!");
 
@@ -408,7 +408,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = score;
             }
@@ -427,7 +427,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		
         for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
 				players[i].score++;
             }
@@ -436,7 +436,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == PlayerData.PlayFabId)
+			if (players[i].playfabID == PlayerData.PlayFabId)
             {
 				place = i + 1;
 				playerScore = players[i].score;
@@ -463,7 +463,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 place = i + 1;
 				playerScore = players[i].score;
@@ -489,7 +489,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
                 players[i].isEnd = true;
             }
@@ -542,7 +542,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 myPos = i;
             }
@@ -610,7 +610,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		int score = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-			if(players[i].playdabID == PlayerData.PlayFabId)
+			if(players[i].playfabID == PlayerData.PlayFabId)
 			{
 				place = (i + 1);
 				score = players[i].score;
@@ -709,7 +709,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		for(int i = 0; i < players.Count; i++)
 		{
 
-			if(players[i].playdabID == playfabID && !players[i].isEnd)
+			if(players[i].playfabID == playfabID && !players[i].isEnd)
             {
 				removePlayer(playfabID);
 				PhotonNetwork.RaiseEvent(this.eventCode_removePlayer, playfabID, true, eventOptions_cache);

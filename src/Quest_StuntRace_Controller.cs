@@ -49,7 +49,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             {
                 Quest_Player_Data p = new Quest_Player_Data();
 
-                p.playdabID = Quest_Window.instance.players_StuntRace[i].playdabID;
+                p.playfabID = Quest_Window.instance.players_StuntRace[i].playfabID;
                 p.username = Quest_Window.instance.players_StuntRace[i].username;
                 p.score = Quest_Window.instance.players_StuntRace[i].score;
                 p.isEnd = Quest_Window.instance.players_StuntRace[i].isEnd;
@@ -288,7 +288,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
             return;
 
         Quest_Player_Data player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
 
         Debug.Log("addPlayer: " + playfabID + " OK!");
@@ -296,7 +296,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         bool isAdd = true;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
                 isAdd = false;
         }
         if (isAdd)
@@ -312,7 +312,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 Debug.Log("removePlayer: " + playfabID + " OK!");
                 players.Remove(players[i]);
@@ -327,7 +327,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
                 players[i].score = score;
         }
 
@@ -342,7 +342,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score++;
             }
@@ -352,7 +352,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         int score = 0;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 place = i + 1;
                 score = players[i].score;
@@ -390,7 +390,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         int score = 0;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 place = i + 1;
                 score = players[i].score;
@@ -417,11 +417,11 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         int completeCount = 0;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].isEnd = true;
 
-                if (players[i].playdabID == PlayerData.PlayFabId)
+                if (players[i].playfabID == PlayerData.PlayFabId)
                     spawnAfterFinish();
             }
             if (players[i].isEnd)
@@ -516,7 +516,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         int score = 0;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 place = i + 1;
                 score = players[i].score;
@@ -548,7 +548,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
         int myPos = 0;
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 myPos = i;
             }
@@ -662,7 +662,7 @@ public class Quest_StuntRace_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 if (!players[i].isEnd)
                 {

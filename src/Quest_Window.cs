@@ -359,7 +359,7 @@ public class Quest_Window : MonoBehaviour
             return;
         }
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
         player.playerTeam = teamValue;
@@ -377,7 +377,7 @@ public class Quest_Window : MonoBehaviour
         // adjacent entries with the same id only the first goes.
         for (int i = 0; i < football_players.Count; i++)
         {
-            if (football_players[i].playdabID == playfabID)
+            if (football_players[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + football_players[i].username);
                 football_players.Remove(football_players[i]);
@@ -395,11 +395,11 @@ public class Quest_Window : MonoBehaviour
             return;
         }
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
         player.playerTeam_Pos = teamPosValue;
-        if (!derbi_players.Exists(p => p.playdabID == playfabID)) {
+        if (!derbi_players.Exists(p => p.playfabID == playfabID)) {
             derbi_players.Add(player);
         }
         UI_Derbi.instance.updatePlayers(derbi_players);
@@ -411,7 +411,7 @@ public class Quest_Window : MonoBehaviour
         // removed in a single call.
         for (int i = 0; i < derbi_players.Count; i++)
         {
-            if (derbi_players[i].playdabID == playfabID)
+            if (derbi_players[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + derbi_players[i].username);
                 derbi_players.Remove(derbi_players[i]);
@@ -544,7 +544,7 @@ public class Quest_Window : MonoBehaviour
         //
         for (int i = 0; i < football_players.Count; i++)
         {
-            if (football_players[i].playdabID == playfabID)
+            if (football_players[i].playfabID == playfabID)
             {
                 player = football_players[i];
             }
@@ -577,7 +577,7 @@ public class Quest_Window : MonoBehaviour
     public void addPlayer(string playfabID, string username) {
         Debug.Log("Quest_Window addPlayer: " + playfabID + " on transform: " + (gameObject == null));
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         Debug.Log("Quest_Window addPlayer: " + playfabID + " OK!");
         Debug.Log("Quest_Window players == null: " + (players == null));
@@ -587,7 +587,7 @@ public class Quest_Window : MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID) {
+            if (players[i].playfabID == playfabID) {
                 isNew = false;
             }
         }
@@ -600,7 +600,7 @@ public class Quest_Window : MonoBehaviour
     {
         Debug.LogError("Quest_Window addPlayer_StuntRace: " + playfabID + " on transform: " + (gameObject == null));
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         Debug.LogError("Quest_Window addPlayer_StuntRace: " + playfabID + " OK!");
         Debug.LogError("Quest_Window players_StuntRace == null: " + (players_StuntRace == null));
@@ -608,7 +608,7 @@ public class Quest_Window : MonoBehaviour
 
         for (int i = 0; i < players_StuntRace.Count; i++)
         {
-            if (players_StuntRace[i].playdabID == playfabID)
+            if (players_StuntRace[i].playfabID == playfabID)
             {
                 isNew = false;
             }
@@ -625,7 +625,7 @@ public class Quest_Window : MonoBehaviour
         Debug.Log("Quest_Window removePlayer: " + playfabID);
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 Debug.Log("Quest_Window removePlayer: " + playfabID + " OK!");
                 players.Remove(players[i]);
@@ -638,7 +638,7 @@ public class Quest_Window : MonoBehaviour
         Debug.LogError("Quest_Window removePlayer: " + playfabID);
         for (int i = 0; i < players_StuntRace.Count; i++)
         {
-            if (players_StuntRace[i].playdabID == playfabID)
+            if (players_StuntRace[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + playfabID + " OK!");
                 players_StuntRace.Remove(players_StuntRace[i]);

@@ -36,7 +36,7 @@ public class UI_Derbi_Stat : MonoBehaviour {
             playersStatUI[i].gameObject.SetActive(true);
             playersStatUI[i].playerName.text = Mode_Derbi_Controller.instance.players[i].username;
             playersStatUI[i].playerScore.text = string.Empty + Mode_Derbi_Controller.instance.players[i].score;
-            playersStatUI[i].playerBG.SetActive(PlayerData.PlayFabId == Mode_Derbi_Controller.instance.players[i].playdabID);
+            playersStatUI[i].playerBG.SetActive(PlayerData.PlayFabId == Mode_Derbi_Controller.instance.players[i].playfabID);
         }
     }
 
