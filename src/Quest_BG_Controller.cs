@@ -768,19 +768,19 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
     // Создаем и обновляем данные по игрокам в комнатах.
     void updatePlayersData(bool isReset){
-        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] playerGOs = GameObject.FindGameObjectsWithTag("Player");
         GameObject[] playerAvatars = GameObject.FindGameObjectsWithTag("PlayerAvatar");
-        for (int i = 0; i < players.Length; i++){
-            if (players[i].GetComponent<Quest_BG_Player>())
+        for (int i = 0; i < playerGOs.Length; i++){
+            if (playerGOs[i].GetComponent<Quest_BG_Player>())
             {
                 Quest_Player_Data playerData = new Quest_Player_Data();
                 if (isReset)
                 {
                     playerData.score = 0;
                 }
-                playerData.playfabID = players[i].GetComponent<MapTarget>().playerID;
-                playerData.username = players[i].GetComponent<MapTarget>().playerName;
-                playerData.go = players[i];
+                playerData.playfabID = playerGOs[i].GetComponent<MapTarget>().playerID;
+                playerData.username = playerGOs[i].GetComponent<MapTarget>().playerName;
+                playerData.go = playerGOs[i];
 
                 bool isNew = true;
                 for (int k = 0; k < this.players.Count; k++)
@@ -796,7 +796,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
                     if (currentQuest != null)
                     {
-                        players[i].GetComponent<Quest_BG_Player>().setup(currentQuest, playerData, isReset);
+                        playerGOs[i].GetComponent<Quest_BG_Player>().setup(currentQuest, playerData, isReset);
                     }
                 }
             }
@@ -837,14 +837,14 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
     }
 
     string getRandomPlayfabID() {
-        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] playerGOs = GameObject.FindGameObjectsWithTag("Player");
         GameObject[] playerAvatars = GameObject.FindGameObjectsWithTag("PlayerAvatar");
 
         List<string> playfabIDs = new List<string>();
 
-        for (int i = 0; i < players.Length; i++)
+        for (int i = 0; i < playerGOs.Length; i++)
         {
-            playfabIDs.Add(players[i].GetComponent<MapTarget>().playerID);
+            playfabIDs.Add(playerGOs[i].GetComponent<MapTarget>().playerID);
         }
 
         for (int i = 0; i < playerAvatars.Length; i++)

@@ -63,7 +63,7 @@ public class Quest_BG_Player : Photon.MonoBehaviour
             if (photonView.isMine)
             {
                 // отправляем данные о статистике пользователя остальным клиентам
-                gameObject.GetComponent<PhotonView>().RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
+                photonView.RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
             }
         }
         else
@@ -147,7 +147,7 @@ public class Quest_BG_Player : Photon.MonoBehaviour
         if (photonView.isMine)
         {
             // скармливаем очки другим игрокам
-            gameObject.GetComponent<PhotonView>().RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
+            photonView.RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
         }
     }
 
