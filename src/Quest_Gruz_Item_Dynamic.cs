@@ -48,8 +48,8 @@ public class Quest_Gruz_Item_Dynamic : MonoBehaviour {
 		photonView = photonView_;
 		// Pieces on the local player's own trailer are moved under goParent, so they no longer
 		// follow the vehicle's transform.
-		if (transform.root.root.root.root.GetComponent<PhotonView> ().isMine) {
-            transform.parent = transform.root.root.root.root.GetComponent<Quest_Gruz_Controller>().goParent.transform;
+		if (transform.root.GetComponent<PhotonView> ().isMine) {
+            transform.parent = transform.root.GetComponent<Quest_Gruz_Controller>().goParent.transform;
         }
 		if (photonView.isMine) {
 			// Physics turns on one second later, and the body stays kinematic for another second
@@ -93,9 +93,9 @@ public class Quest_Gruz_Item_Dynamic : MonoBehaviour {
 		transform.localScale = start_scale;
         if (isRoot)
         {
-            if (transform.root.root.root.root.GetComponent<PhotonView>().isMine)
+            if (transform.root.GetComponent<PhotonView>().isMine)
             {
-                transform.parent = transform.root.root.root.root.GetComponent<Quest_Gruz_Controller>().goParent.transform;
+                transform.parent = transform.root.GetComponent<Quest_Gruz_Controller>().goParent.transform;
             }
         }
 		if (rigid != null) {

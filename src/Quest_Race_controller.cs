@@ -330,13 +330,13 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			return;
 		}
 
-		string[] addPlayer = new string[]{PlayerData.PlayFabId, PlayerData.username};
+		string[] playerData = new string[]{PlayerData.PlayFabId, PlayerData.username};
 		RaiseEventOptions eventOptions = new RaiseEventOptions();
 		eventOptions.CachingOption = EventCaching.AddToRoomCacheGlobal;
 		eventOptions.Receivers = ReceiverGroup.All;
 		eventOptions.TargetActors = null;
 		eventOptions.InterestGroup= 0;
-		PhotonNetwork.RaiseEvent(eventCode_addPlayer, addPlayer, true, eventOptions);
+		PhotonNetwork.RaiseEvent(eventCode_addPlayer, playerData, true, eventOptions);
 	}
 
 	public void unscribe()
@@ -472,8 +472,8 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         Quest_Player.instance.complete(true, 0, place);
 
-		string[] finishPlayer = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
-		PhotonNetwork.RaiseEvent(this.eventCode_finishPlayer, finishPlayer, true, eventOptions_cache);
+		string[] finishData = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
+		PhotonNetwork.RaiseEvent(this.eventCode_finishPlayer, finishData, true, eventOptions_cache);
 	}
 
 	public void finishPlayer(string playfabID, int place, int score)

@@ -29,7 +29,7 @@ public class UI_DailyQuest : MonoBehaviour
                     items[i].unAvailableText.text = Localisation.instanceLocalisation.GetText("т_будетДоступноЧерез") + DailyQuestController.instance.getTimeLeft();
                 }
 
-                timer.text = "" + DailyQuestController.instance.getTimeLeft();
+                timer.text = DailyQuestController.instance.getTimeLeft();
             } else {
                 timerForUpdate += Time.deltaTime;
             }
