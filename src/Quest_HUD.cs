@@ -44,7 +44,7 @@ public class Quest_HUD : MonoBehaviour
     public Vector3 pos_collapse;
     public Vector3 pos_new;
 
-    float time;
+    float timerUpdate;
 
     bool toExpand;
 
@@ -123,14 +123,14 @@ public class Quest_HUD : MonoBehaviour
             }
         }
 
-        if (time > 0)
+        if (timerUpdate > 0)
         {
-            time -= Time.deltaTime;
+            timerUpdate -= Time.deltaTime;
         }
         else
         {
             // The text is refreshed every 0.25 s, not every frame.
-            time = 0.25f;
+            timerUpdate = 0.25f;
 
             // Task type is read from the first four letters of the id, so ids must be at least
             // four characters long or Substring throws.
