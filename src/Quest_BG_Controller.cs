@@ -142,7 +142,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         // закрытие ящика с предметом (Loot)
         if (eventCode == eventCode_completeCase)
         {
-            completeCase((string)content.ToString());
+            completeCase(content.ToString());
         }
 
         // Начало охоты
@@ -231,7 +231,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
                         for(int i = 0; i < players.Count; i++)
                         {
-                            if(players[i].playdabID == animal_playfabID)
+                            if(players[i].playfabID == animal_playfabID)
                             {
                                 players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(false);
                             }
@@ -371,7 +371,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = 1;
             }
@@ -389,7 +389,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if(bl_HudManager.instance.Huds[i].iconType == 10)
+            if(bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);
@@ -429,7 +429,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if (bl_HudManager.instance.Huds[i].iconType == 10)
+            if (bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);
@@ -520,7 +520,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
             for (int i = 0; i < players.Count; i++)
             {
-                if (players[i].playdabID == animal_playfabID)
+                if (players[i].playfabID == animal_playfabID)
                 {
                     players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(true);
                 }
@@ -600,7 +600,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         Debug.Log("finishQuestHunt: " + idQuest + " winner: " + playfabID);
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = 10000;
             }
@@ -631,7 +631,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
         players.Reverse();
         for (int i = 0; i < players.Count; i++)
         {
-            if (PlayerData.PlayFabId == players[i].playdabID)
+            if (PlayerData.PlayFabId == players[i].playfabID)
             {
                 if (i < 3 && players[i].score > 0)
                 {
@@ -667,7 +667,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < bl_HudManager.instance.Huds.Count; i++)
         {
-            if(bl_HudManager.instance.Huds[i].iconType == 10)
+            if(bl_HudManager.instance.Huds[i].iconType == IconTypes.QuestStroika)
             {
                 bl_HudManager.instance.Huds[i].Hide = true;
                 bl_HudManager.instance.RemoveHud(i);
@@ -732,7 +732,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 tr = players[i].go.transform;
             }
@@ -740,8 +740,8 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            bool isHunt = players[i].playdabID != playfabID;
-            Debug.Log("устанавливаем этому: " + players[i].playdabID + ", это охотник? " + isHunt);
+            bool isHunt = players[i].playfabID != playfabID;
+            Debug.Log("устанавливаем этому: " + players[i].playfabID + ", это охотник? " + isHunt);
             Debug.Log("устанавливаем " + players[i].go.name + " зверя для счета дистанции: " + tr.name);
 
             players[i].go.GetComponent<Quest_BG_Player>().setupHunt(isHunt, tr);
@@ -755,7 +755,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
         for(int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == animal_playfabID)
+            if (players[i].playfabID == animal_playfabID)
             {
                 players[i].go.GetComponent<MapTarget>().icon.gameObject.SetActive(false);
             }
@@ -768,24 +768,24 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
     // Создаем и обновляем данные по игрокам в комнатах.
     void updatePlayersData(bool isReset){
-        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] playerGOs = GameObject.FindGameObjectsWithTag("Player");
         GameObject[] playerAvatars = GameObject.FindGameObjectsWithTag("PlayerAvatar");
-        for (int i = 0; i < players.Length; i++){
-            if (players[i].GetComponent<Quest_BG_Player>())
+        for (int i = 0; i < playerGOs.Length; i++){
+            if (playerGOs[i].GetComponent<Quest_BG_Player>())
             {
                 Quest_Player_Data playerData = new Quest_Player_Data();
                 if (isReset)
                 {
                     playerData.score = 0;
                 }
-                playerData.playdabID = players[i].GetComponent<MapTarget>().playerID;
-                playerData.username = players[i].GetComponent<MapTarget>().playerName;
-                playerData.go = players[i];
+                playerData.playfabID = playerGOs[i].GetComponent<MapTarget>().playerID;
+                playerData.username = playerGOs[i].GetComponent<MapTarget>().playerName;
+                playerData.go = playerGOs[i];
 
                 bool isNew = true;
                 for (int k = 0; k < this.players.Count; k++)
                 {
-                    if (playerData.playdabID == this.players[k].playdabID)
+                    if (playerData.playfabID == this.players[k].playfabID)
                     {
                         isNew = false;
                     }
@@ -796,7 +796,7 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
 
                     if (currentQuest != null)
                     {
-                        players[i].GetComponent<Quest_BG_Player>().setup(currentQuest, playerData, isReset);
+                        playerGOs[i].GetComponent<Quest_BG_Player>().setup(currentQuest, playerData, isReset);
                     }
                 }
             }
@@ -811,14 +811,14 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
                 {
                     playerData.score = 0;
                 }
-                playerData.playdabID = playerAvatars[i].GetComponent<MapTarget>().playerID;
+                playerData.playfabID = playerAvatars[i].GetComponent<MapTarget>().playerID;
                 playerData.username = playerAvatars[i].GetComponent<MapTarget>().playerName;
                 playerData.go = playerAvatars[i];
 
                 bool isNew = true;
                 for (int k = 0; k < this.players.Count; k++)
                 {
-                    if (playerData.playdabID == this.players[k].playdabID)
+                    if (playerData.playfabID == this.players[k].playfabID)
                     {
                         isNew = false;
                     }
@@ -837,14 +837,14 @@ public class Quest_BG_Controller : Photon.MonoBehaviour
     }
 
     string getRandomPlayfabID() {
-        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] playerGOs = GameObject.FindGameObjectsWithTag("Player");
         GameObject[] playerAvatars = GameObject.FindGameObjectsWithTag("PlayerAvatar");
 
         List<string> playfabIDs = new List<string>();
 
-        for (int i = 0; i < players.Length; i++)
+        for (int i = 0; i < playerGOs.Length; i++)
         {
-            playfabIDs.Add(players[i].GetComponent<MapTarget>().playerID);
+            playfabIDs.Add(playerGOs[i].GetComponent<MapTarget>().playerID);
         }
 
         for (int i = 0; i < playerAvatars.Length; i++)

@@ -63,7 +63,7 @@ public class Quest_BG_Player : Photon.MonoBehaviour
             if (photonView.isMine)
             {
                 // отправляем данные о статистике пользователя остальным клиентам
-                gameObject.GetComponent<PhotonView>().RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
+                photonView.RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
             }
         }
         else
@@ -106,22 +106,18 @@ public class Quest_BG_Player : Photon.MonoBehaviour
                 }
                 break;
             case 3:
-                int stat_Checkpoint_ = Mathf.RoundToInt(stat_Checkpoint);
-                myPlayerData.score = stat_Checkpoint_;
+                myPlayerData.score = stat_Checkpoint;
                 break;
             case 4:
-                int stat_Damage_ = Mathf.RoundToInt(stat_Damage);
-                myPlayerData.score = stat_Damage_;
+                myPlayerData.score = stat_Damage;
                 break;
             case 5:
-                int stat_Case_ = Mathf.RoundToInt(stat_Case);
-                myPlayerData.score = stat_Case_;
+                myPlayerData.score = stat_Case;
                 break;
             case 6:
                 if(!isHunter)
                 {
-                    int stat_Checkpoint_Hunt_ = Mathf.RoundToInt(stat_Checkpoint_Hunt);
-                    myPlayerData.score = stat_Checkpoint_Hunt_;
+                    myPlayerData.score = stat_Checkpoint_Hunt;
                 }
                 break;
         }
@@ -151,7 +147,7 @@ public class Quest_BG_Player : Photon.MonoBehaviour
         if (photonView.isMine)
         {
             // скармливаем очки другим игрокам
-            gameObject.GetComponent<PhotonView>().RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
+            photonView.RPC("setStat", PhotonTargets.AllBuffered, stat_Jump, stat_Distance, stat_Damage, stat_Checkpoint, stat_Checkpoint_Hunt, stat_Case);
         }
     }
 

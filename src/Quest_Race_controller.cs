@@ -4,7 +4,7 @@ using PlayFab;
 using UnityEngine.SceneManagement;
 
 public class Quest_Player_Data: System.IComparable {
-    public string playdabID;
+    public string playfabID;
     public string username;
     public string avatar;
     public int score;
@@ -79,7 +79,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
             for (int i = 0; i < Quest_Window.instance.players.Count; i++)
             {
                 Quest_Player_Data p = new Quest_Player_Data();
-                p.playdabID = Quest_Window.instance.players[i].playdabID;
+                p.playfabID = Quest_Window.instance.players[i].playfabID;
                 p.username = Quest_Window.instance.players[i].username;
                 p.score = Quest_Window.instance.players[i].score;
                 p.isEnd = Quest_Window.instance.players[i].isEnd;
@@ -170,7 +170,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			addPlayer(playerData[0].ToString(), playerData[1].ToString());
+			addPlayer(playerData[0], playerData[1]);
 			break;
 		case 8:
 			removePlayer(content.ToString());
@@ -181,7 +181,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			finishPlayer(finishData[0].ToString(), int.Parse(finishData[1].ToString()), int.Parse(finishData[2].ToString()));
+			finishPlayer(finishData[0], int.Parse(finishData[1]), int.Parse(finishData[2]));
 			break;
 		case 10:
 			string[] updateScore = content as string[];
@@ -189,7 +189,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			{
 				break;
 			}
-			updatePlayer(updateScore[0].ToString(), int.Parse(updateScore[1].ToString()), int.Parse(updateScore[2].ToString()));
+			updatePlayer(updateScore[0], int.Parse(updateScore[1]), int.Parse(updateScore[2]));
 			break;
 		}
 	}
@@ -206,13 +206,13 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			if(sceneName == "football" && Mode_Football_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine && !isAddFootball)
 			{
 				isAddFootball = true;
-				gameObject.AddComponent(typeof(Mode_Football_Controller));
+				gameObject.AddComponent<Mode_Football_Controller>();
 			}
 			
 			if(sceneName == "derbi" && Mode_Derbi_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine && !isAddDerbi)
 			{
 				isAddDerbi = true;
-				gameObject.AddComponent(typeof(Mode_Derbi_Controller));
+				gameObject.AddComponent<Mode_Derbi_Controller>();
 			}
 			
 			return;
@@ -225,12 +225,12 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		if(Quest_StuntRace_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine)
 		{
-			Quest_StuntRace_Controller.instance = gameObject.AddComponent(typeof(Quest_StuntRace_Controller)) as Quest_StuntRace_Controller;
+			Quest_StuntRace_Controller.instance = gameObject.AddComponent<Quest_StuntRace_Controller>();
 		}
 
 		if(Quest_HardArea_Controller.instance == null && PhotonNetwork.connected && photonView && photonView.isMine)
 		{
-			Quest_HardArea_Controller.instance = gameObject.AddComponent(typeof(Quest_HardArea_Controller)) as Quest_HardArea_Controller;
+			Quest_HardArea_Controller.instance = gameObject.AddComponent<Quest_HardArea_Controller>();
 		}
 
 		if (PhotonNetwork.isMasterClient && photonView && photonView.isMine)
@@ -253,7 +253,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 				{
 					time = 0;
 					
-					if(state == 0)
+					if(state == RaceState.none)
 					{
 						if(players.Count > 1)
 						{
@@ -330,13 +330,13 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 			return;
 		}
 
-		string[] addPlayer = new string[]{PlayerData.PlayFabId, PlayerData.username};
+		string[] playerData = new string[]{PlayerData.PlayFabId, PlayerData.username};
 		RaiseEventOptions eventOptions = new RaiseEventOptions();
 		eventOptions.CachingOption = EventCaching.AddToRoomCacheGlobal;
 		eventOptions.Receivers = ReceiverGroup.All;
 		eventOptions.TargetActors = null;
 		eventOptions.InterestGroup= 0;
-		PhotonNetwork.RaiseEvent(eventCode_addPlayer, addPlayer, true, eventOptions);
+		PhotonNetwork.RaiseEvent(eventCode_addPlayer, playerData, true, eventOptions);
 	}
 
 	public void unscribe()
@@ -357,7 +357,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		}
 
         Quest_Player_Data p = new Quest_Player_Data();
-        p.playdabID = playfabID;
+        p.playfabID = playfabID;
         p.username = username;
         Debug.Log("addPlayer: "+ playfabID + " OK!");
         Debug.Log("players == null: " + (players == null));
@@ -366,7 +366,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		for(int i = 0; i < players.Count; i++)
 		{
-			if(players[i].playdabID == playfabID)
+			if(players[i].playfabID == playfabID)
             {
 				isCanAdd = false;
             }
@@ -390,7 +390,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
 				Debug.Log("removePlayer: "+ playfabID + " OK!");
 
@@ -408,7 +408,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 players[i].score = score;
             }
@@ -427,22 +427,22 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		
         for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
 				players[i].score++;
             }
         }
-        int playerID = 0;
+        int place = 0;
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == PlayerData.PlayFabId)
+			if (players[i].playfabID == PlayerData.PlayFabId)
             {
-				playerID = (i + 1);
+				place = i + 1;
 				playerScore = players[i].score;
 			}
 		}
-		string[] updateScore = new string[]{PlayerData.PlayFabId, playerID.ToString(), playerScore.ToString()};
+		string[] updateScore = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
 		PhotonNetwork.RaiseEvent(this.eventCode_updatePlayer, updateScore, true, eventOptions_all);
 	}
 
@@ -459,21 +459,21 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
             return;
         }
 
-        int playerID = 0;
+        int place = 0;
         int playerScore = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
-                playerID = (i + 1);
+                place = i + 1;
 				playerScore = players[i].score;
 			}
 		}
 
-        Quest_Player.instance.complete(true, 0, playerID);
+        Quest_Player.instance.complete(true, 0, place);
 
-		string[] finishPlayer = new string[]{PlayerData.PlayFabId, playerID.ToString(), playerScore.ToString()};
-		PhotonNetwork.RaiseEvent(this.eventCode_finishPlayer, finishPlayer, true, eventOptions_cache);
+		string[] finishData = new string[]{PlayerData.PlayFabId, place.ToString(), playerScore.ToString()};
+		PhotonNetwork.RaiseEvent(this.eventCode_finishPlayer, finishData, true, eventOptions_cache);
 	}
 
 	public void finishPlayer(string playfabID, int place, int score)
@@ -489,7 +489,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
 		for (int i = 0; i < players.Count; i++)
         {
-			if (players[i].playdabID == playfabID)
+			if (players[i].playfabID == playfabID)
             {
                 players[i].isEnd = true;
             }
@@ -542,16 +542,16 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == PlayerData.PlayFabId)
+            if (players[i].playfabID == PlayerData.PlayFabId)
             {
                 myPos = i;
             }
         }
 
-		if(myPos < raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints.Count)
+		if(myPos < raceTrigger.tracks[track].spawnPoints.Count)
 		{
-			transform.position = raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints[myPos].position;
-			transform.rotation = raceTrigger.tracks[track].GetComponent<Quest_Race_track>().spawnPoints[myPos].rotation;
+			transform.position = raceTrigger.tracks[track].spawnPoints[myPos].position;
+			transform.rotation = raceTrigger.tracks[track].spawnPoints[myPos].rotation;
 		}
 
 		
@@ -610,7 +610,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		int score = 0;
 		for (int i = 0; i < players.Count; i++)
         {
-			if(players[i].playdabID == PlayerData.PlayFabId)
+			if(players[i].playfabID == PlayerData.PlayFabId)
 			{
 				place = (i + 1);
 				score = players[i].score;
@@ -709,7 +709,7 @@ public class Quest_Race_controller : Photon.MonoBehaviour {
 		for(int i = 0; i < players.Count; i++)
 		{
 
-			if(players[i].playdabID == playfabID && !players[i].isEnd)
+			if(players[i].playfabID == playfabID && !players[i].isEnd)
             {
 				removePlayer(playfabID);
 				PhotonNetwork.RaiseEvent(this.eventCode_removePlayer, playfabID, true, eventOptions_cache);

@@ -32,8 +32,8 @@ public class Quest_Window : MonoBehaviour
     public List<Quest_Player_Data> players = new List<Quest_Player_Data>();
     public List<Quest_Player_Data> players_StuntRace = new List<Quest_Player_Data>();
     public List<Quest_Player_Data> players_BG = new List<Quest_Player_Data>();
-    public List<System.Collections.Generic.KeyValuePair<byte, string>> questBG_buffer = new System.Collections.Generic.List<KeyValuePair<byte, string>>();
-    public List<System.Collections.Generic.KeyValuePair<byte, string>> questTaxi_buffer = new System.Collections.Generic.List<KeyValuePair<byte, string>>();
+    public List<KeyValuePair<byte, string>> questBG_buffer = new List<KeyValuePair<byte, string>>();
+    public List<KeyValuePair<byte, string>> questTaxi_buffer = new List<KeyValuePair<byte, string>>();
     //
     //Football vars
     public List<Quest_Player_Data> football_players = new List<Quest_Player_Data>();
@@ -143,9 +143,9 @@ public class Quest_Window : MonoBehaviour
                         break;
                     }
                     Debug.Log("Quest_Window content addPlayer cont.Length: " + cont.Length);
-                    Debug.Log("Quest_Window content addPlayer cont[0]: " + cont[0].ToString());
-                    Debug.Log("Quest_Window content addPlayer cont[1]: " + cont[1].ToString());
-                    addPlayer(cont[0].ToString(), cont[1].ToString());
+                    Debug.Log("Quest_Window content addPlayer cont[0]: " + cont[0]);
+                    Debug.Log("Quest_Window content addPlayer cont[1]: " + cont[1]);
+                    addPlayer(cont[0], cont[1]);
                     break;
                 }
             case 8:
@@ -207,9 +207,9 @@ public class Quest_Window : MonoBehaviour
                         break;
                     }
                     Debug.LogError("Quest_Window content addPlayer cont4.Length: " + cont.Length);
-                    Debug.LogError("Quest_Window content addPlayer cont4[0]: " + cont[0].ToString());
-                    Debug.LogError("Quest_Window content addPlayer cont4[1]: " + cont[1].ToString());
-                    addPlayer_StuntRace(cont[0].ToString(), cont[1].ToString());
+                    Debug.LogError("Quest_Window content addPlayer cont4[0]: " + cont[0]);
+                    Debug.LogError("Quest_Window content addPlayer cont4[1]: " + cont[1]);
+                    addPlayer_StuntRace(cont[0], cont[1]);
                     break;
                 }
             case 67:
@@ -359,7 +359,7 @@ public class Quest_Window : MonoBehaviour
             return;
         }
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
         player.playerTeam = teamValue;
@@ -377,7 +377,7 @@ public class Quest_Window : MonoBehaviour
         // adjacent entries with the same id only the first goes.
         for (int i = 0; i < football_players.Count; i++)
         {
-            if (football_players[i].playdabID == playfabID)
+            if (football_players[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + football_players[i].username);
                 football_players.Remove(football_players[i]);
@@ -395,11 +395,11 @@ public class Quest_Window : MonoBehaviour
             return;
         }
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         player.avatar = avatar;
         player.playerTeam_Pos = teamPosValue;
-        if (!derbi_players.Exists(p => p.playdabID == playfabID)) {
+        if (!derbi_players.Exists(p => p.playfabID == playfabID)) {
             derbi_players.Add(player);
         }
         UI_Derbi.instance.updatePlayers(derbi_players);
@@ -411,7 +411,7 @@ public class Quest_Window : MonoBehaviour
         // removed in a single call.
         for (int i = 0; i < derbi_players.Count; i++)
         {
-            if (derbi_players[i].playdabID == playfabID)
+            if (derbi_players[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + derbi_players[i].username);
                 derbi_players.Remove(derbi_players[i]);
@@ -544,7 +544,7 @@ public class Quest_Window : MonoBehaviour
         //
         for (int i = 0; i < football_players.Count; i++)
         {
-            if (football_players[i].playdabID == playfabID)
+            if (football_players[i].playfabID == playfabID)
             {
                 player = football_players[i];
             }
@@ -577,22 +577,22 @@ public class Quest_Window : MonoBehaviour
     public void addPlayer(string playfabID, string username) {
         Debug.Log("Quest_Window addPlayer: " + playfabID + " on transform: " + (gameObject == null));
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         Debug.Log("Quest_Window addPlayer: " + playfabID + " OK!");
         Debug.Log("Quest_Window players == null: " + (players == null));
-        // Despite the name, true means the id was not found and the player may be added; matching
+        // isNew stays true while the id is not found, so the player may be added; matching
         // is by id only.
-        bool isContains = true;
+        bool isNew = true;
 
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID) {
-                isContains = false;
+            if (players[i].playfabID == playfabID) {
+                isNew = false;
             }
         }
 
-        if (isContains) {
+        if (isNew) {
             players.Add(player);
         }
     }
@@ -600,21 +600,21 @@ public class Quest_Window : MonoBehaviour
     {
         Debug.LogError("Quest_Window addPlayer_StuntRace: " + playfabID + " on transform: " + (gameObject == null));
         var player = new Quest_Player_Data();
-        player.playdabID = playfabID;
+        player.playfabID = playfabID;
         player.username = username;
         Debug.LogError("Quest_Window addPlayer_StuntRace: " + playfabID + " OK!");
         Debug.LogError("Quest_Window players_StuntRace == null: " + (players_StuntRace == null));
-        bool isContains = true;
+        bool isNew = true;
 
         for (int i = 0; i < players_StuntRace.Count; i++)
         {
-            if (players_StuntRace[i].playdabID == playfabID)
+            if (players_StuntRace[i].playfabID == playfabID)
             {
-                isContains = false;
+                isNew = false;
             }
         }
 
-        if (isContains)
+        if (isNew)
         {
             players_StuntRace.Add(player);
         }
@@ -625,7 +625,7 @@ public class Quest_Window : MonoBehaviour
         Debug.Log("Quest_Window removePlayer: " + playfabID);
         for (int i = 0; i < players.Count; i++)
         {
-            if (players[i].playdabID == playfabID)
+            if (players[i].playfabID == playfabID)
             {
                 Debug.Log("Quest_Window removePlayer: " + playfabID + " OK!");
                 players.Remove(players[i]);
@@ -638,7 +638,7 @@ public class Quest_Window : MonoBehaviour
         Debug.LogError("Quest_Window removePlayer: " + playfabID);
         for (int i = 0; i < players_StuntRace.Count; i++)
         {
-            if (players_StuntRace[i].playdabID == playfabID)
+            if (players_StuntRace[i].playfabID == playfabID)
             {
                 Debug.LogError("Quest_Window removePlayer: " + playfabID + " OK!");
                 players_StuntRace.Remove(players_StuntRace[i]);
@@ -685,51 +685,51 @@ public class Quest_Window : MonoBehaviour
         place_curr = place;
         titleDop = titleDop_;
 
-        int m = quest.money; //награда за квест
-        int e = quest.exp;
+        int rewardMoney = quest.money; //награда за квест
+        int rewardExp = quest.exp;
         //
         if (id_curr.Substring(0, 4) == "Gruz" && toState == "toReward")
         {
-            m = Quest_Gruz_Controller.instance.reward;
+            rewardMoney = Quest_Gruz_Controller.instance.reward;
         }
         if (id_curr.Substring(0, 4) == "Taxi" && toState == "toReward" && !isFail)
         {
-            m = Quest_Taxi_Controller.instance.local_Reward; //оплачен проезд, а не полная цена
+            rewardMoney = Quest_Taxi_Controller.instance.local_Reward; //оплачен проезд, а не полная цена
         }
         if (id_curr.Substring(0, 4) == "Gruz" && toState == "toSubscribe")
         {
-            m = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда
+            rewardMoney = Quest_Gruz_Controller.instance.getMaxReward(); //при подписке на квест отображается максимальная награда
         }
 
         // Kept before doubling or halving: after the double ad GetMoreReward pays it once more,
         // after the fail ad half of it; e.g. a base of 100 pays 100 or 50 extra.
-        reward_curr = m;//даже если умножились то все равно нужна награда без удвоения для обратной смены денег если выбрали бонус с рекламы
+        reward_curr = rewardMoney;//даже если умножились то все равно нужна награда без удвоения для обратной смены денег если выбрали бонус с рекламы
 
         if (isAfterAD)
         {//умножим
-            m *= 2;
-            e *= 2;
+            rewardMoney *= 2;
+            rewardExp *= 2;
         }
 
         if (isAfterAD_forFail)
         {//уменьшим
             // Integer division rounds down: a failed quest worth 101 money shows 50 after the fail
             // ad.
-            m /= 2;
-            e /= 2;
+            rewardMoney /= 2;
+            rewardExp /= 2;
         }
 
         // A failure shows zero reward unless the fail ad was watched, in which case the halved
         // amounts above stand.
         if (isFail && !isAfterAD_forFail) {
-            m = 0;
-            e = 0;
+            rewardMoney = 0;
+            rewardExp = 0;
         }
 
         title.text = quest.title + titleDop;
         desc.text = quest.desc;
-        money.text = "+" + m;
-        exp.text = "+" + e + " EXP";
+        money.text = "+" + rewardMoney;
+        exp.text = "+" + rewardExp + " EXP";
 
         if (id.Substring(0, 4) == "Race" || id.Substring(0, 4) == "Stun")
         {
@@ -801,23 +801,23 @@ public class Quest_Window : MonoBehaviour
                         float moneytemp = quest.money;
                         if (place == 2)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.7f);
+                            moneytemp = quest.money * 0.7f;
                         }
                         if (place == 3)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.5f);
+                            moneytemp = quest.money * 0.5f;
                         }
                         if (place == 4)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.4f);
+                            moneytemp = quest.money * 0.4f;
                         }
                         if (place == 5)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.3f);
+                            moneytemp = quest.money * 0.3f;
                         }
                         if (place == 6)
                         {
-                            moneytemp = (float.Parse(quest.money.ToString()) * 0.2f);
+                            moneytemp = quest.money * 0.2f;
                         }
                         int money_ = Mathf.RoundToInt(moneytemp);
                         reward_curr = money_;
@@ -826,23 +826,23 @@ public class Quest_Window : MonoBehaviour
                         float exptemp = quest.exp;
                         if (place == 2)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.7f);
+                            exptemp = quest.exp * 0.7f;
                         }
                         if (place == 3)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.5f);
+                            exptemp = quest.exp * 0.5f;
                         }
                         if (place == 4)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.4f);
+                            exptemp = quest.exp * 0.4f;
                         }
                         if (place == 5)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.3f);
+                            exptemp = quest.exp * 0.3f;
                         }
                         if (place == 6)
                         {
-                            exptemp = (float.Parse(quest.exp.ToString()) * 0.2f);
+                            exptemp = quest.exp * 0.2f;
                         }
                         int exp_ = Mathf.RoundToInt(exptemp);
                         if (isAfterAD) exp_ *= 2;
